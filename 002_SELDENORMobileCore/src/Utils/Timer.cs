@@ -1,0 +1,143 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace SELDENOR.Mobile.Core.Utils
+{
+	/// <summary>
+	/// Raises Tick on a thread-pool thread, not on the caller's thread, once per Interval until
+	/// stopped.
+	/// </summary>
+	public class Timer : IDisposable
+	{
+		private ManualResetEvent _stoppingEvent;
+		private ManualResetEvent _stoppedEvent;
+
+		private TimeSpan _interval;
+		private bool _isEnabled;
+
+		public event EventHandler Tick;
+
+		public Timer()
+		{
+			this._stoppingEvent = new ManualResetEvent(false);
+			this._stoppedEvent = new ManualResetEvent(false);
+		}
+
+		public TimeSpan Interval
+		{
+			get { return _interval; }
+			set
+			{
+				// Changing Interval while the timer runs restarts the loop so the new value
+				// applies.
+				if (IsEnabled)
+				{
+					Stop();
+					_interval = value;
+					Start();
+				}
+				else
+				{
+					_interval = value;
+				}
+			}
+		}
+
+		public bool IsEnabled
+		{
+			get { return _isEnabled; }
+			set
+			{
+				if (_isEnabled == value)
+				{
+					return;
+				}
+
+				if (value)
+				{
+					Start();
+				}
+				else
+				{
+					Stop();
+				}
+			}
+		}
+
+		public void Start()
+		{
+			if (_isEnabled)
+			{
+				return;
+			}
+
+			_isEnabled = true;
+
+			_stoppingEvent.Reset();
+
+			Task.Run(() =>
+			{
+				Run();
+			});
+		}
+
+		public void Stop()
+		{
+			if (!_isEnabled)
+			{
+				return;
+			}
+
+			_isEnabled = false;
+
+			// Stop returns at once. The wait for the loop to exit happens on a separate task.
+			Task.Run(() =>
+			{
+				_stoppedEvent.Reset();
+				_stoppingEvent.Set();
+				_stoppedEvent.WaitOne();
+			});
+		}
+
+		private void Run()
+		{
+			while (_isEnabled)
+			{
+				_stoppingEvent.WaitOne(_interval);
+
+				// Checked again after waking, so a Stop during the wait raises no final Tick.
+				if (_isEnabled)
+				{
+					var tick = Tick;
+					if (tick != null)
+					{
+						tick(this, EventArgs.Empty);
+					}
+				}
+			}
+
+			_stoppedEvent.Set();
+		}
+
+		public void Dispose()
+		{
+			if (_stoppingEvent != null)
+			{
+				_stoppingEvent.Dispose();
+				_stoppingEvent = null;
+			}
+
+			if (_stoppedEvent != null)
+			{
+				_stoppedEvent.Dispose();
+				_stoppedEvent = null;
+			}
+		}
+
+		~Timer()
+		{
+			this.Dispose();
+		}
+	}
+}

@@ -1,0 +1,105 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace SELDENOR.Mobile.Core.Utils
+{
+    /// <summary>
+    /// Repeating timer driven by Task.Delay in a loop. Tick is raised on a thread-pool thread, so
+    /// handlers must marshal to the UI thread themselves.
+    /// </summary>
+    public class TimerWithTaskDelay : IDisposable
+    {
+        public event EventHandler Tick;
+
+
+        private CancellationTokenSource _cancellationTokenSource;
+
+        private TimeSpan _interval;
+        public TimeSpan Interval
+        {
+            get { return _interval; }
+            set
+            {
+                // A running timer is restarted so that the new interval applies to the wait now in
+                // progress.
+                if (IsEnabled)
+                {
+                    Stop();
+                    _interval = value;
+                    Start();
+                }
+                else
+                    _interval = value;
+            }
+        }
+
+        private bool _isEnabled;
+        public bool IsEnabled
+        {
+            get { return _isEnabled; }
+            set
+            {
+                if (_isEnabled == value)
+                    return;
+
+                if (value)
+                    Start();
+                else
+                    Stop();
+            }
+        }
+
+        public void Start()
+        {
+            if (_isEnabled)
+                return;
+
+            _isEnabled = true;
+            // A fresh token source is made on every start because a cancelled one cannot be
+            // reused.
+            _cancellationTokenSource = new CancellationTokenSource();
+            Task.Run(() => Run());
+        }
+
+        public void Stop()
+        {
+            if (!_isEnabled)
+                return;
+
+            _isEnabled = false;
+            _cancellationTokenSource.Cancel();
+        }
+
+        private async void Run()
+        {
+            while (_isEnabled)
+            {
+                try
+                {
+                    await Task.Delay(_interval, _cancellationTokenSource.Token);
+
+                    // Checked again after the delay so that a Stop during the wait raises no Tick.
+                    if (_isEnabled)
+                        Tick?.Invoke(this, EventArgs.Empty);
+                }
+                catch
+                {
+
+                }
+            }
+
+        }
+
+        public void Dispose()
+        {
+            _cancellationTokenSource?.Dispose();
+        }
+
+        ~TimerWithTaskDelay()
+        {
+            Dispose();
+        }
+
+    }
+}
