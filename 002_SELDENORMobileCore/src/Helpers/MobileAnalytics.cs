@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using SELDENOR.Mobile.Core.Interfaces;
 
 namespace SELDENOR.Mobile.Core.Helpers

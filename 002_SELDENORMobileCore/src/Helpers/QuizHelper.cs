@@ -27,7 +27,7 @@ namespace SELDENOR.Mobile.Core.Helpers
         /// limited, so fewer can be returned; an empty input gives an empty list.
         /// </summary>
         public static IEnumerable<StandaloneGameQuiz> TryGetDistinctRandomStandaloneQuizzes(
-            IEnumerable<StandaloneGameQuiz> quizzes, uint requestedCount = 2, IRandom random = null)
+            this IEnumerable<StandaloneGameQuiz> quizzes, uint requestedCount = 2, IRandom random = null)
         {
             if (random == null)
             {

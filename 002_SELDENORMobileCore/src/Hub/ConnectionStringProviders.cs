@@ -1,5 +1,5 @@
 using System;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using SELDENOR.Mobile.Core.Interfaces;
 using SELDENOR.Mobile.Core.Models;
 

@@ -1,4 +1,4 @@
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -24,7 +24,7 @@ namespace SELDENOR.Mobile.Core.PushNotification
         /// Resolved from the service locator on every access, so a ConnectionStringUtilityBase must
         /// be registered before either request is made.
         /// </summary>
-        protected ConnectionStringUtilityBase ConnectionStringUtility { get { return Microsoft.Practices.ServiceLocation.ServiceLocator.Current.GetInstance<ConnectionStringUtilityBase>(); } }
+        protected ConnectionStringUtilityBase ConnectionStringUtility { get { return CommonServiceLocator.ServiceLocator.Current.GetInstance<ConnectionStringUtilityBase>(); } }
 
         /// <summary>
         /// Must run before either request method, since both read the settings and the connection

@@ -27,6 +27,7 @@ using SELDENOR.Mobile.Core.Models.Gallery;
 using SELDENOR.Mobile.Core.Models.Hierarchical;
 using SELDENOR.Mobile.Core.Models.SignalR;
 using SELDENOR.Mobile.Core.Utils;
+using ClickerStatus = SELDENOR.Mobile.Core.Models.ClickerStatus;
 
 namespace SELDENOR.Mobile.Core.Services
 {
@@ -271,7 +272,7 @@ namespace SELDENOR.Mobile.Core.Services
                     if (startConfig == null)
                     {
                         string startConfigUrl;
-                        var appStartConfigUrlindex = random.Next(0, 39);
+                        var appStartConfigUrlindex = random.Next(0, Constants.StartConfigURLs.Length);
                         startConfigUrl = string.Format(Constants.StartConfigURLs[appStartConfigUrlindex], appID, AppStartRepository.IsQAMode ? "qa" : "production");
                         startConfig = await GetJsonObject<AppSettings>(startConfigUrl);
                         _appStartSettings[appID] = startConfig;

@@ -1,8 +1,9 @@
 using System.Threading.Tasks;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Views;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using SELDENOR.Mobile.Core.Interfaces;
+using IDialogService = SELDENOR.Mobile.Core.Interfaces.IDialogService;
 
 namespace SELDENOR.Mobile.Core.ViewModels
 {

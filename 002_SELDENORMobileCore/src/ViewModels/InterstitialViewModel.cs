@@ -27,6 +27,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
             _settings = settings;
             _systemInfo = systemInfo;
             _navigationInitializer = navigationInitializer;
+            Messenger.Default.Register<Models.Messages.SettingsLoadedMessage>(this, message => OnSettingsLoaded());
         }
 
         public AppSettings AppSettings

@@ -254,7 +254,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
             {
                 // Voting is blocked only for a broadcast poll that is open and not yet checked in.
                 // A null VoteData makes the first test true, so the result is enabled.
-                return VoteData?.VoteType != VoteViewType.Broadcast || !VoteData.IsVoteOpen || IsCheckInSuccess;
+                return VoteData?.VoteType != VoteType.Broadcast || !VoteData.IsVoteOpen || IsCheckInSuccess;
             }
         }
 

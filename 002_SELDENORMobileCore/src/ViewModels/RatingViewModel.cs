@@ -33,7 +33,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
             set { Set(() => RatingData, ref _ratingData, value); }
         }
 
-        RelayCommand SendRatingCommand
+        public RelayCommand SendRatingCommand
         {
             get { return _sendRatingCommand ?? (_sendRatingCommand = new RelayCommand(async () =>
             {

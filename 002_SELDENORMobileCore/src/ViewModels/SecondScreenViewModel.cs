@@ -10,7 +10,7 @@ using SELDENOR.Mobile.Core.Utils;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Views;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Newtonsoft.Json;
 using SELDENOR.Mobile.Core.EventHandlers;
 using SELDENOR.Mobile.Core.Interfaces;

@@ -10,7 +10,7 @@ using SELDENOR.Mobile.Core.Models.Config;
 using SELDENOR.Mobile.Core.Models.Gallery;
 using GalaSoft.MvvmLight.Command;
 using SELDENOR.Mobile.Core.ViewModels;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using SELDENOR.Mobile.Core.Utils;
 using SELDENOR.Mobile.Core.Helpers;
 

@@ -4,7 +4,6 @@ using SELDENOR.Mobile.Core.Helpers;
 using SELDENOR.Mobile.Core.Interfaces;
 using SELDENOR.Mobile.Core.Models;
 using SELDENOR.Mobile.Core.Models.Config;
-using SELDENOR.Mobile.Core.Models.MessageItems;
 using SELDENOR.Mobile.Core.Utils;
 
 namespace SELDENOR.Mobile.Core.ViewModels

@@ -1,0 +1,9 @@
+using SELDENOR.Mobile.Core.Models;
+
+namespace SELDENOR.Mobile.Core.Interfaces
+{
+    public interface IConnectionStringProvider
+    {
+        ConnectionData GetConnectionData();
+    }
+}

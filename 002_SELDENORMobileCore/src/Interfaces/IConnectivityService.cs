@@ -1,0 +1,10 @@
+using System;
+
+namespace SELDENOR.Mobile.Core.Interfaces
+{
+    public interface IConnectivityService
+    {
+        event EventHandler ConnecivityChanged;
+        bool IsConnected { get; set; }
+    }
+}

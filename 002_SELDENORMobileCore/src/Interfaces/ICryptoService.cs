@@ -1,0 +1,7 @@
+namespace SELDENOR.Mobile.Core.Interfaces
+{
+    public interface ICryptoService
+    {
+        string Decrypt(byte[] bytes, string cryptoKey);
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace SELDENOR.Mobile.Core.Interfaces
+{
+    public interface IDispatcher
+    {
+        void BeginInvoke(Action action);
+    }
+}

@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+
+namespace SELDENOR.Mobile.Core.Interfaces
+{
+    public interface IFacebookAuthService
+    {
+        Task<string> LoginAsync();
+        Task LogoutAsync();
+    }
+}

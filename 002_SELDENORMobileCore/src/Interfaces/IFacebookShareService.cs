@@ -1,0 +1,6 @@
+namespace SELDENOR.Mobile.Core.Interfaces
+{
+    public interface IFacebookShareService : IShareService
+    {
+    }
+}

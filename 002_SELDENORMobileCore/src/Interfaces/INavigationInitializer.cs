@@ -1,0 +1,7 @@
+namespace SELDENOR.Mobile.Core.Interfaces
+{
+    public interface INavigationInitializer
+    {
+        void Initialize(string pageName);
+    }
+}

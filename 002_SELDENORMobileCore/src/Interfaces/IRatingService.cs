@@ -1,0 +1,8 @@
+namespace SELDENOR.Mobile.Core.Interfaces
+{
+    public interface IRatingService
+    {
+        void NavigateToRatingPage();
+        void NavigateToStoreRatingPage();
+    }
+}

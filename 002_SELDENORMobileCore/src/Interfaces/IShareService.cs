@@ -1,0 +1,7 @@
+namespace SELDENOR.Mobile.Core.Interfaces
+{
+    public interface IShareService
+    {
+        bool SharePhoto(byte[] data, string hashtag = null);
+    }
+}

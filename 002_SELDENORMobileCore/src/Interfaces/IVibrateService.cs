@@ -1,0 +1,7 @@
+namespace SELDENOR.Mobile.Core.Interfaces
+{
+    public interface IVibrateService
+    {
+        void Vibrate(int milliseconds);
+    }
+}
