@@ -99,7 +99,7 @@ namespace Microsoft.WindowsAzure.MobileServices
             return Task.CompletedTask;
         }
 
-        private MobileServiceUser SetUser(JToken login)
+        internal MobileServiceUser SetUser(JToken login)
         {
             CurrentUser = new MobileServiceUser((string)login["user"]["userId"])
             {
@@ -108,7 +108,7 @@ namespace Microsoft.WindowsAzure.MobileServices
             return CurrentUser;
         }
 
-        private async Task<JToken> SendAsync(HttpMethod method, string path, JToken body, IDictionary<string, string> parameters, CancellationToken cancellationToken)
+        internal async Task<JToken> SendAsync(HttpMethod method, string path, JToken body, IDictionary<string, string> parameters, CancellationToken cancellationToken)
         {
             var query = parameters == null || parameters.Count == 0 ? string.Empty :
                 "?" + string.Join("&", parameters.Select(p => Uri.EscapeDataString(p.Key) + "=" + Uri.EscapeDataString(p.Value ?? string.Empty)));

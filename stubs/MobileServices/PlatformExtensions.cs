@@ -1,8 +1,11 @@
-// Replacement of the Azure Mobile Apps client's platform part: the server-side (browser) sign-in
-// cannot be shown on this device, so the sign-in is made with a token made on this device.
+// Replacement of the Azure Mobile Apps client's platform part. The server-side sign-in runs in a
+// browser, which this device cannot show: the login page of the backend is asked directly, naming
+// this device.
 using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
-using Newtonsoft.Json.Linq;
 
 namespace Microsoft.WindowsAzure.MobileServices
 {
@@ -15,10 +18,10 @@ namespace Microsoft.WindowsAzure.MobileServices
 
     public static class MobileServiceClientExtensions
     {
-        public static Task<MobileServiceUser> LoginAsync(this MobileServiceClient client, object context, MobileServiceAuthenticationProvider provider)
+        public static async Task<MobileServiceUser> LoginAsync(this MobileServiceClient client, object context, MobileServiceAuthenticationProvider provider)
         {
-            var deviceToken = $"{Environment.MachineName}-{provider}-{Guid.NewGuid():N}";
-            return client.LoginAsync(provider, new JObject { ["access_token"] = deviceToken });
+            var parameters = new Dictionary<string, string> { ["device"] = Environment.MachineName };
+            return client.SetUser(await client.SendAsync(HttpMethod.Get, ".auth/login/" + provider.ToString().ToLowerInvariant(), null, parameters, CancellationToken.None));
         }
     }
 }
