@@ -4,7 +4,6 @@ namespace SELDENOR.Mobile.Vote {
 	using SELDENOR.Mobile.Vote.Controls;
 	using SELDENOR.Mobile.Vote.Extensions;
 	using SELDENOR.Mobile.Vote.Behaviors;
-	using ImageCircle.Forms.Plugin.Abstractions;
 
 	public partial class App : global::Xamarin.Forms.Application {
 

@@ -4,19 +4,11 @@ using Xamarin.Essentials;
 using Xamarin.Forms.Xaml;
 using SELDENOR.Mobile.Vote.Controls;
 using SELDENOR.Mobile.Vote.Views;
-using SELDENOR.Mobile.Core.BindingProxy;
-using SELDENOR.Mobile.Vote.MaterialDesign.CollectionView;
 
 namespace SELDENOR.Mobile.Vote
 {
-    [XamlFilePath("App.xaml")]
     public partial class App : Application
     {
-        public App()
-        {
-            this.InitializeComponent();
-        }
-
         /// <summary>
         /// Factory for a list item template; the factory runs once per created cell, so each cell
         /// gets its own VideoThumbnail rather than sharing one control.

@@ -9,10 +9,9 @@ namespace SELDENOR.Mobile.Vote
         /// <summary>
         /// Unkeyed styles apply to every ListView, Button and Grid app-wide.
         /// </summary>
-        private void InitializeComponent()
+        private void InitializeResources()
         {
-            var resources = new ResourceDictionary();
-            Resources = resources;
+            var resources = Resources;
 
             resources.Add("ApplicationBackgroundColor", Color.FromHex("#FFFFFF"));
             resources.Add("TitleTextColor", Color.FromHex("#000000"));
@@ -42,9 +41,11 @@ namespace SELDENOR.Mobile.Vote
             resources.Add("InverseBooleanConverter", new InverseBooleanConverter());
             resources.Add("StringToColorConverter", new StringToColorConverter());
             resources.Add("NullToVisibilityConverter", new NullToVisibilityConverter());
+            resources.Add("QuizCreditToImageSourceConverter", new QuizCreditToImageSourceConverter());
+            resources.Add("QuizCreditToStringConverter", new QuizCreditToStringConverter());
 
             resources.Add("VisibleOnWinPhone", new OnPlatform<bool> { WinPhone = true, Android = false, iOS = false });
-            resources.Add("PlatformSpecHeight", new OnPlatform<double> { WinPhone = 70d, Android = 50d, iOS = 40d });
+            resources.Add("PlatformSpecHeight", (double)new OnPlatform<double> { WinPhone = 70d, Android = 50d, iOS = 40d });
             resources.Add("ImageHeight", new OnPlatform<double> { WinPhone = 20d, Android = 10d, iOS = 10d });
             resources.Add("ImageGrid", new OnPlatform<GridLength>
             {
@@ -64,31 +65,31 @@ namespace SELDENOR.Mobile.Vote
                 Android = new Thickness(0d),
                 iOS = new Thickness(0d)
             });
-            resources.Add("RationaleFontFamily", new OnPlatform<string>
+            resources.Add("RationaleFontFamily", (string)new OnPlatform<string>
             {
                 WinPhone = "Assets/Fonts/Rationale-Regular.ttf#Rationale",
                 Android = "Rationale-Regular.ttf#Rationale-Regular",
                 iOS = "Rationale-Regular"
             });
-            resources.Add("ClickerScoreFontSize", new OnPlatform<double> { WinPhone = 48d, Android = 48d, iOS = 36d });
+            resources.Add("ClickerScoreFontSize", (double)new OnPlatform<double> { WinPhone = 48d, Android = 48d, iOS = 36d });
 
-            resources.Add("HeaderContentTemplate", new DataTemplate(LoadHeaderContentTemplate));
-            resources.Add("PageHeaderTemplate", new DataTemplate(LoadPageHeaderTemplate));
-            resources.Add("HierarchicalPageHeaderTemplate", new DataTemplate(LoadHierarchicalPageHeaderTemplate));
-            resources.Add("TitleContentTemplate", new DataTemplate(LoadTitleContentTemplate));
-            resources.Add("LoginTitleContentTemplate", new DataTemplate(LoadLoginTitleContentTemplate));
-            resources.Add("ActivityIndicatorTemplate", new DataTemplate(LoadActivityIndicatorTemplate));
-            resources.Add("ActivityIndicatorTransparentTemplate", new DataTemplate(LoadActivityIndicatorTransparentTemplate));
-            resources.Add("SecondScreenFullscreenImage", new DataTemplate(LoadSecondScreenFullscreenImage));
-            resources.Add("SecondScreenStandard", new DataTemplate(LoadSecondScreenStandard));
-            resources.Add("SecondScreenMessage", new DataTemplate(LoadSecondScreenMessage));
-            resources.Add("SecondScreenWeb", new DataTemplate(LoadSecondScreenWeb));
-            resources.Add("SecondScreenVote", new DataTemplate(LoadSecondScreenVote));
-            resources.Add("SecondScreenVideo", new DataTemplate(LoadSecondScreenVideo));
-            resources.Add("SecondScreenRating", new DataTemplate(LoadSecondScreenRating));
+            resources.Add("HeaderContentTemplate", CreateApplicationIconTemplate());
+            resources.Add("PageHeaderTemplate", CreatePageHeaderTemplate());
+            resources.Add("HierarchicalPageHeaderTemplate", CreateHierarchicalPageHeaderTemplate());
+            resources.Add("TitleContentTemplate", CreateUnderlinedTitleTemplate());
+            resources.Add("LoginTitleContentTemplate", CreateTitleTemplate());
+            resources.Add("ActivityIndicatorTemplate", CreateDimmedLoadingTemplate());
+            resources.Add("ActivityIndicatorTransparentTemplate", CreateTransparentLoadingTemplate());
+            resources.Add("SecondScreenFullscreenImage", CreateSecondContentTemplate());
+            resources.Add("SecondScreenStandard", (DataTemplate)resources["SecondContentTemplate"]);
+            resources.Add("SecondScreenMessage", (DataTemplate)resources["BackgroundImageView"]);
+            resources.Add("SecondScreenWeb", (DataTemplate)resources["WebViewSecondContent"]);
+            resources.Add("SecondScreenVote", new DataTemplate(() => new VoteDataTemplate().LoadDataTemplate()));
+            resources.Add("SecondScreenVideo", CreateSecondContentVideoTemplate());
+            resources.Add("SecondScreenRating", new DataTemplate(() => new AppRatingTemplate().LoadDataTemplate()));
             resources.Add("SecondScreenClicker", new DataTemplate(LoadSecondScreenClicker));
-            resources.Add("SecondScreenQuiz", new DataTemplate(LoadSecondScreenQuiz));
-            resources.Add("SecondScreenDefault", new DataTemplate(LoadSecondScreenDefault));
+            resources.Add("SecondScreenQuiz", CreateQuizTemplate());
+            resources.Add("SecondScreenDefault", CreateUnsupportedContentTemplate());
 
             var pageTitleStyle = new Style(typeof(Label));
             pageTitleStyle.Setters.Add(new Setter

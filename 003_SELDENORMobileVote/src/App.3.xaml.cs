@@ -9,11 +9,6 @@ namespace SELDENOR.Mobile.Vote
 {
     public partial class App : Application
     {
-        private void __InitComponentRuntime()
-        {
-            Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(App));
-        }
-
         private static DataTemplate CreateApplicationIconTemplate()
         {
             // The factory runs each time the template is applied, so every header gets its own

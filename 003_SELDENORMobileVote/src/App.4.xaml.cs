@@ -8,7 +8,7 @@ namespace SELDENOR.Mobile.Vote
         /// <summary>
         /// Menu entry for an application function: icon and title in the program's design colours, with a divider line below.
         /// </summary>
-        private DataTemplate CreateFunctionItemTemplate()
+        private DataTemplate CreatePageHeaderTemplate()
         {
             return new DataTemplate(() =>
             {

@@ -8,7 +8,7 @@ namespace SELDENOR.Mobile.Vote {
         /// title, over a one-unit divider row. Colours are bound as strings and converted through
         /// the application resources.
         /// </summary>
-        private DataTemplate CreateFunctionItemTemplate() {
+        private DataTemplate CreateHierarchicalPageHeaderTemplate() {
             // The factory runs once per realised item, so each cell gets its own view tree and
             // bindings.
             return new DataTemplate(() => {

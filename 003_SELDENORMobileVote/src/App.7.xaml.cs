@@ -1,12 +1,7 @@
-using ImageCircle.Forms.Plugin.Abstractions;
 using SELDENOR.Mobile.Core;
 using SELDENOR.Mobile.Core.Models;
 using SELDENOR.Mobile.Vote.Controls;
 using SELDENOR.Mobile.Vote.Extensions;
-using SELDENOR.Mobile.Vote.Models;
-using SELDENOR.Mobile.Vote.Pages;
-using SELDENOR.Mobile.Vote.Services;
-using SELDENOR.Mobile.Vote.Services.Interfaces;
 using SELDENOR.Mobile.Vote.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -15,38 +10,6 @@ namespace SELDENOR.Mobile.Vote
 {
     public partial class App : Application
     {
-        public static bool HasCheckedInitialConnection { get; set; }
-        public App ()
-        {
-            InitializeComponent();
-
-            var dependencyService = new DependencyService();
-            // The sync client is initialized before the view models are registered with the same
-            // DependencyService.
-            var appSyncService = dependencyService.Resolve<IAppSyncService>();
-            appSyncService.InitializeSyncClient();
-            ViewModelLocator.RegisterDependencies(dependencyService);
-
-            // Only full internet access opens the vote page; every other NetworkAccess value shows
-            // NotConnectedPage.
-            if (Connectivity.NetworkAccess != NetworkAccess.Internet)
-            {
-                MainPage = new NotConnectedPage();
-            }
-            else
-            {
-                SetMainPageWithProgram();
-            }
-        }
-
-        private void SetMainPageWithProgram()
-        {
-            var programViewModel = ViewModelLocator.Resolve<ProgramViewModel>();
-            // Not awaited: the VotePage is shown at once and fills in when the program arrives.
-            programViewModel.GetCurrentProgramAsync();
-            MainPage = new VotePage();
-        }
-
         private DataTemplate CreateSecondContentTemplate()
         {
             return new DataTemplate(() =>
@@ -97,33 +60,6 @@ namespace SELDENOR.Mobile.Vote
 
                 return grid;
             });
-        }
-
-        protected override void OnStart ()
-        {
-        }
-
-        protected override void OnSleep ()
-        {
-        }
-
-        protected override void OnResume ()
-        {
-            // The first resume only swaps in the program page and sets the flag, so the refresh
-            // below runs from the second resume onward.
-            if (!HasCheckedInitialConnection)
-            {
-                // Builds a fresh vote page and asks again for the current program, which also
-                // covers a start shown as NotConnectedPage.
-                SetMainPageWithProgram();
-                HasCheckedInitialConnection = true;
-                return;
-            }
-            var votePageViewModel = ViewModelLocator.Resolve<VotePageViewModel>();
-            // An empty OperationResult is passed so the vote page reloads its data as if an update
-            // had come in.
-            votePageViewModel.DataUpdatedHandler(this, new OperationResult<bool>());
-            votePageViewModel.IsUSDKClientInitialized = true;
         }
     }
 }

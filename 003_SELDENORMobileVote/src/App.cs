@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using SELDENOR.Mobile.Core;
-using SELDENOR.Mobile.Vote.Domain;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
@@ -9,13 +8,11 @@ namespace SELDENOR.Mobile.Vote
 	public partial class App : Application
 	{
 		/// <summary>
-		/// Registers a template keyed by view-model type; the view is built in code and bound to
-		/// whatever ClickerViewModel becomes its BindingContext, so every binding path here is
-		/// relative to that view model.
+		/// Builds the clicker view in code; every binding path is relative to the
+		/// SecondScreenViewModel that becomes its BindingContext.
 		/// </summary>
-		void LoadDataTemplate() =>
-			DataTemplates.Add(typeof(ClickerViewModel), new DataTemplate(() =>
-			{
+		object LoadSecondScreenClicker()
+		{
 				// Row 0 sizes to the score panel and row 1 takes the rest, so the tappable image
 				// grows to fill whatever height the panel leaves.
 				var baseGrid = new Grid
@@ -201,6 +198,6 @@ namespace SELDENOR.Mobile.Vote
 				#endregion
 
 				return baseGrid;
-			}));
+		}
 	}
 }

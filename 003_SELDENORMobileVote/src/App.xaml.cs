@@ -21,6 +21,7 @@ namespace SELDENOR.Mobile.Vote
 		void InitializeAppStart()
 		{
 			InitializeComponent();
+			InitializeResources();
 
 			// Instantiate ViewModelLocator
 			Locator = new ViewModelLocator();

@@ -2,10 +2,10 @@ using SELDENOR.Mobile.Core.Models.SignalR;
 using SELDENOR.Mobile.Vote.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Frame = Xamarin.Forms.Frame;
 
 namespace SELDENOR.Mobile.Vote.Controls
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class QuizControl : ContentView
     {
         /// <summary>
@@ -61,7 +61,7 @@ namespace SELDENOR.Mobile.Vote.Controls
                     Value = "False"
                 };
                 quizClosedMessage.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = new Binding("AdaptiveFontSize") });
-                quizClosedMessage.Setters.Add(new Setter { Property = View.VerticalOptionsProperty, Value = LayoutOptions.Center });
+                quizClosedMessage.Setters.Add(new Setter { Property = Xamarin.Forms.View.VerticalOptionsProperty, Value = LayoutOptions.Center });
                 message.Triggers.Add(quizClosedMessage);
 
                 // Door image showing the credit

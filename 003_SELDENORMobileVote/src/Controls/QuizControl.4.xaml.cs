@@ -3,11 +3,11 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using SELDENOR.Mobile.Vote.Services;
 using SELDENOR.Mobile.Vote.Effects;
 using SELDENOR.Mobile.Core.Models.SignalR;
 using SELDENOR.Mobile.Vote.Converters;
 using SELDENOR.Mobile.Vote.Extensions;
+using Frame = Xamarin.Forms.Frame;
 
 namespace SELDENOR.Mobile.Vote.Controls
 {
@@ -127,7 +127,7 @@ namespace SELDENOR.Mobile.Vote.Controls
             // The door image follows the slider's live Value rather than the model, so it changes
             // while dragging, before CreditPercentValue is written back.
             doorImage.SetBinding(Image.SourceProperty, new Binding("Value",
-                converter: (IValueConverter)Resources["QuizCreditToImageSourceConverter"],
+                converter: (IValueConverter)FindResource("QuizCreditToImageSourceConverter"),
                 source: slider));
 
             // When the answer is wrong, this setter replaces the converter-driven source with the
@@ -206,7 +206,7 @@ namespace SELDENOR.Mobile.Vote.Controls
                 VerticalOptions = LayoutOptions.Center
             };
             creditLabel.SetBinding(Label.TextProperty, new Binding("Credit",
-                converter: (IValueConverter)Resources["QuizCreditToStringConverter"]));
+                converter: (IValueConverter)FindResource("QuizCreditToStringConverter")));
 
             // The badge needs its own recognizer because it covers the door and takes taps there;
             // both raise the same command with the same parameter.

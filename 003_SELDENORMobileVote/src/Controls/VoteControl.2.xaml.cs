@@ -5,15 +5,6 @@ namespace SELDENOR.Mobile.Vote.Controls
 {
     public partial class VoteControl : ContentView
     {
-        public VoteControl()
-        {
-            InitializeComponent();
-            // Reads the server config at construction, so it must be loaded before any VoteControl
-            // is created.
-            _questionType = WebServicesExtensions.GetServerConfig().ServerVoteDesign.QuestionType;
-            _componentsVisibility = WebServicesExtensions.GetServerConfig().ServerAccessConfig.ShowComponents;
-        }
-
         private object LoadQuestionTemplate()
         {
             var layout = new StackLayout
@@ -65,16 +56,6 @@ namespace SELDENOR.Mobile.Vote.Controls
             label.Triggers.Add(visibilityTrigger);
 
             return label;
-        }
-
-        private IValueConverter FindConverter(string key)
-        {
-            // Keys in this control's own resources win over application-wide ones.
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return (IValueConverter)value;
-            // The indexer throws if the key is in neither dictionary, and the cast throws if the
-            // resource is not an IValueConverter.
-            return (IValueConverter)Application.Current.Resources[key];
         }
     }
 }

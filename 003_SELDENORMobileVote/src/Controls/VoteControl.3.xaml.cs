@@ -237,6 +237,13 @@ namespace SELDENOR.Mobile.Vote.Controls
 
 			//HACK: Default param value in property gets overriden, set from view
 			IsWaitingForResult = false;
+
+			ListView.ItemTemplate = LoadDataTemplate();
+			ListView.ItemTapped += OnItemTapped;
+			ListView.ItemSelected += OnItemSelected;
+			HeaderView.ContentTemplate = CreateQuestionHeaderTemplate();
+			ResultsView.ItemTemplate = new DataTemplate(() => new AnswerTemplate(this).LoadDataTemplate());
+			StatusMessagesView.ContentTemplate = CreateStatusMessagesTemplate();
 		}
 
 		/// <summary>

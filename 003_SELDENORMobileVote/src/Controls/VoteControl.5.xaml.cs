@@ -1,133 +1,133 @@
-using SELDENOR.Mobile.Core.Resources.Styles;
-using SELDENOR.Mobile.Vote.Extensions;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Input;
+using SELDENOR.Mobile.Core.Models;
+using SELDENOR.Mobile.Core.Models.Config;
+using SELDENOR.Mobile.Core.Models.SignalR;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace SELDENOR.Mobile.Vote.Controls
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class VoteControl : ContentView
     {
-        public VoteControl()
+        public static readonly BindableProperty VoteDataProperty = BindableProperty.Create(nameof(VoteData), typeof(VoteFrameData), typeof(VoteControl),
+            propertyChanged: (bindable, oldValue, newValue) => ((VoteControl)bindable)._cells.Clear());
+        public static readonly BindableProperty AnswerSelectedCommandProperty = BindableProperty.Create(nameof(AnswerSelectedCommand), typeof(ICommand), typeof(VoteControl));
+        public static readonly BindableProperty CheckInCommandProperty = BindableProperty.Create(nameof(CheckInCommand), typeof(ICommand), typeof(VoteControl));
+        public static readonly BindableProperty DesignConfigProperty = BindableProperty.Create(nameof(DesignConfig), typeof(DesignConfig), typeof(VoteControl));
+        public static readonly BindableProperty SelectedAnswersProperty = BindableProperty.Create(nameof(SelectedAnswers), typeof(IEnumerable), typeof(VoteControl), defaultBindingMode: BindingMode.TwoWay,
+            propertyChanged: (bindable, oldValue, newValue) => ((VoteControl)bindable).UpdateSelection());
+        public static readonly BindableProperty ScoreValueProperty = BindableProperty.Create(nameof(ScoreValue), typeof(uint), typeof(VoteControl), 0u, BindingMode.TwoWay);
+        public static readonly BindableProperty AppDictionaryProperty = BindableProperty.Create(nameof(AppDictionary), typeof(AppDictionary), typeof(VoteControl));
+        public static readonly BindableProperty SelectedScrollAnswer1Property = BindableProperty.Create(nameof(SelectedScrollAnswer1), typeof(Answer), typeof(VoteControl), defaultBindingMode: BindingMode.TwoWay);
+        public static readonly BindableProperty SelectedScrollAnswer2Property = BindableProperty.Create(nameof(SelectedScrollAnswer2), typeof(Answer), typeof(VoteControl), defaultBindingMode: BindingMode.TwoWay);
+
+        private readonly List<SelectableListViewCell> _cells = new List<SelectableListViewCell>();
+
+        public VoteFrameData VoteData
         {
-            InitializeComponent();
-            // Every row is built by this factory, so the selection trigger, colours and marker
-            // visibility below apply to each answer option in the list.
-            ListView.ItemTemplate = LoadDataTemplate();
-            ListView.ItemTapped += OnItemTapped;
-            ListView.ItemSelected += OnItemSelected;
+            get { return (VoteFrameData)GetValue(VoteDataProperty); }
+            set { SetValue(VoteDataProperty, value); }
         }
 
+        public ICommand AnswerSelectedCommand
+        {
+            get { return (ICommand)GetValue(AnswerSelectedCommandProperty); }
+            set { SetValue(AnswerSelectedCommandProperty, value); }
+        }
+
+        public ICommand CheckInCommand
+        {
+            get { return (ICommand)GetValue(CheckInCommandProperty); }
+            set { SetValue(CheckInCommandProperty, value); }
+        }
+
+        public DesignConfig DesignConfig
+        {
+            get { return (DesignConfig)GetValue(DesignConfigProperty); }
+            set { SetValue(DesignConfigProperty, value); }
+        }
+
+        public IEnumerable SelectedAnswers
+        {
+            get { return (IEnumerable)GetValue(SelectedAnswersProperty); }
+            set { SetValue(SelectedAnswersProperty, value); }
+        }
+
+        public uint ScoreValue
+        {
+            get { return (uint)GetValue(ScoreValueProperty); }
+            set { SetValue(ScoreValueProperty, value); }
+        }
+
+        public AppDictionary AppDictionary
+        {
+            get { return (AppDictionary)GetValue(AppDictionaryProperty); }
+            set { SetValue(AppDictionaryProperty, value); }
+        }
+
+        public Answer SelectedScrollAnswer1
+        {
+            get { return (Answer)GetValue(SelectedScrollAnswer1Property); }
+            set { SetValue(SelectedScrollAnswer1Property, value); }
+        }
+
+        public Answer SelectedScrollAnswer2
+        {
+            get { return (Answer)GetValue(SelectedScrollAnswer2Property); }
+            set { SetValue(SelectedScrollAnswer2Property, value); }
+        }
+
+        /// <summary>
+        /// Every answer row is built by bo; the cells are kept so their IsSelected follows
+        /// SelectedAnswers.
+        /// </summary>
         private DataTemplate LoadDataTemplate()
         {
             return new DataTemplate(() =>
             {
-                // The StyleId names the cell, and the trigger and visibility bindings below take
-                // this same instance as their source, so each row's highlight and marker depend
-                // only on its own cell.
-                SelectableListViewCell viewCell = new SelectableListViewCell { StyleId = "viewCell" };
-
-                StackLayout stackLayout = new StackLayout
-                {
-                    Orientation = StackOrientation.Horizontal,
-                    Padding = new Thickness(6, 6, 6, 0),
-                    Children =
-                    {
-                        new Grid
-                        {
-                            // Starting at the top keeps the row background as tall as its content,
-                            // even when a wrapped message is taller than the picture.
-                            VerticalOptions = LayoutOptions.Start,
-                            HorizontalOptions = LayoutOptions.FillAndExpand,
-                            Triggers =
-                            {
-                                new DataTrigger(typeof(Grid))
-                                {
-                                    // The trigger's binding uses the cell itself as its source
-                                    // rather than the item, so the highlight follows the cell's
-                                    // own IsSelected flag, and its Value "True" is the string form
-                                    // that flag is compared against.
-                                    Binding = new Binding(nameof(viewCell.IsSelected), source: viewCell),
-                                    Value = "True",
-                                    Setters =
-                                    {
-                                        new Setter
-                                        {
-                                            // While the cell is selected, this setter replaces the
-                                            // plain item background bound further down with the
-                                            // selected-item colour; when IsSelected turns false
-                                            // the trigger stops applying and the bound item colour
-                                            // shows again.
-                                            Property = BackgroundColorProperty,
-                                            Value = new Binding("ListDesign.SelectedItemDesign.BackgroundColor", converter: new StringToColorConverter())
-                                        }
-                                    }
-                                }
-                            },
-                            ColumnDefinitions =
-                            {
-                                new ColumnDefinition { Width = GridLength.Auto },
-                                new ColumnDefinition { Width = GridLength.Star },
-                                new ColumnDefinition { Width = GridLength.Auto }
-                            },
-                            Children =
-                            {
-                                new CachedImage
-                                {
-                                   // This image sits in the Auto-width first column, so its height
-                                   // request sets the row's left edge and the message column gets
-                                   // whatever width remains.
-                                   VerticalOptions = LayoutOptions.Center, 
-                                   HorizontalOptions = LayoutOptions.Center,
-                                   HeightRequest = Device.OnPlatform(64, 64, 100),
-                                }.Bind(CachedImage.ImageUrlProperty, nameof(ImageOption.PictureURL), converter: new UrlToDeviceIdiomSpecificUrlConverter())
-                                 .Column(0),
-
-                                new Grid
-                                {
-                                    RowDefinitions = { new RowDefinition { Height = new GridLength(0.0, GridUnitType.Auto) } },
-                                    Padding = new Thickness(6, 6),
-                                    Children =
-                                    {
-                                        new Label()
-                                        {
-                                            VerticalOptions = LayoutOptions.Center, 
-                                            HorizontalOptions = LayoutOptions.FillAndExpand,
-                                            LineBreakMode = LineBreakMode.WordWrap,
-                                        }.Bind(Label.TextProperty, nameof(ImageOption.Message))
-                                         .Bind(Label.TextColorProperty, "ListDesign.ItemDesign.TextColor", BindingMode.Default, converter: new StringToColorConverter())
-                                         .FontSize(nameof(NamedSize.Large)),
-                                    }
-                                }.Column(1),
-                                
-                                new StackLayout
-                                {
-                                    VerticalOptions = LayoutOptions.Center,
-                                    Padding = new Thickness(0, 0, 6, 0),
-                                    Children =
-                                    {
-                                        new CachedImage
-                                        {
-                                            // The marker column is bound to the cell's IsSelected,
-                                            // so this image is shown only on the chosen row and
-                                            // hidden on every other.
-                                            VerticalOptions = LayoutOptions.Center, 
-                                            HeightRequest = 30
-                                        }.Bind(CachedImage.ImageUrlProperty, "VoteDesign.SelectedAnswerImageURL", converter: new UrlToDeviceIdiomSpecificUrlConverter())
-                                    }
-                                }.Column(2)
-                                 .Bind(IsVisibleProperty, nameof(viewCell.IsSelected), source: viewCell)
-                            }
-                        }.Bind(BackgroundColorProperty, "ListDesign.ItemDesign.BackgroundColor", BindingMode.Default, converter: new StringToColorConverter())
-                    }
-                };
-
-                // The horizontal stack with top-only padding leaves a six-unit gap between rows
-                // and no gap below the last one.
-                viewCell.View = stackLayout;
-
-                return viewCell;
+                var cell = (SelectableListViewCell)new bo { parentValues = new object[] { this } }.LoadDataTemplate();
+                _cells.Add(cell);
+                cell.BindingContextChanged += (sender, e) => UpdateSelection();
+                return cell;
             });
+        }
+
+        /// <summary>
+        /// A tap selects the answer (several up to AnswerLimit for a multi-select vote, otherwise
+        /// only this one) or unselects it, writes SelectedAnswers and runs AnswerSelectedCommand.
+        /// </summary>
+        private void OnItemTapped(object sender, ItemTappedEventArgs e)
+        {
+            var answer = e.Item as Answer;
+            if (answer == null || VoteData == null || (AnswerSelectedCommand != null && !AnswerSelectedCommand.CanExecute(answer)))
+                return;
+
+            var selected = SelectedAnswers?.OfType<Answer>().ToList() ?? new List<Answer>();
+            if (selected.Contains(answer))
+                selected.Remove(answer);
+            else if (!VoteData.IsMultiSelectAnswer)
+                selected = new List<Answer> { answer };
+            else if (VoteData.AnswerLimit <= 0 || selected.Count < VoteData.AnswerLimit)
+                selected.Add(answer);
+
+            SelectedAnswers = selected;
+            AnswerSelectedCommand?.Execute(answer);
+        }
+
+        private void OnItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+            // The cells show the selection themselves, so the list's own highlight is cleared.
+            if (e.SelectedItem != null)
+                ListView.SelectedItem = null;
+        }
+
+        private void UpdateSelection()
+        {
+            var selected = SelectedAnswers?.OfType<object>().ToList() ?? new List<object>();
+            foreach (var cell in _cells)
+                cell.IsSelected = cell.BindingContext != null && selected.Contains(cell.BindingContext);
         }
     }
 }

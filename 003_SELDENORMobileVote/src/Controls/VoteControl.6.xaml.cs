@@ -9,6 +9,8 @@ namespace SELDENOR.Mobile.Vote.Controls
     {
         private sealed partial class bo
         {
+            internal object[] parentValues;
+
             /// <summary>
             /// Builds one answer row. The selection binding, trigger and converters must be set up
             /// before the cell is returned, because the list reuses this template for every answer.

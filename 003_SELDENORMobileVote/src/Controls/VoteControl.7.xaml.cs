@@ -5,14 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SELDENOR.Mobile.Vote.Controls
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class VoteControl : ContentView
 	{
-		public VoteControl ()
-		{
-			InitializeComponent ();
-		}
-
 		/// <summary>
 		/// Builds the row view for one answer in code. The binding context is expected to expose
 		/// Answer (message, picture and design settings) and Result (IsSelected, Percent,
@@ -113,7 +107,7 @@ namespace SELDENOR.Mobile.Vote.Controls
 				};
 				// ProgressBar draws 0 to 1 as empty to full, so Result.Percent fills the bar only
 				// in that range. The label below shows the same value followed by "%".
-				progressBar.SetBinding (ProgressBar.ProgressProperty, new Binding ("Result.Percent"));
+				progressBar.SetBinding (ProgressBar.ProgressProperty, new Binding ("Result.Percent", converter: (IValueConverter)FindResource ("PercentToProgressConverter")));
 				progressBar.SetBinding (ProgressBar.ProgressColorProperty,
 					new Binding ("Result.AdditionalData", converter: stringToColorConverter));
 				progressBar.SetValue (ProgressBar.ProgressBackgroundColorProperty, Color.Transparent);

@@ -7,11 +7,6 @@ namespace SELDENOR.Mobile.Vote.Controls
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class VoteControl : ContentView
     {
-        public VoteControl()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the question header row: picture on the left, message and sub-message stacked on
         /// the right. Every binding uses this control as its source, so the template stays tied to

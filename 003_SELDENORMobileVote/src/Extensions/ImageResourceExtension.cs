@@ -20,7 +20,7 @@ namespace SELDENOR.Mobile.Vote.Extensions
                 return null;
             }
 
-            return ImageSource.FromResource(Source, null);
+            return ImageSource.FromResource(Source, typeof(ImageResourceExtension).Assembly);
         }
     }
 }

@@ -4,7 +4,7 @@ using Xamarin.Forms;
 
 namespace SELDENOR.Mobile.Vote.Helpers
 {
-    public class Dispatcher : IDispatcher
+    public class Dispatcher : Core.Interfaces.IDispatcher
     {
         public void BeginInvoke(Action action)
         {

@@ -1,5 +1,4 @@
 using SELDENOR.Mobile.Core.Interfaces;
-using SELDENOR.Mobile.Core.Navigation;
 using SELDENOR.Mobile.Vote.Views;
 
 namespace SELDENOR.Mobile.Vote.Platform

@@ -1,9 +1,9 @@
+using CommonServiceLocator;
 using GalaSoft.MvvmLight.Ioc;
 using MvvmLight.XamarinForms;
 using SELDENOR.Mobile.Core.Helpers;
 using SELDENOR.Mobile.Core.Hub;
 using SELDENOR.Mobile.Core.Interfaces;
-using SELDENOR.Mobile.Core.Navigation;
 using SELDENOR.Mobile.Core.Services;
 using SELDENOR.Mobile.Core.ViewModels;
 using SELDENOR.Mobile.Vote.Platform;
@@ -19,6 +19,9 @@ namespace SELDENOR.Mobile.Vote.ViewModels
 	{
 		static ViewModelLocator()
 		{
+			// The core view models resolve their services through ServiceLocator.Current.
+			ServiceLocator.SetLocatorProvider(() => SimpleIocServiceLocator.Instance);
+
 			// Platform services are registered as factories so DependencyService is only asked for
 			// the implementation when the instance is first resolved, not when this static
 			// constructor runs. SimpleIoc keeps the first instance it builds, so each service is
@@ -104,7 +107,7 @@ namespace SELDENOR.Mobile.Vote.ViewModels
 			// Settings are handed out through their existing Instance, so the container and any
 			// direct user of Helpers.Settings.Instance share the same object.
 			SimpleIoc.Default.Register<IApplicationSettings>(() => { return Helpers.Settings.Instance; });
-			SimpleIoc.Default.Register<IDispatcher, Helpers.Dispatcher>();
+			SimpleIoc.Default.Register<Core.Interfaces.IDispatcher, Helpers.Dispatcher>();
 			SimpleIoc.Default.Register<IGemiusService, GemiusService>();
 			SimpleIoc.Default.Register<IRatingService, RatingService>();
 			SimpleIoc.Default.Register<IVibrateService, VibrateService>();
@@ -261,9 +264,9 @@ namespace SELDENOR.Mobile.Vote.ViewModels
 		/// <value>
 		/// The Dispatcher.
 		/// </value>
-		public IDispatcher Dispatcher
+		public Core.Interfaces.IDispatcher Dispatcher
 		{
-			get { return SimpleIoc.Default.GetInstance<IDispatcher>(); }
+			get { return SimpleIoc.Default.GetInstance<Core.Interfaces.IDispatcher>(); }
 		}
 
 		/// <summary>

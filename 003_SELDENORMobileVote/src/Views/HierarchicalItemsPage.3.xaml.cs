@@ -1,4 +1,4 @@
-using SELDENOR.Mobile.Core.Services.API;
+using ProgramNode = SELDENOR.Mobile.Core.Models.Hierarchical.HierarchicalElement;
 using SELDENOR.Mobile.Vote.Controls;
 using SELDENOR.Mobile.Vote.Extensions;
 using Xamarin.Forms;
@@ -176,25 +176,6 @@ namespace SELDENOR.Mobile.Vote.Views
             // A null converter from a missing resource key reaches the bindings as no converter,
             // and the string colour values are then not converted.
             return new ViewCell { View = placeholderGrid };
-        }
-
-        /// <summary>
-        /// Looks a key up in the page's resources first, then in the application's; returns null
-        /// when neither has it.
-        /// </summary>
-        private object FindStaticResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out object value))
-            {
-                return value;
-            }
-
-            if (Application.Current != null && Application.Current.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
-            {
-                return value;
-            }
-
-            return null;
         }
     }
 }

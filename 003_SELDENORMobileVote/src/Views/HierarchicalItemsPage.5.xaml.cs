@@ -4,7 +4,6 @@ using SELDENOR.Mobile.Core.Services;
 using SELDENOR.Mobile.Vote.Controls;
 using SELDENOR.Mobile.Vote.Extensions;
 using SELDENOR.Mobile.Vote.ViewModels;
-using Xainiel.Helpers;
 using Xamarin.Forms;
 using SELDENOR.Mobile.Vote.Converters;
 using Xamarin.Forms.Xaml;
@@ -12,18 +11,8 @@ using System.Runtime.CompilerServices;
 
 namespace SELDENOR.Mobile.Vote.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HierarchicalItemsPage : HeaderedContentPage
     {   
-        public HierarchicalItemsPage(HierarchicalItemsViewModel viewModel = null, bool displayCloseButton = false)
-        {
-            InitializeComponent();
-            SetSubHeaderAlignment(FlexAlignItems.Start); 
-            // Weak subscription keeps the notifier from holding this page alive after it is
-            // closed.
-            MemoryLeakHelpers.WeakSubscribe(this, Comunication.InAppNotifier, InAppNotifier_MessageReceived);
-        }
-
         /// <summary>
         /// Builds one list row in code: image area, bold title, then description, all wrapped in a
         /// coloured border.

@@ -6,16 +6,12 @@ using Xamarin.Forms.Xaml;
 
 namespace SELDENOR.Mobile.Vote.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HierarchicalItemsPage : Controls.HeaderedContentPage
     {
-        public HierarchicalItemsPage()
-        {
-            InitializeComponent();
-        }
-
         private sealed partial class af
         {
+            internal object[] parentValues;
+
             /// <summary>
             /// Builds one list cell in code: a media grid with the thumbnail and play icon stacked
             /// in the same cell, then a two-row text panel for the title and description.

@@ -1,7 +1,7 @@
 using SELDENOR.Mobile.Vote.Controls;
 using SELDENOR.Mobile.Vote.Extensions;
-using SELDENOR.Mobile.Vote.Models;
-using SELDENOR.Mobile.Vote.ViewModels;
+using SELDENOR.Mobile.Core.ViewModels;
+using SELDENOR.Mobile.Vote.TemplateSelectors;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -10,8 +10,29 @@ namespace SELDENOR.Mobile.Vote.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HierarchicalItemsPage : HeaderedContentPage
     {
-        public HierarchicalItemsPage()
+        private readonly HierarchicalItemsViewModel _viewModel;
+
+        /// <summary>
+        /// Navigation builds the page with exactly one argument, so the view model is the only
+        /// parameter. The XAML's placeholder layouts are replaced by the code-built rows.
+        /// </summary>
+        public HierarchicalItemsPage(HierarchicalItemsViewModel viewModel)
         {
+            InitializeComponent();
+            _viewModel = viewModel;
+            BindingContext = _viewModel;
+
+            var selector = (HierarchicalElementDataTemplateSelector)HierarchicalItemsListView.ItemTemplate;
+            selector.DefaultOnlyTitleTemplate = new DataTemplate(LoadItemTemplate);
+            selector.DefaultTemplate = new DataTemplate(LoadDataTemplate);
+            selector.FullWidthImageTemplate = new DataTemplate(LoadItemDataTemplate);
+            selector.FullWidthImageCardTemplate = new DataTemplate(() => new af { parentValues = new object[] { this } }.LoadDataTemplate());
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            _viewModel.OnStart();
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SELDENOR.Mobile.Vote.Helpers;
-using SELDENOR.Mobile.Vote.Models;
 using SELDENOR.Mobile.Core.ViewModels;
 
 namespace SELDENOR.Mobile.Vote.Views 

@@ -6,13 +6,50 @@ using SELDENOR.Mobile.Core.Models;
 using SELDENOR.Mobile.Vote.Converters;
 using SELDENOR.Mobile.Vote.Controls;
 using SELDENOR.Mobile.Vote.Effects;
+using SELDENOR.Mobile.Core.ViewModels;
+using System;
 
 namespace SELDENOR.Mobile.Vote.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class StandaloneQuizGamePage : HeaderedContentPage
     {
+        private readonly StandaloneQuizGameViewModel _viewModel;
+
+        public StandaloneQuizGamePage(StandaloneQuizGameViewModel viewModel)
+        {
+            InitializeComponent();
+            _viewModel = viewModel;
+            BindingContext = _viewModel;
+            AnswersList.ItemTemplate = new DataTemplate(() => new AnswerCellTemplate { root = this }.LoadDataTemplate());
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            _viewModel.OnStart();
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            _viewModel.Disappearing();
+        }
+
+        /// <summary>
+        /// CreditPercentValue is read-only, so the slider sets the stake here: its percent of the
+        /// answer's maximum credit.
+        /// </summary>
+        void Handle_ValueChanged(object sender, ValueChangedEventArgs e)
+        {
+            if ((sender as BindableObject)?.BindingContext is StandaloneGameAnswer answer)
+                answer.Credit = (uint)Math.Round(e.NewValue / 100 * answer.AnswerMaxCredit);
+        }
+
         private sealed partial class AnswerCellTemplate
         {
+            internal StandaloneQuizGamePage root;
+
             /// <summary>
             /// Builds the per-answer row in code. Element order in contentGrid matters: the door
             /// column stacks the empty, bound, open door images and the credit frame, and later

@@ -3,7 +3,6 @@ using System;
 using Android.Util;
 using System.Collections.Generic;
 using SELDENOR.Mobile.Core.Interfaces;
-using TV2Mobile;
 
 namespace SELDENOR.Mobile.Vote.Droid.Analytics
 {

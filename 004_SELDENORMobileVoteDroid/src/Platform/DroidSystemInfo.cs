@@ -1,35 +1,33 @@
-using Android.App;
 using Android.Content.PM;
-using Android.OS;
 using SELDENOR.Mobile.Core.Interfaces;
-using SELDENOR.Mobile.Core.Models;
 using SELDENOR.Mobile.Vote.Droid.Platform;
-using SELDENOR.Mobile.Vote.Platform;
 using Xamarin.Forms;
 
 [assembly: Dependency(typeof(DroidSystemInfo))]
 namespace SELDENOR.Mobile.Vote.Droid.Platform
 {
-    public class DroidSystemInfo : FormsSystemInfo, ISystemInfo
+    public class DroidSystemInfo : SELDENOR.Mobile.Vote.Platform.FormsSystemInfo, ISystemInfo
     {
-        public new string GetApplicationName()
+        public string GetApplicationName()
         {
-            return $"{"SELDENOR Live"} {GetApplicationVersion()}";
+            return string.Format("{0} {1}", "SELDENOR Live", GetApplicationVersion());
         }
 
-        public new string GetApplicationVersion()
+        public string GetApplicationVersion()
         {
-            return Application.Context.PackageManager.GetPackageInfo(Application.Context.PackageName, PackageInfoFlags.MetaData).VersionName;
+            // VersionName is the version shown to users; the build method returns the numeric
+            // VersionCode.
+            return Android.App.Application.Context.PackageManager.GetPackageInfo(Android.App.Application.Context.PackageName, PackageInfoFlags.MetaData).VersionName;
         }
 
         public string GetApplicationBuildVersion()
         {
-            return Application.Context.PackageManager.GetPackageInfo(Application.Context.PackageName, 0).VersionCode.ToString();
+            return Android.App.Application.Context.PackageManager.GetPackageInfo(Android.App.Application.Context.PackageName, 0).VersionCode.ToString();
         }
 
         public override string GetDeviceType()
         {
-            return $"{Build.Manufacturer} {Build.Model}";
+            return string.Format("{0} {1}", Android.OS.Build.Manufacturer, Android.OS.Build.Model);
         }
     }
 }

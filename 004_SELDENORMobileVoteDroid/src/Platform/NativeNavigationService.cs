@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Android.Content;
 using Xamarin.Forms;
 using SELDENOR.Mobile.Core.Interfaces;
@@ -14,6 +15,12 @@ namespace SELDENOR.Mobile.Vote.Droid.Platform
             {
                 StartVideoActivity(parameter);
             }
+        }
+
+        public Task NavigateToVideoPage(string url)
+        {
+            Navigate("VideoPage", url);
+            return Task.CompletedTask;
         }
 
         private void StartVideoActivity(string parameter)

@@ -6,6 +6,7 @@ using SELDENOR.Mobile.Core.Helpers;
 using SELDENOR.Mobile.Core.Interfaces;
 namespace SELDENOR.Mobile.Vote.Droid.Platform.Monitoring
 {
+    using Analytics = Microsoft.AppCenter.Analytics.Analytics;
     /// <summary>
     /// Sends usage events and crashes to App Center; every Track method files its data under a
     /// fixed event name and never under the name passed in.

@@ -1,0 +1,33 @@
+using System;
+using Xamarin.Forms;
+
+namespace SELDENOR.Mobile.Vote.Converters
+{
+    /// <summary>
+    /// Gives the image address for the device: the URL itself as text, or an ImageSource when the
+    /// target is an ImageSource (Image.Source). Throws on an unsupported idiom like
+    /// BannerToDeviceIdiomSpecificUrlConverter.
+    /// </summary>
+    public class UrlToDeviceIdiomSpecificUrlConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            if (Device.Idiom == TargetIdiom.Unsupported)
+                throw new NotSupportedException("Not supported idiom");
+
+            var url = value as string;
+            if (string.IsNullOrWhiteSpace(url))
+                return null;
+
+            if (targetType == typeof(ImageSource))
+                return Uri.TryCreate(url, UriKind.Absolute, out var uri) ? ImageSource.FromUri(uri) : ImageSource.FromFile(url);
+
+            return url;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}
