@@ -1,21 +1,18 @@
 using System;
+using SELDENOR.Mobile.Core.Utils;
 using Xamarin.Forms;
 
 namespace SELDENOR.Mobile.Vote.Converters
 {
     /// <summary>
-    /// Gives the image address for the device: the URL itself as text, or an ImageSource when the
-    /// target is an ImageSource (Image.Source). Throws on an unsupported idiom like
-    /// BannerToDeviceIdiomSpecificUrlConverter.
+    /// Gives the image address for the device (UrlUtils.CreateDeviceIdiomSpecificUrl) as text, or
+    /// an ImageSource when the target is an ImageSource (Image.Source).
     /// </summary>
     public class UrlToDeviceIdiomSpecificUrlConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            if (Device.Idiom == TargetIdiom.Unsupported)
-                throw new NotSupportedException("Not supported idiom");
-
-            var url = value as string;
+            var url = (value as string).CreateDeviceIdiomSpecificUrl();
             if (string.IsNullOrWhiteSpace(url))
                 return null;
 

@@ -1,0 +1,28 @@
+using Xunit;
+
+namespace SELDENOR.Mobile.Tests
+{
+    [Collection("App")]
+    public class StartJobTests
+    {
+        private readonly BackendFixture _backend;
+
+        public StartJobTests(BackendFixture backend)
+        {
+            _backend = backend;
+        }
+
+        [Fact]
+        public void StartShowsTheInterstitialAdThenTheGalleryHome()
+        {
+            using var app = new AppSession(_backend);
+
+            app.WaitFor("https://cdn.example/web/ad.html");
+            var gallery = app.WaitFor("GalleryPage");
+
+            Assert.Contains("Esti Show", gallery);
+            Assert.Contains("show1-thumb_m.png", gallery);
+            _backend.WaitForRequest("config-", "/tv2live/startconfig");
+        }
+    }
+}
