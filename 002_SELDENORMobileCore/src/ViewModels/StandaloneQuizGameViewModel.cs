@@ -211,6 +211,8 @@ namespace SELDENOR.Mobile.Core.ViewModels
                             case StandaloneGameQuizStatus.Choice:
                                 {
                                     var config = this._programViewModel.ProgramStartConfig;
+                                    // The quizzes are of the level of the game Opened goes on with.
+                                    Level = ActiveGame == null || ActiveGame.IsFinished || ActiveGame.AvailableCredit == 0 ? 1 : ActiveGame.Level;
                                     if (this.HasDatabaseUpdate)
                                     {
                                         IsLoading = true;

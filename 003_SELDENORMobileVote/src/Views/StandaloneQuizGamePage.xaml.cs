@@ -8,6 +8,7 @@ using SELDENOR.Mobile.Vote.Controls;
 using SELDENOR.Mobile.Vote.Effects;
 using SELDENOR.Mobile.Core.ViewModels;
 using System;
+using System.Linq;
 
 namespace SELDENOR.Mobile.Vote.Views
 {
@@ -38,12 +39,17 @@ namespace SELDENOR.Mobile.Vote.Views
 
         /// <summary>
         /// CreditPercentValue is read-only, so the slider sets the stake here: its percent of the
-        /// answer's maximum credit.
+        /// answer's maximum credit, at most what is still unplaced. While the doors are open, every
+        /// stake change (slider or door tap) leaves the unplaced rest as the AvailableCredit.
         /// </summary>
         void Handle_ValueChanged(object sender, ValueChangedEventArgs e)
         {
-            if ((sender as BindableObject)?.BindingContext is StandaloneGameAnswer answer)
-                answer.Credit = (uint)Math.Round(e.NewValue / 100 * answer.AnswerMaxCredit);
+            if ((sender as BindableObject)?.BindingContext is StandaloneGameAnswer answer && _viewModel.IsQuizOpened && _viewModel.ActiveGame != null && _viewModel.SelectedQuiz?.Answers != null)
+            {
+                if (e.NewValue != answer.CreditPercentValue)
+                    answer.Credit = (uint)Math.Min(Math.Round(e.NewValue / 100 * answer.AnswerMaxCredit), answer.Credit + _viewModel.AvailableCredit);
+                _viewModel.AvailableCredit = (uint)Math.Max(0L, _viewModel.ActiveGame.AvailableCredit - _viewModel.SelectedQuiz.Answers.Sum(a => (long)a.Credit));
+            }
         }
 
         private sealed partial class AnswerCellTemplate

@@ -205,8 +205,22 @@ namespace Android.Emulator
             FileImageSource f => f.File,
             UriImageSource u => u.Uri?.ToString(),
             FontImageSource fi => "glyph " + fi.Glyph,
+            StreamImageSource st when ResourceOf(st.Stream, 0) is string r => r,
             _ => s.GetType().Name,
         };
+
+        // The resource name ImageSource.FromResource keeps inside its stream delegates, if any.
+        private static string ResourceOf(Delegate d, int depth)
+        {
+            if (d?.Target == null || depth > 3) return null;
+            foreach (var f in d.Target.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+            {
+                var v = f.GetValue(d.Target);
+                if (v is string r && r.EndsWith(".png", StringComparison.OrdinalIgnoreCase)) return r;
+                if (v is Delegate inner && ResourceOf(inner, depth + 1) is string found) return found;
+            }
+            return null;
+        }
 
         private static string LabelText(Label l) => l.FormattedText != null ? string.Concat(l.FormattedText.Spans.Select(s => s.Text)) : l.Text;
 
@@ -304,6 +318,7 @@ namespace Android.Emulator
         {
             RenderHeaderFooter(c, lv.Header, lv);
             if (lv.IsRefreshing) c.Line("(refreshing)");
+            else if (lv.IsPullToRefreshEnabled) c.Add("pull", "pull to refresh", () => lv.SendRefreshing(), enabled: lv.RefreshAllowed);
             ITemplatedItemsList<Cell> til = lv.TemplatedItems;
             if (lv.IsGroupingEnabled)
             {
