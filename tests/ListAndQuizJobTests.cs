@@ -1,6 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using SELDENOR.Mobile.Core.Interfaces;
+using SELDENOR.Mobile.Core.Models;
+using SELDENOR.Mobile.Core.Models.Gallery;
+using SELDENOR.Mobile.Core.ViewModels;
+using SELDENOR.Mobile.Vote;
+using SELDENOR.Mobile.Vote.Helpers;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -116,6 +125,52 @@ namespace SELDENOR.Mobile.Tests
             Assert.Equal(0u, (uint)result["c"]);
             Assert.Equal(1u, (uint)result["n"]);
             Assert.Equal("show1", (string)result["i"]);
+        }
+    }
+
+    public class DoorGameRulesTests
+    {
+        // A data service that serves an empty quiz database and notes the level asked for.
+        public class QuizData : DispatchProxy
+        {
+            public readonly List<uint> Levels = new List<uint>();
+
+            protected override object Invoke(MethodInfo method, object[] args)
+            {
+                if (method.Name == nameof(IDataService.GetRandomStandaloneQuizzes)) { Levels.Add((uint)args[1]); return Task.FromResult(Enumerable.Empty<StandaloneGameQuiz>()); }
+                if (method.Name == nameof(IDataService.UpdateStandalonQuizGameDatabase)) { return Task.FromResult(true); }
+                throw new NotSupportedException(method.Name);
+            }
+        }
+
+        [Fact]
+        public void CategoriesAreOfTheLevelOfTheGameThatGoesOn()
+        {
+            FormsTestPlatform.Init();
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory().FullName);
+            _ = new App();
+            var data = DispatchProxy.Create<IDataService, QuizData>();
+            var program = new ProgramViewModel(data, null, null, new MobileApplication { AppID = "show1" }, null, null, null, null)
+            {
+                ProgramStartConfig = new SELDENOR.Mobile.Core.Models.Config.AppSettings { StandaloneGSDBUrl = "https://cdn.example/quiz/quizdb.bin", StandaloneGSDBModifiedAt = new DateTime(2024, 1, 1) }
+            };
+            var game = new StandaloneQuizGameViewModel(program, new ApplicationFunction(), data, new Settings());
+            var levels = new List<uint>();
+
+            foreach (var active in new[]
+            {
+                new StandaloneGame { Level = 2, AvailableCredit = 600, NumberOfQuiz = 3, QuizNumber = 8 },
+                new StandaloneGame { Level = 2, AvailableCredit = 0, NumberOfQuiz = 4, QuizNumber = 8 },
+                new StandaloneGame { Level = 3, AvailableCredit = 900, NumberOfQuiz = 8, QuizNumber = 8 },
+            })
+            {
+                game.ActiveGame = active;
+                game.SetGameStatusCommand.Execute(StandaloneGameQuizStatus.Choice);
+                levels.Add(game.Level);
+            }
+
+            Assert.Equal(new uint[] { 2, 1, 1 }, levels);
+            Assert.Equal(levels, ((QuizData)(object)data).Levels);
         }
     }
 }
