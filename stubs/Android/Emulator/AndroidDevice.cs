@@ -193,6 +193,8 @@ namespace Android.Emulator
             var previous = TopActivity;
             lock (_stack) _stack.Add(activity);
             Logcat($"I/ActivityManager: START {intent}");
+            // On a cold start Android puts the activity's window (from its theme) on screen before OnCreate runs.
+            if (previous == null) ShowStartingWindow();
             activity.PerformCreate(null);
             if (activity.IsFinishing) return;
             activity.PerformStart();

@@ -55,6 +55,14 @@ namespace Android.Emulator
             if (now - _pendingSince >= TimeSpan.FromMilliseconds(150) || now - _firstPending >= TimeSpan.FromSeconds(1)) { WriteLine(text); _printed = text; _pending = null; }
         }
 
+        private void ShowStartingWindow()
+        {
+            var text = Render(out _controls);
+            _screen = _printed = text;
+            _pending = null;
+            WriteLine(text);
+        }
+
         private static Application AppOf(Activity a) => (a as FormsApplicationActivity)?.FormsApplication;
 
         private static List<Page> Chain(Application app)
@@ -188,6 +196,9 @@ namespace Android.Emulator
                 var t = bar.Text.ToString().Trim().Replace("\n", " | ").Replace("\r", "");
                 if (t.Length > 0) c.Line("(bar) " + t);
             }
+            // The bar colours the navigation page asks for, as the platform paints them on the action bar.
+            if (a.ActionBar.IsShowing && nav != null && (nav.BarBackgroundColor != Color.Default || nav.BarTextColor != Color.Default))
+                c.Line($"(bar colours) background {nav.BarBackgroundColor.ToHex()}, text {nav.BarTextColor.ToHex()}");
             foreach (var mp in chain.OfType<MultiPage<Page>>())
                 foreach (var child in mp.Children.ToList())
                     c.Add("tab", (child.Title ?? child.GetType().Name) + (child == mp.CurrentPage ? " *" : ""), () => mp.CurrentPage = child);
