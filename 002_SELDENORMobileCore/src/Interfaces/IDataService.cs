@@ -20,7 +20,7 @@ namespace SELDENOR.Mobile.Core.Interfaces
         void SubscribeForSecondaryContent(string appId);
         void UnsubscribeFromSecondaryContent();
         void GetSignalRSecondaryContent(string appId);
-        Task<AppSettings> GetStartConfigAsync(string appID = "tv2live", bool forceGet = true);
+        Task<AppSettings> GetStartConfigAsync(string appID = "tv2live", bool forceGet = false);
         Task<GalleryConfig> GetGalleryConfig(string url, DeviceIdiom deviceIdiom);
         Task<HierarchicalConfig> GetHierarchicalConfigAsync(string url);
         Task<VoteFrameData> GetAppPollConfigAsync(string url);
