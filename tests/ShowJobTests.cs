@@ -1,0 +1,150 @@
+using System;
+using System.IO;
+using System.Threading;
+using Xunit;
+
+namespace SELDENOR.Mobile.Tests
+{
+    /// <summary>
+    /// Jobs 2–5: update gate, QA mode, gallery home and show page, each through the app started as the device does.
+    /// </summary>
+    [Collection("App")]
+    public class ShowJobTests
+    {
+        private const string StartConfig = "data/tv2live/startconfig-production.json";
+
+        private readonly BackendFixture _backend;
+
+        public ShowJobTests(BackendFixture backend)
+        {
+            _backend = backend;
+        }
+
+        [Fact]
+        public void UpdateGateShowsTheUpdatePageOrTheDictionaryAlert()
+        {
+            var original = File.ReadAllText(DataFile("tv2live/startconfig-production.json"));
+            try
+            {
+                _backend.Operator(StartConfig, Raised(original, "MinimumVersion"));
+                using (var app = new AppSession(_backend))
+                {
+                    app.WaitFor("UpdatePage");
+                    app.Tap("FRISSÍTÉS");
+                    WaitForOutput(app, "[open] https://play.google.com/store/apps/details");
+                }
+
+                _backend.Operator(StartConfig, Raised(original, "ActualVersion"));
+                using (var app = new AppSession(_backend))
+                {
+                    var gallery = app.WaitFor("--- alert: Figyelmeztetés");
+                    Assert.StartsWith("=== GalleryPage", gallery);
+                    Assert.Contains("Elérhető az alkalmazás új verziója. Frissíts az áruházból!", gallery);
+                }
+            }
+            finally
+            {
+                _backend.Operator(StartConfig, original);
+            }
+        }
+
+        [Fact]
+        public void QaModeLoadsTheQaStartConfigAndSettingsShowTheBuild()
+        {
+            using var app = new AppSession(_backend, "tv2vote://QA");
+
+            app.WaitFor("GalleryPage");
+            _backend.WaitForRequest("config-", "/tv2live/startconfig", "-qa.json");
+            app.Tap("beállítások");
+            app.WaitFor("Verzió: 1.0.0 (1)");
+        }
+
+        [Fact]
+        public void GalleryItemsOpenWhatTheirKindSays()
+        {
+            using var app = new AppSession(_backend);
+            app.WaitFor("GalleryPage");
+
+            app.Tap("A hét képe");
+            app.WaitFor("(image https://cdn.example/media/gallery-image-large_m.png)");
+            BackTo(app, "GalleryPage");
+
+            app.Tap("Műsorajánló");
+            Assert.StartsWith("=== GalleryDetailsPage", app.WaitFor("(web) https://cdn.example/web/info.html"));
+            BackTo(app, "GalleryPage");
+
+            app.Tap("Előzetes");
+            WaitForOutput(app, "[video] play https://cdn.example/media/clip.mp4");
+            BackTo(app, "GalleryPage");
+
+            app.Tap("Weboldalunk");
+            WaitForOutput(app, "[open] https://www.example/musorok");
+
+            app.Tap("Szavazz most!");
+            app.WaitFor("=== PollPage");
+            BackTo(app, "GalleryPage");
+
+            app.Tap("Esti Show");
+            app.WaitFor("Élő rádió");
+            Assert.StartsWith("=== FirstScreenPage", app.Screen);
+        }
+
+        [Fact]
+        public void ShowPageAppliesItsDesignAndOpensEachFunction()
+        {
+            using var app = new AppSession(_backend);
+            app.WaitFor("GalleryPage");
+            Thread.Sleep(700); // the gallery sets its bar again half a second after it appears
+            app.Tap("Esti Show");
+
+            var show = app.WaitFor(s => s.Contains("(bar colours) background #FFE53935, text #FFFFFFFF") && s.Contains("FileCache") && s.Contains("| (image "), "show design");
+            Assert.StartsWith("=== FirstScreenPage", show);
+            _backend.WaitForRequest("cdn.example", "/media/show1-logo_m.png");
+            _backend.WaitForRequest("cdn.example", "/media/show1-sponsor_m.png");
+
+            foreach (var (function, page) in new[] { ("Élő", "SecondScreenPage"), ("Szavazás", "PollPage"), ("Hozzászólás", "CommentPage"), ("Videótár", "HierarchicalItemsPage"), ("Ajtós játék", "StandaloneQuizGamePage"), ("Műsorinfó", "WebViewPage") })
+            {
+                app.Tap(function);
+                app.WaitFor("=== " + page);
+                BackTo(app, "FirstScreenPage");
+            }
+
+            app.Tap("Élő rádió");
+            WaitForOutput(app, "[audio] play https://cdn.example/media/stream.mp3");
+            app.WaitFor("Élő rádió | (image https://cdn.example/media/stop_m.png)");
+            app.Tap("Élő rádió");
+            WaitForOutput(app, "[audio] pause https://cdn.example/media/stream.mp3");
+            app.WaitFor("Élő rádió | (image https://cdn.example/media/play_m.png)");
+        }
+
+        private static string Raised(string config, string field)
+        {
+            var raised = config.Replace($"\"{field}\": \"1.0\"", $"\"{field}\": \"2.0\"");
+            Assert.NotEqual(config, raised);
+            return raised;
+        }
+
+        private static void BackTo(AppSession app, string page)
+        {
+            app.Send("back");
+            app.WaitFor("=== " + page);
+        }
+
+        private static void WaitForOutput(AppSession app, string text)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(30);
+            while (!app.Output.Contains(text))
+            {
+                if (DateTime.UtcNow > deadline) { throw new TimeoutException($"no output {text}\n{app.Output}"); }
+                Thread.Sleep(100);
+            }
+        }
+
+        private static string DataFile(string path)
+        {
+            var root = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "SELDENOR.Mobile.sln"))) { root = Path.GetDirectoryName(root.TrimEnd('/')); }
+            return Path.Combine(root, "stubs/Backend/data", path);
+        }
+    }
+}
