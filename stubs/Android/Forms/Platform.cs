@@ -28,10 +28,15 @@ namespace Xamarin.Forms
         public static bool IsInitialized { get; private set; }
         internal static string[] Flags { get; private set; } = new string[0];
 
+        private static bool _flagsSet;
+
+        // As Xamarin.Forms: flags already set are kept when a later OnCreate sets them again.
         public static void SetFlags(params string[] flags)
         {
+            if (_flagsSet) return;
             if (IsInitialized) throw new InvalidOperationException("SetFlags must be called before Init");
             Flags = flags ?? new string[0];
+            _flagsSet = true;
         }
 
         public static void Init(Context activity, Bundle bundle)
@@ -48,7 +53,7 @@ namespace Xamarin.Forms
             IsInitialized = true;
         }
 
-        internal static void Reset() { _context = null; IsInitialized = false; Flags = new string[0]; }
+        internal static void Reset() { _context = null; IsInitialized = false; Flags = new string[0]; _flagsSet = false; }
     }
 }
 
