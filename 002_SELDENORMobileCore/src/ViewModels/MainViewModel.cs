@@ -318,6 +318,11 @@ namespace SELDENOR.Mobile.Core.ViewModels
             // starts with all push tags enabled.
             _pushSettingsViewModel.IsGlobalPushOn = true; // this will set all push tags to 1
 
+            // The user read from settings is cached in both view models, so it is read again after
+            // a login or logout.
+            CurrentUser = _settings.CurrentUser;
+            _pushSettingsViewModel.CurrentUser = CurrentUser;
+
             _pushSettingsViewModel.SavePushNotificationSettings();
 
             // UserNeedToLogin and UserLoggedIn are computed from CurrentUser, so bindings must be
