@@ -42,7 +42,7 @@ public static class Routes
             }
             ctx.Items["body"] = body;
             if (!(Direct(ctx) && ctx.Request.Path.StartsWithSegments("/operator/log")))
-                s.Log(ctx.Request.Method, ctx.Request.Host.Value, ctx.Request.Path + ctx.Request.QueryString, body);
+                s.Log(ctx.Request.Method, ctx.Request.Host.Value, ctx.Request.Path + ctx.Request.QueryString, body, ctx.Request.Headers.Authorization.FirstOrDefault());
             await next();
         });
 

@@ -86,9 +86,9 @@ public sealed class State
     }
 
     // ---- arrival log ----
-    public void Log(string method, string host, string path, string body)
+    public void Log(string method, string host, string path, string body, string authorization = null)
     {
-        var line = JsonSerializer.Serialize(new { time = DateTime.UtcNow.ToString("o"), method, host, path, body }, JsonOut);
+        var line = JsonSerializer.Serialize(new { time = DateTime.UtcNow.ToString("o"), method, host, path, body, authorization }, JsonOut);
         lock (Gate) _log.Add(line);
         var shown = body.Length > 300 ? body[..300] + "…" : body;
         Console.WriteLine($"{DateTime.Now:HH:mm:ss.fff} {method} {host}{path} {shown.ReplaceLineEndings(" ")}".TrimEnd());
