@@ -75,7 +75,7 @@ namespace SELDENOR.Mobile.Tests
         }
 
         [Fact]
-        public void SettingsOpenImpressumTermsAndPushSettingsAndShowTheVersion()
+        public void SettingsOpenImpressumTermsPushSettingsAndAboutAndShowTheVersion()
         {
             using var app = new AppSession(_backend);
             app.WaitFor("Kvízest");
@@ -90,6 +90,9 @@ namespace SELDENOR.Mobile.Tests
             app.Send("back");
             app.Tap("PUSH ÜZENETEK");
             app.WaitFor(s => s.StartsWith("=== PushSettingsPage") && s.Contains("Push üzenetek fogadása") && s.Contains("Kvízest"), "push settings");
+            app.Send("back");
+            app.Tap("NÉVJEGY");
+            app.WaitFor(s => s.StartsWith("=== AboutPage") && s.Contains("SELDENOR Live 1.0.0"), "about");
         }
 
         [Fact]

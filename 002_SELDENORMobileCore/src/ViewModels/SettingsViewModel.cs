@@ -41,6 +41,10 @@ namespace SELDENOR.Mobile.Core.ViewModels
                                                               {
                                                               Id = (int) SettingsType.PUSH, IconSource = "SELDENOR.Mobile.Vote.Images.Icons.PushMessage.png", Title = "PUSH ÜZENETEK"
                                                               },
+                                                          new ListItem
+                                                              {
+                                                              Id = (int) SettingsType.ABOUT, IconSource = "SELDENOR.Mobile.Vote.Images.ApplicationIcon-transparent.png", Title = "NÉVJEGY"
+                                                              },
                                                           
                                                       };
 
@@ -110,8 +114,6 @@ namespace SELDENOR.Mobile.Core.ViewModels
         case SettingsType.PUSH:
             Navigation.NavigateTo("PushSettingsPage");
             break;
-        // No entry in ButtonsSource carries this Id, so this branch is reached only if an ABOUT
-        // item is added to the list.
         case SettingsType.ABOUT:
             Navigation.NavigateTo("AboutPage");
             break;
