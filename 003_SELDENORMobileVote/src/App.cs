@@ -132,7 +132,8 @@ namespace SELDENOR.Mobile.Vote
 				{
 					Margin = new Thickness(0, 12)
 				};
-				progress.SetBinding(Controls.ProgressBar.ProgressProperty, "ClickerGoalProgress");
+				// ClickerGoalProgress is a percent; the bar takes 0 to 1.
+				progress.SetBinding(Controls.ProgressBar.ProgressProperty, new Binding("ClickerGoalProgress", converter: (IValueConverter)Application.Current.Resources["PercentToProgressConverter"]));
 				// When the bar is hidden it takes no space, and the waiting text moves up.
 				progress.SetBinding(VisualElement.IsVisibleProperty, "IsClickerGoalProgressVisible");
 				progress.SetBinding(Controls.ProgressBar.ProgressBackgroundColorProperty, new Binding("ProgramViewModel.ProgramDesignConfig.AppDesign.ProgressDesign.BackgroundColor", converter: (IValueConverter)Application.Current.Resources["StringToColorConverter"]));

@@ -74,11 +74,12 @@ namespace SELDENOR.Mobile.Core.Utils
 
 			_isEnabled = true;
 
-			_stoppingEvent.Reset();
+			// Each run waits on its own event, so a Stop signalled late cannot reach a later run.
+			var stopping = _stoppingEvent = new ManualResetEvent(false);
 
 			Task.Run(() =>
 			{
-				Run();
+				Run(stopping);
 			});
 		}
 
@@ -92,19 +93,23 @@ namespace SELDENOR.Mobile.Core.Utils
 			_isEnabled = false;
 
 			// Stop returns at once. The wait for the loop to exit happens on a separate task.
+			var stopping = _stoppingEvent;
 			Task.Run(() =>
 			{
 				_stoppedEvent.Reset();
-				_stoppingEvent.Set();
+				stopping.Set();
 				_stoppedEvent.WaitOne();
 			});
 		}
 
-		private void Run()
+		private void Run(ManualResetEvent stopping)
 		{
 			while (_isEnabled)
 			{
-				_stoppingEvent.WaitOne(_interval);
+				if (stopping.WaitOne(_interval))
+				{
+					break;
+				}
 
 				// Checked again after waking, so a Stop during the wait raises no final Tick.
 				if (_isEnabled)

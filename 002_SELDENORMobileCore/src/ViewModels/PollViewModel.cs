@@ -347,6 +347,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
 
                 RaisePropertyChanged(() => IsVoteEnabled);
                 RaisePropertyChanged(() => IsCheckInSuccess);
+                RaisePropertyChanged(() => IsVoteSuccess);
 
                 this.Dispatcher.BeginInvoke(() => { CheckInCommand.RaiseCanExecuteChanged(); SendVoteCommand.RaiseCanExecuteChanged(); });
             }

@@ -5,19 +5,14 @@ using Xamarin.Forms;
 namespace SELDENOR.Mobile.Vote.Controls
 {
     /// <summary>
-    /// An image that runs ClickCommand when it is pressed; the Android head's renderer reports the
-    /// touch through SendClick and SendClicked, a tap does the same elsewhere.
+    /// An image that runs ClickCommand when it is pressed; the head's renderer reports the touch
+    /// through SendClick and SendClicked (once per press).
     /// </summary>
     public class ClickableImage : Image
     {
         public static readonly BindableProperty ClickCommandProperty = BindableProperty.Create(nameof(ClickCommand), typeof(ICommand), typeof(ClickableImage));
 
         public event EventHandler Clicked;
-
-        public ClickableImage()
-        {
-            GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => { SendClick(); SendClicked(); }) });
-        }
 
         public ICommand ClickCommand
         {

@@ -4,8 +4,8 @@ using Xamarin.Forms;
 namespace SELDENOR.Mobile.Vote.Controls
 {
     /// <summary>
-    /// A video's still picture with a play mark; a tap switches IsPlaying, and the platform plays
-    /// VideoSource while it is true.
+    /// A video's still picture with a play mark; a tap sets IsPlaying and plays VideoSource on the
+    /// platform's video page.
     /// </summary>
     public class VideoThumbnail : ContentView
     {
@@ -26,7 +26,11 @@ namespace SELDENOR.Mobile.Vote.Controls
                 VerticalOptions = LayoutOptions.Center
             };
             Content = new Grid { Children = { picture, playMark } };
-            GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => IsPlaying = !IsPlaying) });
+            GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() =>
+            {
+                IsPlaying = true;
+                CommonServiceLocator.ServiceLocator.Current.GetInstance<SELDENOR.Mobile.Core.Interfaces.INativeNavigationService>().NavigateToVideoPage(VideoSource);
+            }) });
         }
 
         public string ImageSource

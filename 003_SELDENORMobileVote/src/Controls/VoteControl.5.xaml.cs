@@ -12,7 +12,7 @@ namespace SELDENOR.Mobile.Vote.Controls
     public partial class VoteControl : ContentView
     {
         public static readonly BindableProperty VoteDataProperty = BindableProperty.Create(nameof(VoteData), typeof(VoteFrameData), typeof(VoteControl),
-            propertyChanged: (bindable, oldValue, newValue) => ((VoteControl)bindable)._cells.Clear());
+            propertyChanged: (bindable, oldValue, newValue) => { ((VoteControl)bindable)._cells.Clear(); ((VoteControl)bindable).SetScoreRange((VoteFrameData)newValue); });
         public static readonly BindableProperty AnswerSelectedCommandProperty = BindableProperty.Create(nameof(AnswerSelectedCommand), typeof(ICommand), typeof(VoteControl));
         public static readonly BindableProperty CheckInCommandProperty = BindableProperty.Create(nameof(CheckInCommand), typeof(ICommand), typeof(VoteControl));
         public static readonly BindableProperty DesignConfigProperty = BindableProperty.Create(nameof(DesignConfig), typeof(DesignConfig), typeof(VoteControl));
@@ -121,6 +121,26 @@ namespace SELDENOR.Mobile.Vote.Controls
             // The cells show the selection themselves, so the list's own highlight is cleared.
             if (e.SelectedItem != null)
                 ListView.SelectedItem = null;
+        }
+
+        /// <summary>
+        /// The slider takes the vote's score range only when it is one (a slider's maximum must stay
+        /// above its minimum), in the order that keeps it valid at every step.
+        /// </summary>
+        private void SetScoreRange(VoteFrameData voteData)
+        {
+            if (voteData == null || voteData.MaxScore <= voteData.MinScore)
+                return;
+            if (voteData.MinScore < ScoreSlider.Maximum)
+            {
+                ScoreSlider.Minimum = voteData.MinScore;
+                ScoreSlider.Maximum = voteData.MaxScore;
+            }
+            else
+            {
+                ScoreSlider.Maximum = voteData.MaxScore;
+                ScoreSlider.Minimum = voteData.MinScore;
+            }
         }
 
         private void UpdateSelection()

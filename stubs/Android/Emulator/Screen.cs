@@ -255,12 +255,13 @@ namespace Android.Emulator
                 case Slider s: c.Add("slider", $"{s.Value.ToString(CultureInfo.InvariantCulture)} [{s.Minimum.ToString(CultureInfo.InvariantCulture)}..{s.Maximum.ToString(CultureInfo.InvariantCulture)}]", null, set: v => { ((ISliderController)s).SendDragStarted(); s.Value = double.Parse(v, CultureInfo.InvariantCulture); ((ISliderController)s).SendDragCompleted(); }, enabled: enabled); return;
                 case Stepper st: c.Add("stepper", $"{st.Value.ToString(CultureInfo.InvariantCulture)} [{st.Minimum.ToString(CultureInfo.InvariantCulture)}..{st.Maximum.ToString(CultureInfo.InvariantCulture)}]", () => st.Value = Math.Min(st.Maximum, st.Value + st.Increment), set: v => st.Value = double.Parse(v, CultureInfo.InvariantCulture), enabled: enabled); return;
                 case Picker p:
-                    var items = ((IList)p.ItemsSource ?? (IList)p.Items)?.Cast<object>().ToList() ?? new List<object>();
+                    var items = (p.ItemsSource?.Cast<object>() ?? p.Items.Cast<object>()).ToList();
                     string ItemText(object o) => p.ItemDisplayBinding != null ? p.Items.ElementAtOrDefault(items.IndexOf(o)) ?? o?.ToString() : o?.ToString();
                     c.Add("picker", $"{p.Title}: {(p.SelectedIndex >= 0 && p.SelectedIndex < items.Count ? ItemText(items[p.SelectedIndex]) : "-")} [{string.Join(" | ", items.Select(ItemText))}]", null,
                         set: v => p.SelectedIndex = int.TryParse(v, out var i) ? i : items.FindIndex(o => string.Equals(ItemText(o), v, StringComparison.OrdinalIgnoreCase)), enabled: enabled); return;
                 case DatePicker dp: c.Add("date", dp.Date.ToString("yyyy-MM-dd"), null, set: v => dp.Date = DateTime.Parse(v, CultureInfo.InvariantCulture), enabled: enabled); return;
                 case TimePicker tp: c.Add("time", tp.Time.ToString(@"hh\:mm"), null, set: v => tp.Time = TimeSpan.Parse(v, CultureInfo.InvariantCulture), enabled: enabled); return;
+                case RefreshView rv: c.Add("pull", "refresh", () => rv.IsRefreshing = true, enabled: enabled); break;
                 case ListView lv: RenderListView(c, lv); return;
                 case ItemsView iv: RenderItemsView(c, iv); return;
             }
