@@ -19,7 +19,7 @@ namespace SELDENOR.Mobile.Vote
 
                 // The paths bind against the item's BindingContext, so each item must expose
                 // QuizData, QuizAnswers, AvailableQuizCredit, QuizStatistics and IsAnswerLimit.
-                quizControl.SetBinding(QuizControl.DataProperty, new Binding("QuizData"));
+                quizControl.SetBinding(QuizControl.DataProperty, new Binding("QuizData", BindingMode.OneWay));
                 quizControl.SetBinding(QuizControl.AnswersProperty, new Binding("QuizAnswers"));
                 quizControl.SetBinding(QuizControl.AvailableCreditProperty, new Binding("AvailableQuizCredit"));
                 quizControl.SetBinding(QuizControl.ChartDataProperty, new Binding("QuizStatistics"));

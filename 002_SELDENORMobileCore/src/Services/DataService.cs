@@ -587,7 +587,8 @@ namespace SELDENOR.Mobile.Core.Services
         {
             var answersStored = GetQuizAnswersById(id);
 
-            var storedAnswers = (answersStored as IList<Answer>) ?? answersStored.ToList();
+            // Nothing is stored for a quiz seen for the first time.
+            var storedAnswers = (answersStored as IList<Answer>) ?? answersStored?.ToList() ?? new List<Answer>();
             var updatedAnswers = (answers as IList<Answer>) ?? answers.ToList();
 
             if (storedAnswers.Count != updatedAnswers.Count)

@@ -700,7 +700,9 @@ namespace SELDENOR.Mobile.Core.ViewModels
         {
             // "YES" also records today's UTC date, presumably so the prompt's timing can be judged
             // later. Any other value only sets rating mode. IsInRatingMode raises no change
-            // notification.
+            // notification; it is set before the rating page opens, so leaving for it keeps the
+            // live content subscribed.
+            IsInRatingMode = true;
             if (action == "NO")
             {
                 _ratingService.NavigateToRatingPage();
@@ -710,7 +712,6 @@ namespace SELDENOR.Mobile.Core.ViewModels
                 _ratingService.NavigateToStoreRatingPage();
                 _settings.RatingDate = DateTime.UtcNow.Date;
             }
-            IsInRatingMode = true;
         }
 
         /// <summary>

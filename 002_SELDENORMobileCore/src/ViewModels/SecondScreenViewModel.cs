@@ -983,11 +983,11 @@ namespace SELDENOR.Mobile.Core.ViewModels
                 // The countdown stops first, so later ticks cannot send the answers a second time.
                 _quizStatusTimer.Stop();
 
-                // Elapsed time is this validity minus the stored validity for the quiz, and the
+                // Elapsed time is the stored validity for the quiz minus the validity left, and the
                 // same value is added to the game total. The elapsed time is saved before the
                 // answers are built, so the Time field below already reads the saved value through
                 // ActiveQuizValidity.
-                var ellapsedTime = ActiveQuizValidity - Settings.GetQuizValidityById(QuizData.QuizId);
+                var ellapsedTime = Settings.GetQuizValidityById(QuizData.QuizId) - ActiveQuizValidity;
                 Settings.SetClosedQuizEllapsedTimeById(QuizData.QuizId, ellapsedTime);
                 Settings.AddOrUpdateGameTime(QuizData.GameId, ellapsedTime);
                 var answersToSend = JsonConvert.SerializeObject(new QuizUserAnswer

@@ -55,11 +55,24 @@ namespace SELDENOR.Mobile.Vote.Controls
             control.AnswersView.ItemTemplate = data != null && data.IsQuizOpen
                 ? new DataTemplate(control.CreateQuizItemCell)
                 : new DataTemplate(() => new MessageCellTemplate(control).LoadDataTemplate());
+            control.SetStakeLimits();
         }
 
         private static void OnChartDataChanged(BindableObject bindable, object oldValue, object newValue) { }
-        private static void OnAnswersChanged(BindableObject bindable, object oldValue, object newValue) { }
-        private static void OnAvailableCreditChanged(BindableObject bindable, object oldValue, object newValue) { }
+        private static void OnAnswersChanged(BindableObject bindable, object oldValue, object newValue) => ((QuizControl)bindable).SetStakeLimits();
+        private static void OnAvailableCreditChanged(BindableObject bindable, object oldValue, object newValue) => ((QuizControl)bindable).SetStakeLimits();
+
+        /// <summary>
+        /// Stakes are shares of the credit the player has in the game, as in the standalone game:
+        /// a door tap is capped by the quiz's available credit, a slider by each answer's maximum.
+        /// </summary>
+        private void SetStakeLimits()
+        {
+            if (Data != null)
+                Data.AvailableCredit = AvailableCredit;
+            foreach (var answer in Answers ?? Enumerable.Empty<Answer>())
+                answer.AnswerMaxCredit = AvailableCredit ?? 0;
+        }
         #endregion
 
         public QuizControl()

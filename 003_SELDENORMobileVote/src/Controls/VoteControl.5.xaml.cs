@@ -12,7 +12,7 @@ namespace SELDENOR.Mobile.Vote.Controls
     public partial class VoteControl : ContentView
     {
         public static readonly BindableProperty VoteDataProperty = BindableProperty.Create(nameof(VoteData), typeof(VoteFrameData), typeof(VoteControl),
-            propertyChanged: (bindable, oldValue, newValue) => { ((VoteControl)bindable)._cells.Clear(); ((VoteControl)bindable).SetScoreRange((VoteFrameData)newValue); });
+            propertyChanged: (bindable, oldValue, newValue) => { ((VoteControl)bindable)._cells.Clear(); ((VoteControl)bindable).SetScoreRange((VoteFrameData)oldValue, (VoteFrameData)newValue); });
         public static readonly BindableProperty AnswerSelectedCommandProperty = BindableProperty.Create(nameof(AnswerSelectedCommand), typeof(ICommand), typeof(VoteControl));
         public static readonly BindableProperty CheckInCommandProperty = BindableProperty.Create(nameof(CheckInCommand), typeof(ICommand), typeof(VoteControl));
         public static readonly BindableProperty DesignConfigProperty = BindableProperty.Create(nameof(DesignConfig), typeof(DesignConfig), typeof(VoteControl));
@@ -125,9 +125,10 @@ namespace SELDENOR.Mobile.Vote.Controls
 
         /// <summary>
         /// The slider takes the vote's score range only when it is one (a slider's maximum must stay
-        /// above its minimum), in the order that keeps it valid at every step.
+        /// above its minimum), in the order that keeps it valid at every step. A new vote starts at
+        /// its default score, as the view model sets it, not at the value the new range clamped.
         /// </summary>
-        private void SetScoreRange(VoteFrameData voteData)
+        private void SetScoreRange(VoteFrameData oldVoteData, VoteFrameData voteData)
         {
             if (voteData == null || voteData.MaxScore <= voteData.MinScore)
                 return;
@@ -141,6 +142,8 @@ namespace SELDENOR.Mobile.Vote.Controls
                 ScoreSlider.Maximum = voteData.MaxScore;
                 ScoreSlider.Minimum = voteData.MinScore;
             }
+            if (oldVoteData?.VoteID != voteData.VoteID)
+                ScoreSlider.Value = voteData.DefaultScore ?? voteData.MinScore;
         }
 
         private void UpdateSelection()
