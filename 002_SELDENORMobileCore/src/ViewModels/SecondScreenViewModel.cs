@@ -832,7 +832,8 @@ namespace SELDENOR.Mobile.Core.ViewModels
                             DataService.AddOrUpdateQuizAnswersById(quizId, _quizAnswers, QuizData.WrongAnswerIds);
                         }
                         UpdateQuizAnswers();
-                        Settings?.SetAvailableCreditByGame(gameId, (uint) QuizAnswers.Sum(x => x.Credit));
+                        // Stakes on wrong doors are lost (UpdateQuizAnswers only marks them).
+                        Settings?.SetAvailableCreditByGame(gameId, (uint) QuizAnswers.Where(x => !x.IsWrongAnswer).Sum(x => x.Credit));
                     }
                     break;
                 case QuizStatus.WaitingForQuiz:

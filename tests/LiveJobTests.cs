@@ -1,0 +1,155 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Xunit;
+
+namespace SELDENOR.Mobile.Tests
+{
+    /// <summary>
+    /// Jobs 10, 11 and 13: comment, poll and the live second screen, used through the app on the
+    /// device against the backend stand-in, with the operator pushing frames.
+    /// </summary>
+    [Collection("App")]
+    public class LiveJobTests
+    {
+        private readonly BackendFixture _backend;
+
+        public LiveJobTests(BackendFixture backend)
+        {
+            _backend = backend;
+        }
+
+        [Fact]
+        public void CommentGoesToTheEventHubAndTheConfirmationShows()
+        {
+            using var app = new AppSession(_backend);
+            OpenShowFunction(app, "Hozzászólás");
+
+            Assert.Contains("Küldés (disabled)", app.WaitFor("Szólj hozzá!"));
+            app.Type("(editor)", "Nagyon jó volt a mai adás");
+            app.WaitFor(s => s.Contains("Küldés") && !s.Contains("Küldés (disabled)"), "send enabled");
+            app.Tap("Küldés");
+
+            var screen = app.WaitFor("Köszönjük a hozzászólásodat!");
+            Assert.Contains("Küldés (disabled)", screen);
+            _backend.WaitForRequest("/api/sas?mode=comment&appid=show1");
+            _backend.WaitForRequest("/comment/show1/messages", "Nagyon jó volt a mai adás");
+        }
+
+        [Fact]
+        public void PollVoteShowsResultsRefreshesOnPullAndTheRatingPromptAnswers()
+        {
+            using var app = new AppSession(_backend);
+            SignInWithFacebook(app);
+            OpenShowFunction(app, "Szavazás");
+
+            app.WaitFor("Csilla");
+            app.Tap("Bence");
+            app.WaitFor(s => s.Contains("| Szavazok") && !s.Contains("Szavazok (disabled)"), "send enabled");
+            app.Tap("Szavazok");
+            var vote = _backend.WaitForRequest("/vote/", "\\\"v\\\":1001", "\\\"a\\\":[2]");
+            Assert.Contains("sid:facebook-", vote);
+            var screen = app.WaitFor("Tetszik a SELDENOR Live?");
+            Assert.Matches(@"Bence \| \d+%", screen);
+
+            int results = Count("voteresult?voteid=1001");
+            app.Tap("refresh");
+            Wait(() => Count("voteresult?voteid=1001") > results, "a refreshed result");
+
+            app.Send($"tap {ControlAfter(app, "rating_m.png", 2)}");
+            app.WaitFor(_ => app.Output.Contains("[open] https://play.google.com/store/apps/details?id=seldenor.mobile.vote"), "store opened");
+            app.Send($"tap {ControlAfter(app, "rating_m.png", 1)}");
+            app.WaitFor("RatingPage");
+        }
+
+        [Fact]
+        public void SecondScreenShowsPushedFramesSharesVotesClicksAndPlaysTheQuiz()
+        {
+            using var app = new AppSession(_backend);
+            SignInWithFacebook(app);
+            _backend.Operator("show1/frame/standard", "");
+            OpenShowFunction(app, "Élő");
+            _backend.WaitForRequest("signalr.example", "/api/signal/signalr/show1");
+            app.WaitFor("Üdvözlünk az élő adásban!");
+            _backend.WaitForRequest("/signalr/show1/start");
+
+            app.Send($"tap {ControlAfter(app, "Üdvözlünk az élő adásban!", 1)}");
+            app.WaitFor(_ => Regex.IsMatch(app.Output, @"\[share\] [1-9]\d* bytes #show1\b"), "shared image");
+
+            _backend.Operator("show1/frame/vote-open-yesno", "");
+            app.Tap("Igen");
+            _backend.WaitForRequest("/vote/", "\\\"v\\\":1103", "\\\"a\\\":[2]");
+            app.WaitFor(s => Regex.IsMatch(s, @"Igen \| \d+%"), "yes/no results");
+
+            _backend.Operator("show1/frame/clicker-open", "");
+            app.WaitFor("Hamarosan indul a kattintóverseny!");
+            int clicker = app.Control("clicker_m.png");
+            for (int i = 0; i < 5; i++) { app.Send($"tap {clicker}"); }
+            _backend.WaitForRequest("/clicker/11/messages", "{\\\"ClickerResult\\\":5}");
+
+            _backend.Operator("show1/frame/quiz-waiting", "");
+            app.WaitFor("1000 Ft");
+            _backend.Operator("show1/frame/quiz-open", "");
+            app.WaitFor(s => Regex.IsMatch(s, @"^00:[12]\d$", RegexOptions.Multiline), "countdown");
+            app.Send($"tap {ControlAfter(app, "1. ajtó", 2)}");
+            app.WaitFor("1. ajtó | (image StreamImageSource) | 500 Ft");
+            app.Send($"set {ControlAfter(app, "2. ajtó", 1)} 30");
+            app.WaitFor("2. ajtó | (image StreamImageSource) | 300 Ft");
+            app.Send($"tap {ControlAfter(app, "00:", 1)}");
+            var answers = _backend.WaitForRequest("/quiz/11/messages", "\\\"m\\\":true");
+            Assert.Contains("{\\\"i\\\":1,\\\"c\\\":500},{\\\"i\\\":2,\\\"c\\\":300}", answers);
+            Assert.DoesNotContain("\\\"t\\\":\\\"-", answers);
+            app.WaitFor("Statisztika");
+            _backend.WaitForRequest("/api/quizstatistics?gameId=1&quizId=11");
+
+            _backend.Operator("show1/frame/quiz-result", "");
+            app.WaitFor(s => Regex.IsMatch(s, @"^500 Ft\s*$", RegexOptions.Multiline) && !s.Contains("300 Ft"), "credit without the wrong door's stake");
+
+            app.Send("back");
+            _backend.WaitForRequest("/signalr/show1/abort");
+        }
+
+        private void Wait(Func<bool> condition, string what)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(30);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > deadline) { throw new TimeoutException("no " + what); }
+                Thread.Sleep(200);
+            }
+        }
+
+        private int Count(string text) => _backend.Log().Split('\n').Count(l => l.Contains(text));
+
+        private static void SignInWithFacebook(AppSession app)
+        {
+            app.WaitFor("Kvízest");
+            app.Tap("BELÉPÉS");
+            app.WaitFor("Microsoft");
+            app.Set("(switch) off", "on");
+            app.Tap("Facebook");
+            app.WaitFor(s => s.Contains("GalleryPage") && s.Contains("Kvízest") && !s.Contains("BELÉPÉS"), "signed-in gallery");
+        }
+
+        private static void OpenShowFunction(AppSession app, string function)
+        {
+            app.WaitFor("Kvízest");
+            app.Tap("Esti Show");
+            app.WaitFor("Élő rádió");
+            app.Tap(function);
+        }
+
+        /// <summary>
+        /// The number of the n-th control printed after the line that holds the text.
+        /// </summary>
+        private static int ControlAfter(AppSession app, string text, int n)
+        {
+            var screen = app.WaitFor(text);
+            var lines = screen.Split('\n');
+            int start = Array.FindIndex(lines, l => l.Contains(text));
+            var control = lines.Skip(start + 1).Select(l => Regex.Match(l, @"^\[(\d+)\]")).Where(m => m.Success).ElementAt(n - 1);
+            return int.Parse(control.Groups[1].Value);
+        }
+    }
+}
