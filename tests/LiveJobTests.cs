@@ -153,3 +153,27 @@ namespace SELDENOR.Mobile.Tests
         }
     }
 }
+
+namespace SELDENOR.Mobile.Tests
+{
+    /// <summary>
+    /// Rules the live jobs rest on.
+    /// </summary>
+    public class LiveRulesTests
+    {
+        [Fact]
+        public void ATimerWhoseIntervalChangesWhileRunningKeepsItsPace()
+        {
+            // The clicker and quiz-statistics polls pick a new interval after every request.
+            using var timer = new SELDENOR.Mobile.Core.Utils.Timer { Interval = TimeSpan.FromMilliseconds(300) };
+            int ticks = 0;
+            timer.Tick += (s, e) => Interlocked.Increment(ref ticks);
+            timer.Start();
+            for (int i = 0; i < 5; i++) { timer.Interval = TimeSpan.FromMilliseconds(300); }
+            Thread.Sleep(1000);
+            timer.Stop();
+
+            Assert.InRange(ticks, 1, 4);
+        }
+    }
+}
