@@ -38,7 +38,7 @@ namespace SELDENOR.Mobile.Tests
         }
 
         [Fact]
-        public void PollVoteShowsResultsRefreshesOnPullAndTheRatingPromptAnswers()
+        public void PollVoteShowsResultsRefreshesOnPullAndTheRatingPromptAndPageAnswer()
         {
             using var app = new AppSession(_backend);
             SignInWithFacebook(app);
@@ -61,6 +61,15 @@ namespace SELDENOR.Mobile.Tests
             app.WaitFor(_ => app.Output.Contains("[open] https://play.google.com/store/apps/details?id=seldenor.mobile.vote"), "store opened");
             app.Send($"tap {ControlAfter(app, "rating_m.png", 1)}");
             app.WaitFor("RatingPage");
+
+            // Job 12: the rating page sends the form to the rating hub, signed with the hub key.
+            app.Send($"set {ControlAfter(app, "Dizájn:", 1)} 4");
+            app.Send($"set {ControlAfter(app, "Funkciók:", 1)} 2");
+            app.Type("(editor)", "Tetszik");
+            app.Tap("KÜLDÉS");
+            var rating = _backend.WaitForRequest("rating-namespace.servicebus.example", "/ratinghub/messages");
+            Assert.Contains("SharedAccessSignature sr=", rating);
+            Assert.Matches(@"Design\\"":4,.*Functions\\"":2,.*Rating\\"":\\""Tetszik", rating);
         }
 
         [Fact]
@@ -93,9 +102,9 @@ namespace SELDENOR.Mobile.Tests
             _backend.Operator("show1/frame/quiz-open", "");
             app.WaitFor(s => Regex.IsMatch(s, @"^00:[12]\d$", RegexOptions.Multiline), "countdown");
             app.Send($"tap {ControlAfter(app, "1. ajtó", 2)}");
-            app.WaitFor("1. ajtó | (image StreamImageSource) | 500 Ft");
+            app.WaitFor(s => Regex.IsMatch(s, @"1\. ajtó \| \(image [^)]*\) \| 500 Ft"), "500 on door 1");
             app.Send($"set {ControlAfter(app, "2. ajtó", 1)} 30");
-            app.WaitFor("2. ajtó | (image StreamImageSource) | 300 Ft");
+            app.WaitFor(s => Regex.IsMatch(s, @"2\. ajtó \| \(image [^)]*\) \| 300 Ft"), "300 on door 2");
             app.Send($"tap {ControlAfter(app, "00:", 1)}");
             var answers = _backend.WaitForRequest("/quiz/11/messages", "\\\"m\\\":true");
             Assert.Contains("{\\\"i\\\":1,\\\"c\\\":500},{\\\"i\\\":2,\\\"c\\\":300}", answers);

@@ -275,12 +275,6 @@ namespace SELDENOR.Mobile.Core.Services
                         var appStartConfigUrlindex = random.Next(0, Constants.StartConfigURLs.Length);
                         startConfigUrl = string.Format(Constants.StartConfigURLs[appStartConfigUrlindex], appID, AppStartRepository.IsQAMode ? "qa" : "production");
                         startConfig = await GetJsonObject<AppSettings>(startConfigUrl);
-                        // The dictionary is filled in locally (InterstitialViewModel), so a config
-                        // fetched again keeps the one the previous copy had.
-                        if (startConfig != null && startConfig.AppDictionary == null && _appStartSettings.TryGetValue(appID, out var previous))
-                        {
-                            startConfig.AppDictionary = previous?.AppDictionary;
-                        }
                         _appStartSettings[appID] = startConfig;
                     }
                 }
