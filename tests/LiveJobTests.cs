@@ -85,6 +85,12 @@ namespace SELDENOR.Mobile.Tests
 
             app.Send($"tap {ControlAfter(app, "Üdvözlünk az élő adásban!", 1)}");
             app.WaitFor(_ => Regex.IsMatch(app.Output, @"\[share\] [1-9]\d* bytes #show1\b"), "shared image");
+            foreach (var (frame, shown) in new[] { ("message", "Hamarosan kezdődik a következő forduló."), ("quote", "Kovács Anna"),
+                ("fullpage-image", "media/fullpage"), ("video", "media/video-poster"), ("web", "(web) https://cdn.example/web/live.html") })
+            {
+                _backend.Operator($"show1/frame/{frame}", "");
+                app.WaitFor(shown);
+            }
 
             _backend.Operator("show1/frame/vote-open-yesno", "");
             app.Tap("Igen");
