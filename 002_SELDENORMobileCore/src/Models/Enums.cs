@@ -34,7 +34,7 @@ namespace SELDENOR.Mobile.Core.Models.Gallery
 
 namespace SELDENOR.Mobile.Core.Models.Hierarchical
 {
-    public enum LayoutType { Default, DefaultOnlyTitle, FullWidthImage, FullWidthImageCard }
+    public enum LayoutType { Default, FullWidthImage, FullWidthImageCard }
 }
 
 namespace SELDENOR.Mobile.Core.Models.SignalR
