@@ -1,6 +1,6 @@
 namespace SELDENOR.Mobile.Core.Models
 {
-    public enum DeviceIdiom { Unknown, Phone, Tablet, Desktop, TV, Watch, Unsopported }
+    public enum DeviceIdiom { Unknown, Phone, Tablet, Desktop, Unsopported }
 
     public enum DevicePlatform { Unknown, iOS, Android, WinPhone, Windows }
 
