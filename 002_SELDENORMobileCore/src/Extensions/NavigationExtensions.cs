@@ -25,7 +25,11 @@ namespace SELDENOR.Mobile.Core.Extensions
             if (parts == null || parts.Length != 2) { return; }
 
             programViewModel.App = programViewModel.App ?? new MobileApplication { AppID = parts[0] };
-            await programViewModel.LoadConfigAsync(parts[0]);
+            if (programViewModel.ProgramGalleryConfig == null)
+            {
+                // A loaded show keeps its audio functions; loading again would replace them.
+                await programViewModel.LoadConfigAsync(parts[0]);
+            }
 
             var function = programViewModel.ProgramGalleryConfig?.Functions?.FirstOrDefault(f =>
                 f.ApplicationFunctionId.ToString() == parts[1] || string.Equals(f.FunctionID, parts[1], StringComparison.OrdinalIgnoreCase));
