@@ -326,9 +326,10 @@ namespace SELDENOR.Mobile.Vote.Helpers
             var validityTimes = new Dictionary<uint, TimeSpan>(GetSettingsValue<Dictionary<uint, TimeSpan>>("QuizValidities"));
 
             var now = DateTime.Now;
-            // Removes the current time's milliseconds before subtracting. For example, now
-            // 12:00:05.750 with expiration 12:01:00 stores about 55 s rather than 54.25 s.
-            validityTimes[id] = expirationValue - (now.AddMilliseconds(-now.Millisecond)); //Round up to seconds
+            // Removes the current time's fraction of a second (down to the tick, as the token's
+            // own validity does) before subtracting. For example, now 12:00:05.750 with
+            // expiration 12:01:00 stores 55 s rather than 54.25 s.
+            validityTimes[id] = expirationValue - now.AddTicks(-(now.Ticks % TimeSpan.TicksPerSecond)); //Round up to seconds
 
             SaveSettingsValue("QuizValidities", validityTimes);
         }
