@@ -92,6 +92,13 @@ namespace SELDENOR.Mobile.Tests
                 app.WaitFor(shown);
             }
 
+            _backend.Operator("show1/frame/vote-open-score", "");
+            app.WaitFor("(slider) 5 [1..10]");
+            app.Set("(slider)", "8");
+            app.WaitFor("(slider) 8 [1..10]");
+            app.Tap("Pontszám elküldése");
+            _backend.WaitForRequest("/vote/", "\\\"v\\\":1104", "\\\"a\\\":[8]");
+
             _backend.Operator("show1/frame/vote-open-yesno", "");
             app.Tap("Igen");
             _backend.WaitForRequest("/vote/", "\\\"v\\\":1103", "\\\"a\\\":[2]");

@@ -18,7 +18,11 @@ namespace SELDENOR.Mobile.Vote.Controls
         public static readonly BindableProperty DesignConfigProperty = BindableProperty.Create(nameof(DesignConfig), typeof(DesignConfig), typeof(VoteControl));
         public static readonly BindableProperty SelectedAnswersProperty = BindableProperty.Create(nameof(SelectedAnswers), typeof(IEnumerable), typeof(VoteControl), defaultBindingMode: BindingMode.TwoWay,
             propertyChanged: (bindable, oldValue, newValue) => ((VoteControl)bindable).UpdateSelection());
-        public static readonly BindableProperty ScoreValueProperty = BindableProperty.Create(nameof(ScoreValue), typeof(uint), typeof(VoteControl), 0u, BindingMode.TwoWay);
+        // The score stays in the slider's range, as the slider keeps its own value, so the two never
+        // push different values back and forth (while a vote's range is not set, or the content is
+        // being removed).
+        public static readonly BindableProperty ScoreValueProperty = BindableProperty.Create(nameof(ScoreValue), typeof(uint), typeof(VoteControl), 0u, BindingMode.TwoWay,
+            coerceValue: (bindable, value) => ((VoteControl)bindable).ScoreSlider is Slider slider ? (uint)System.Math.Clamp((uint)value, slider.Minimum, slider.Maximum) : value);
         public static readonly BindableProperty AppDictionaryProperty = BindableProperty.Create(nameof(AppDictionary), typeof(AppDictionary), typeof(VoteControl));
         public static readonly BindableProperty SelectedScrollAnswer1Property = BindableProperty.Create(nameof(SelectedScrollAnswer1), typeof(Answer), typeof(VoteControl), defaultBindingMode: BindingMode.TwoWay);
         public static readonly BindableProperty SelectedScrollAnswer2Property = BindableProperty.Create(nameof(SelectedScrollAnswer2), typeof(Answer), typeof(VoteControl), defaultBindingMode: BindingMode.TwoWay);
