@@ -117,16 +117,18 @@ namespace SELDENOR.Mobile.Tests
             app.Send($"tap {ControlAfter(app, "1. ajtó", 2)}");
             app.WaitFor(s => Regex.IsMatch(s, @"1\. ajtó \| \(image [^)]*\) \| 500 Ft"), "500 on door 1");
             app.Send($"set {ControlAfter(app, "2. ajtó", 1)} 30");
-            app.WaitFor(s => Regex.IsMatch(s, @"2\. ajtó \| \(image [^)]*\) \| 300 Ft"), "300 on door 2");
+            app.WaitFor(s => Regex.IsMatch(s, @"2\. ajtó \| \(image [^)]*\) \| 300 Ft") && Regex.IsMatch(s, @"^200 Ft\s*$", RegexOptions.Multiline), "300 on door 2, 200 left");
+            app.Send($"tap {ControlAfter(app, "3. ajtó", 2)}");
+            app.WaitFor(s => Regex.IsMatch(s, @"3\. ajtó \| \(image [^)]*\) \| 200 Ft") && Regex.IsMatch(s, @"^0 Ft\s*$", RegexOptions.Multiline), "the rest on door 3");
             app.Send($"tap {ControlAfter(app, "00:", 1)}");
             var answers = _backend.WaitForRequest("/quiz/11/messages", "\\\"m\\\":true");
-            Assert.Contains("{\\\"i\\\":1,\\\"c\\\":500},{\\\"i\\\":2,\\\"c\\\":300}", answers);
+            Assert.Contains("{\\\"i\\\":1,\\\"c\\\":500},{\\\"i\\\":2,\\\"c\\\":300},{\\\"i\\\":3,\\\"c\\\":200}", answers);
             Assert.DoesNotContain("\\\"t\\\":\\\"-", answers);
             app.WaitFor("Statisztika");
             _backend.WaitForRequest("/api/quizstatistics?gameId=1&quizId=11");
 
             _backend.Operator("show1/frame/quiz-result", "");
-            app.WaitFor(s => Regex.IsMatch(s, @"^500 Ft\s*$", RegexOptions.Multiline) && !s.Contains("300 Ft"), "credit without the wrong door's stake");
+            app.WaitFor(s => Regex.IsMatch(s, @"^700 Ft\s*$", RegexOptions.Multiline) && !s.Contains("300 Ft"), "credit without the wrong door's stake");
 
             app.Send("back");
             _backend.WaitForRequest("/signalr/show1/abort");

@@ -1011,9 +1011,8 @@ namespace SELDENOR.Mobile.Core.ViewModels
                 {
                     if (QuizData.AvailableCredit != null)
                     {
-                        // Subtracts the quiz's credit cap from the credit left in the game. This
-                        // is uint arithmetic, so a cap larger than the balance wraps around
-                        // outside a checked context.
+                        // The credit not placed on a door (the quiz's available credit) is
+                        // taken off the game's credit, which keeps the stakes.
                         Settings.SetAvailableCreditByGame(QuizData.GameId, AvailableQuizCredit.Value - QuizData.AvailableCredit.Value);
                     }
                 }

@@ -64,12 +64,15 @@ namespace SELDENOR.Mobile.Vote.Controls
 
         /// <summary>
         /// Stakes are shares of the credit the player has in the game, as in the standalone game:
-        /// a door tap is capped by the quiz's available credit, a slider by each answer's maximum.
+        /// while the quiz is open, the quiz's available credit is the rest not yet placed on a door,
+        /// which caps a door tap and a slider.
         /// </summary>
         private void SetStakeLimits()
         {
             if (Data != null)
-                Data.AvailableCredit = AvailableCredit;
+                Data.AvailableCredit = Data.IsQuizOpen && AvailableCredit != null
+                    ? (uint)Math.Max(0L, AvailableCredit.Value - (Answers ?? Enumerable.Empty<Answer>()).Sum(a => (long)a.Credit))
+                    : AvailableCredit;
             foreach (var answer in Answers ?? Enumerable.Empty<Answer>())
                 answer.AnswerMaxCredit = AvailableCredit ?? 0;
         }
@@ -114,12 +117,17 @@ namespace SELDENOR.Mobile.Vote.Controls
 
         /// <summary>
         /// CreditPercentValue is read-only, so the slider sets the stake here: its percent of the
-        /// answer's maximum credit.
+        /// answer's maximum credit, at most what is still unplaced. Every stake change (slider or
+        /// door tap) leaves the unplaced rest as the quiz's available credit.
         /// </summary>
         void Handle_ValueChanged(object sender, ValueChangedEventArgs e)
         {
-            if ((sender as BindableObject)?.BindingContext is Answer answer)
-                answer.Credit = (uint)Math.Round(e.NewValue / 100 * answer.AnswerMaxCredit);
+            if ((sender as BindableObject)?.BindingContext is Answer answer && Data != null)
+            {
+                if (e.NewValue != answer.CreditPercentValue)
+                    answer.Credit = (uint)Math.Min(Math.Round(e.NewValue / 100 * answer.AnswerMaxCredit), answer.Credit + (Data.AvailableCredit ?? 0));
+                SetStakeLimits();
+            }
         }
     }
 }
