@@ -104,7 +104,7 @@ namespace SELDENOR.Mobile.Tests
             app.Tap("PUSH ÜZENETEK");
             app.WaitFor("[5] (switch) on");
             app.Send("set 5 off");   // Kvízest
-            app.Send("set 1 off");   // global: unsubscribes, nothing sent
+            app.Send("set 1 off");   // global: deletes the installation
             app.Send("back");
             app.Tap("PUSH ÜZENETEK");
             app.WaitFor("[1] (switch) off");
@@ -113,6 +113,7 @@ namespace SELDENOR.Mobile.Tests
 
             var put = WaitForLogEntry(e => e.Method == "PUT" && e.Tags.SequenceEqual(new[] { "version:1.0.0", "app:tv2live", "app:show1" }));
             Assert.DoesNotContain(LogEntries(), e => e.Method == "PUT" && !e.Tags.Contains("app:tv2live"));
+            Assert.StartsWith("SharedAccessSignature sr=", WaitForLogEntry(e => e.Method == "DELETE" && e.Path == put.Path).Authorization);
 
             // The notification hub's SAS: HMAC-SHA256 of the lower-cased encoded address and the expiry.
             var sas = Regex.Match(put.Authorization, @"^SharedAccessSignature sr=([^&]+)&sig=([^&]+)&se=(\d+)&skn=(.+)$");

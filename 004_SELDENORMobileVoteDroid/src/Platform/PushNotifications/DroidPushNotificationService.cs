@@ -48,6 +48,7 @@ namespace SELDENOR.Mobile.Vote.Droid.Platform.PushNotifications
         {
             try
             {
+                DeleteInstallationAsync();
                 Log.Info("MainActivity", $"UnRegistering...");
 
             }
