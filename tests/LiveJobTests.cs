@@ -65,6 +65,7 @@ namespace SELDENOR.Mobile.Tests
             // Job 12: the rating page sends the form to the rating hub, signed with the hub key.
             app.Send($"set {ControlAfter(app, "Dizájn:", 1)} 4");
             app.Send($"set {ControlAfter(app, "Funkciók:", 1)} 2");
+            app.WaitFor(s => s.Contains("Dizájn: 4") && s.Contains("Funkciók: 2"), "labels following their sliders");
             app.Type("(editor)", "Tetszik");
             app.Tap("KÜLDÉS");
             var rating = _backend.WaitForRequest("rating-namespace.servicebus.example", "/ratinghub/messages");
