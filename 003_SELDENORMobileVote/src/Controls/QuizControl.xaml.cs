@@ -69,11 +69,12 @@ namespace SELDENOR.Mobile.Vote.Controls
         /// </summary>
         private void SetStakeLimits()
         {
+            var answers = Answers ?? Enumerable.Empty<Answer>();
             if (Data != null)
                 Data.AvailableCredit = Data.IsQuizOpen && AvailableCredit != null
-                    ? (uint)Math.Max(0L, AvailableCredit.Value - (Answers ?? Enumerable.Empty<Answer>()).Sum(a => (long)a.Credit))
+                    ? (uint)Math.Max(0L, AvailableCredit.Value - answers.Sum(a => (long)a.Credit))
                     : AvailableCredit;
-            foreach (var answer in Answers ?? Enumerable.Empty<Answer>())
+            foreach (var answer in answers)
                 answer.AnswerMaxCredit = AvailableCredit ?? 0;
         }
         #endregion
