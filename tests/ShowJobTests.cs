@@ -74,7 +74,8 @@ namespace SELDENOR.Mobile.Tests
             BackTo(app, "GalleryPage");
 
             app.Tap("Előzetes");
-            WaitForOutput(app, "[video] play https://cdn.example/media/clip.mp4");
+            app.WaitFor("=== VideoActivity");
+            Assert.Contains("[video] play https://cdn.example/media/clip.mp4", app.Output);
             BackTo(app, "GalleryPage");
 
             app.Tap("Weboldalunk");
