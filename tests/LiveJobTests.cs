@@ -99,6 +99,15 @@ namespace SELDENOR.Mobile.Tests
             app.WaitFor("(slider) 8 [1..10]");
             app.Tap("Pontszám elküldése");
             _backend.WaitForRequest("/vote/", "\\\"v\\\":1104", "\\\"a\\\":[8]");
+            app.WaitFor(s => s.Contains("Pontszám | ") && s.Contains("(slider) 8 [1..10]"), "the score voted beside the results");
+
+            _backend.Operator("show1/frame/vote-open-scorebuttons", "");
+            app.WaitFor("(picker) : 1 [1 | 2 | 3 | 4 | 5]");
+            app.Set("(picker)", "2");
+            app.WaitFor("(picker) : 3 [");
+            app.Tap("Pontszám elküldése");
+            _backend.WaitForRequest("/vote/", "\\\"v\\\":1105", "\\\"a\\\":[3]");
+            app.WaitFor(s => s.Contains("Pontszám | ") && s.Contains("(picker) : 3 ["), "the score button voted beside the results");
 
             _backend.Operator("show1/frame/vote-open-yesno", "");
             app.Tap("Igen");

@@ -12,7 +12,7 @@ namespace SELDENOR.Mobile.Vote.Controls
     public partial class VoteControl : ContentView
     {
         public static readonly BindableProperty VoteDataProperty = BindableProperty.Create(nameof(VoteData), typeof(VoteFrameData), typeof(VoteControl),
-            propertyChanged: (bindable, oldValue, newValue) => { ((VoteControl)bindable)._cells.Clear(); ((VoteControl)bindable).SetScoreRange((VoteFrameData)oldValue, (VoteFrameData)newValue); });
+            propertyChanged: (bindable, oldValue, newValue) => { ((VoteControl)bindable)._cells.Clear(); ((VoteControl)bindable).SetScoreRange((VoteFrameData)newValue); });
         public static readonly BindableProperty AnswerSelectedCommandProperty = BindableProperty.Create(nameof(AnswerSelectedCommand), typeof(ICommand), typeof(VoteControl));
         public static readonly BindableProperty CheckInCommandProperty = BindableProperty.Create(nameof(CheckInCommand), typeof(ICommand), typeof(VoteControl));
         public static readonly BindableProperty DesignConfigProperty = BindableProperty.Create(nameof(DesignConfig), typeof(DesignConfig), typeof(VoteControl));
@@ -22,12 +22,15 @@ namespace SELDENOR.Mobile.Vote.Controls
         // push different values back and forth (while a vote's range is not set, or the content is
         // being removed).
         public static readonly BindableProperty ScoreValueProperty = BindableProperty.Create(nameof(ScoreValue), typeof(uint), typeof(VoteControl), 0u, BindingMode.TwoWay,
-            coerceValue: (bindable, value) => ((VoteControl)bindable).ScoreSlider is Slider slider ? (uint)System.Math.Clamp((uint)value, slider.Minimum, slider.Maximum) : value);
+            propertyChanged: (bindable, oldValue, newValue) => ((VoteControl)bindable).SelectScoreButton(),
+            coerceValue: (bindable, value) => ((VoteControl)bindable)._isSettingScoreRange ? ((VoteControl)bindable).ScoreValue
+                : ((VoteControl)bindable).ScoreSlider is Slider slider ? (uint)System.Math.Clamp((uint)value, slider.Minimum, slider.Maximum) : value);
         public static readonly BindableProperty AppDictionaryProperty = BindableProperty.Create(nameof(AppDictionary), typeof(AppDictionary), typeof(VoteControl));
         public static readonly BindableProperty SelectedScrollAnswer1Property = BindableProperty.Create(nameof(SelectedScrollAnswer1), typeof(Answer), typeof(VoteControl), defaultBindingMode: BindingMode.TwoWay);
         public static readonly BindableProperty SelectedScrollAnswer2Property = BindableProperty.Create(nameof(SelectedScrollAnswer2), typeof(Answer), typeof(VoteControl), defaultBindingMode: BindingMode.TwoWay);
 
         private readonly List<SelectableListViewCell> _cells = new List<SelectableListViewCell>();
+        private bool _isSettingScoreRange;
 
         public VoteFrameData VoteData
         {
@@ -130,12 +133,14 @@ namespace SELDENOR.Mobile.Vote.Controls
         /// <summary>
         /// The slider takes the vote's score range only when it is one (a slider's maximum must stay
         /// above its minimum), in the order that keeps it valid at every step. A new vote starts at
-        /// its default score, as the view model sets it, not at the value the new range clamped.
+        /// its default score and a vote made shows its score, as the view model sets them, so the
+        /// value the slider or the score buttons clamp to meanwhile is not taken as the score.
         /// </summary>
-        private void SetScoreRange(VoteFrameData oldVoteData, VoteFrameData voteData)
+        private void SetScoreRange(VoteFrameData voteData)
         {
             if (voteData == null || voteData.MaxScore <= voteData.MinScore)
                 return;
+            _isSettingScoreRange = true;
             if (voteData.MinScore < ScoreSlider.Maximum)
             {
                 ScoreSlider.Minimum = voteData.MinScore;
@@ -146,8 +151,25 @@ namespace SELDENOR.Mobile.Vote.Controls
                 ScoreSlider.Maximum = voteData.MaxScore;
                 ScoreSlider.Minimum = voteData.MinScore;
             }
-            if (oldVoteData?.VoteID != voteData.VoteID)
-                ScoreSlider.Value = voteData.DefaultScore ?? voteData.MinScore;
+            ScoreButtonsPicker.ItemsSource = voteData.ScoreButtons;
+            _isSettingScoreRange = false;
+            SelectScoreButton();
+        }
+
+        /// <summary>
+        /// The score buttons are numbers, the score is unsigned, so the picker is kept in step here
+        /// rather than by a binding, which would never find the score among the buttons.
+        /// </summary>
+        private void SelectScoreButton()
+        {
+            if (ScoreButtonsPicker != null)
+                ScoreButtonsPicker.SelectedItem = (int)ScoreValue;
+        }
+
+        private void OnScoreButtonSelected(object sender, System.EventArgs e)
+        {
+            if (ScoreButtonsPicker.SelectedItem is int score)
+                ScoreValue = (uint)score;
         }
 
         private void UpdateSelection()
