@@ -144,6 +144,25 @@ namespace SELDENOR.Mobile.Tests
             _backend.WaitForRequest("/signalr/show1/abort");
         }
 
+        [Fact]
+        public void PollPageOpenedAgainShowsTheScoreVoted()
+        {
+            _backend.Operator("data/show2/poll.json", "{\"z\":1,\"t\":0,\"v\":2104,\"s\":4,\"q\":{\"m\":\"Hány pontot adsz?\"},\"l\":1,"
+                + "\"a\":[{\"i\":1,\"m\":\"Pontszám\",\"c\":0}],\"c\":3,\"n\":1,\"x\":10,\"d\":5}");
+            using var app = new AppSession(_backend);
+            SignInWithFacebook(app);
+            OpenShowFunction(app, "Szavazás", "Kvízest");
+
+            app.Set("(slider) 5 [1..10]", "8");
+            app.WaitFor(s => s.Contains("(slider) 8 [1..10]") && s.Contains("| Szavazok") && !s.Contains("Szavazok (disabled)"), "send enabled");
+            app.Tap("Szavazok");
+            _backend.WaitForRequest("/vote/", "\\\"v\\\":2104", "\\\"a\\\":[8]");
+            app.WaitFor("Pontszám | ");
+            app.Send("back");
+            app.Tap("Szavazás");
+            app.WaitFor(s => s.StartsWith("=== PollPage") && s.Contains("Pontszám | ") && s.Contains("(slider) 8 [1..10]"), "the score voted on the poll opened again");
+        }
+
         private void Wait(Func<bool> condition, string what)
         {
             var deadline = DateTime.UtcNow.AddSeconds(30);
@@ -166,10 +185,10 @@ namespace SELDENOR.Mobile.Tests
             app.WaitFor(s => s.Contains("GalleryPage") && s.Contains("Kvízest") && !s.Contains("BELÉPÉS"), "signed-in gallery");
         }
 
-        private static void OpenShowFunction(AppSession app, string function)
+        private static void OpenShowFunction(AppSession app, string function, string show = "Esti Show")
         {
             app.WaitFor("Kvízest");
-            app.Tap("Esti Show");
+            app.Tap(show);
             app.WaitFor("Élő rádió");
             app.Tap(function);
         }
