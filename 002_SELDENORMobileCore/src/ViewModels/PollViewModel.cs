@@ -340,7 +340,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
 
                     // We don't want to reset this if we are transitioning from open to alarm, but remain on the page,
                     // nor once the user has voted: GetResultsForVote shows the score voted.
-                    if (!isTransitioningFromOpenToAlarm && _settings.GetAppVotesById(_voteData.VoteID) == null)
+                    if (!isTransitioningFromOpenToAlarm && !IsVoteSuccess)
                     {
                         ScoreValue = (uint)(_voteData.DefaultScore ?? _voteData.MinScore);
                     }
