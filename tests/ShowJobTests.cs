@@ -118,6 +118,26 @@ namespace SELDENOR.Mobile.Tests
             app.WaitFor("Élő rádió | (image https://cdn.example/media/play_m.png)");
         }
 
+        [Fact]
+        public void AnAudioFunctionWithoutAStreamLeavesTheShowPageWorking()
+        {
+            var original = File.ReadAllText(DataFile("show1/gallery.json"));
+            try
+            {
+                _backend.Operator("data/show1/gallery.json", original.Replace("\"https://cdn.example/media/stream.mp3\"", "\"\""));
+                using var app = new AppSession(_backend);
+                app.WaitFor("GalleryPage");
+                app.Tap("Esti Show");
+                app.Tap("Élő rádió");
+                BackTo(app, "GalleryPage");
+                Assert.DoesNotContain("[crash]", app.Output);
+            }
+            finally
+            {
+                _backend.Operator("data/show1/gallery.json", original);
+            }
+        }
+
         private static string Raised(string config, string field)
         {
             var raised = config.Replace($"\"{field}\": \"1.0\"", $"\"{field}\": \"2.0\"");

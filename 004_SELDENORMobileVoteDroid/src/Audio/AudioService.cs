@@ -5,8 +5,8 @@ using SELDENOR.Mobile.Core.Interfaces;
 namespace SELDENOR.Mobile.Vote.Droid.Audio
 {
     /// <summary>
-    /// Wraps one MediaPlayer at a time. Each SetDataSource call creates a new player and stores it
-    /// in the player field.
+    /// Wraps one MediaPlayer at a time. Each SetDataSource call releases the previous player, creates
+    /// a new one and stores it in the player field.
     /// </summary>
     public class AudioService : IAudioService
     {
@@ -33,16 +33,18 @@ namespace SELDENOR.Mobile.Vote.Droid.Audio
             {
                 player.Stop();
                 player.Release();
+                player = null;
             }
         }
 
         /// <summary>
         /// Because this is async void, callers cannot await it, and exceptions after the first
         /// await are not returned to them. Failures from setting the source are only logged, and
-        /// preparation is still started.
+        /// the player is then not prepared.
         /// </summary>
         public async void SetDataSource(string path)
         {
+            player?.Release();
             player = new MediaPlayer();
             player.Reset();
             player.SetAudioStreamType(Stream.Music);
@@ -53,14 +55,17 @@ namespace SELDENOR.Mobile.Vote.Droid.Audio
             catch (Java.Lang.IllegalArgumentException e)
             {
                 Console.WriteLine("Error: " + e.Message);
+                return;
             }
             catch (Java.Lang.IllegalStateException e)
             {
                 Console.WriteLine("Error: " + e.Message);
+                return;
             }
             catch (Java.IO.IOException e)
             {
                 Console.WriteLine("Error: " + e.Message);
+                return;
             }
             // On a playback error the player is stopped and released.
             player.Error += (sender, args) => 
