@@ -166,8 +166,8 @@ namespace SELDENOR.Mobile.Tests
                 Assert.Contains("[firebase] screen GalleryPage", output);
                 Assert.Contains("[appcenter] event Screen {name=GalleryPage}", output);
                 Assert.Contains("[gemius] FullPageview https://gahu.hit.gemius.pl typology=GalleryPage", output);
-                Assert.Contains("[firebase] event GallerySelected", output);
-                Assert.Contains("[appcenter] event Event", output);
+                Assert.Contains("[firebase] event GallerySelected {param0=UX [Android, Phone], param1=Név: Weboldalunk - Típus: browser, param2=0}", output);
+                Assert.Contains("[appcenter] event Event {param0=UX [Android, Phone], param1=Név: Weboldalunk - Típus: browser, param2=0}", output);
             }
             finally
             {

@@ -161,8 +161,8 @@ namespace SELDENOR.Mobile.Vote.Droid.Analytics
         }
 
         /// <summary>
-        /// Every value goes under the same "param" key, so each one overwrites the previous. For
-        /// (category, label, 5) the bundle ends with param = "5". A null value throws in ToString.
+        /// Each value goes under "param" and its place, so (category, label, 5) gives param0 =
+        /// category, param1 = label and param2 = "5". A null value throws in ToString.
         /// </summary>
         private Android.OS.Bundle CreateBundleParameters(params object[] parameters)
         {
@@ -170,14 +170,14 @@ namespace SELDENOR.Mobile.Vote.Droid.Analytics
 
             foreach (var parameter in parameters)
             {
-                bundle.PutString("param", parameter.ToString());
+                bundle.PutString("param" + bundle.KeySet().Count, parameter.ToString());
             }
 
             return bundle;
         }
 
         /// <summary>
-        /// Same single "param" key as the Firebase bundle: only the last value survives.
+        /// Same "param" keys by place as the Firebase bundle.
         /// </summary>
         private IDictionary <string, string> CreateStringBundleParameters(params object[] parameters)
         {
@@ -185,7 +185,7 @@ namespace SELDENOR.Mobile.Vote.Droid.Analytics
 
             foreach (var parameter in parameters)
             {
-                bundle["param"] = parameter.ToString();
+                bundle["param" + bundle.Count] = parameter.ToString();
             }
 
             return bundle;
