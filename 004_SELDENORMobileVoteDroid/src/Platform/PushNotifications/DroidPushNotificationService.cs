@@ -32,7 +32,7 @@ namespace SELDENOR.Mobile.Vote.Droid.Platform.PushNotifications
                 string pnsHandle = FirebaseInstanceId.Instance.Token;
                 ISharedPreferences sharedPreferences = Android.App.Application.Context.GetSharedPreferences("SELDENOR.Vote", FileCreationMode.Private);
                 
-                CreateOrUpdateInstallationAsync(pnsHandle, tags.ToArray());
+                CreateOrUpdateInstallationAsync(pnsHandle, tags?.ToArray() ?? new string[0]);
                 Log.Info("MainActivity", $"Registering...");
 
             }
