@@ -48,7 +48,8 @@ namespace SELDENOR.Mobile.Vote.Droid.Platform.PushNotifications
 				}
 			}
 
-			string text = remoteMessage.Data["message"];
+			string text = null;
+			remoteMessage?.Data?.TryGetValue("message", out text);
 			if (!string.IsNullOrEmpty(text))
 			{
 				this.CreateNotification("SELDENOR Live", text);
@@ -65,7 +66,7 @@ namespace SELDENOR.Mobile.Vote.Droid.Platform.PushNotifications
 			var intent = new Intent(Android.App.Application.Context, typeof(MainActivity));
 			intent.PutExtra("TV2LivePushText", text);
 
-            var pendingIntent = PendingIntent.GetActivity(Android.App.Application.Context, 0, intent, PendingIntentFlags.OneShot);
+            var pendingIntent = PendingIntent.GetActivity(Android.App.Application.Context, DateTime.Now.Ticks.GetHashCode(), intent, PendingIntentFlags.OneShot | PendingIntentFlags.Immutable);
 
 				var notificationManager = Android.App.Application.Context.GetSystemService(Android.App.Application.NotificationService) as NotificationManager;
 				var builder = new NotificationCompat.Builder(Android.App.Application.Context, DefaultChannel)
