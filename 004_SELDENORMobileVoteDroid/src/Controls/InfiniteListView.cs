@@ -165,19 +165,24 @@ namespace SELDENOR.Mobile.Vote.Droid.Controls
         {
             var scrollEventTimer = new System.Timers.Timer();
             scrollEventTimer.Interval = 500;
-            // Timer events run off the UI thread, so these handlers and SmoothScrollBy are called
-            // from a pool thread.
+            // Timer events run off the UI thread, so the listeners and SmoothScrollBy are posted to
+            // it; a listener is removed before it is added, so overlapping scrolls attach it once.
             scrollEventTimer.Elapsed += (object o, ElapsedEventArgs e) => 
             {
                 scrollEventTimer.Stop();
-                this.Scroll += OnScroll;
-                this.ScrollStateChanged += OnScrollStateChange;
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+                {
+                    this.Scroll -= OnScroll;
+                    this.Scroll += OnScroll;
+                    this.ScrollStateChanged -= OnScrollStateChange;
+                    this.ScrollStateChanged += OnScrollStateChange;
+                });
             };
             var timer = new System.Timers.Timer();
             timer.Interval = 100;
             timer.Elapsed += (object o, ElapsedEventArgs e) => 
             {
-                SmoothScrollBy(distance, 300);
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(() => SmoothScrollBy(distance, 300));
                 timer.Stop();
                 scrollEventTimer.Start();
             };
