@@ -113,6 +113,13 @@ namespace SELDENOR.Mobile.Vote.Droid
             });
         }
 
+        protected override void OnDestroy()
+        {
+            AppDomain.CurrentDomain.UnhandledException -= CurrentDomain_UnhandledException;
+            TaskScheduler.UnobservedTaskException -= TaskScheduler_UnobservedTaskException;
+            base.OnDestroy();
+        }
+
         // Lets other code receive activity results without subclassing; raised after the base
         // handling.
         public event EventHandler<ActivityResultEventArgs> ActivityResult;

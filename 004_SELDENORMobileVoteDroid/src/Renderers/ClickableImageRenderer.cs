@@ -40,6 +40,7 @@ namespace SELDENOR.Mobile.Vote.Droid.Renderers
                     FillEnabled = true
                 };
 
+                Control.Touch -= OnControlTouch;
                 Control.Touch += OnControlTouch;
             }
         }

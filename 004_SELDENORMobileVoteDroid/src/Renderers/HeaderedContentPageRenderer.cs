@@ -58,6 +58,11 @@ namespace SELDENOR.Mobile.Vote.Droid.Renderers
 				navigationPage = Element.Parent as NavigationPage;    
             }
 
+			if (e.OldElement != null)
+			{
+				e.OldElement.Appearing -= OnElementAppearing;
+			}
+
 			// The header is refreshed each time the page appears, since several pages may share
 			// one navigation bar.
 			Element.Appearing += OnElementAppearing;
