@@ -125,14 +125,18 @@ namespace SELDENOR.Mobile.Tests
             var before = new Settings
             {
                 CurrentUser = new UserData { UserId = "u1", Provider = "Google", Is18 = true },
-                RatingDate = new DateTime(2024, 5, 1)
+                RatingDate = new DateTime(2024, 5, 1),
+                StandaloneGSDBModifiedAt = new DateTime(2024, 2, 1)
             };
+            before.SetQuizDatabaseModifiedAt("show1", new DateTime(2024, 1, 1));
 
             var after = new Settings();
 
             Assert.Equal("u1", after.CurrentUser.UserId);
             Assert.Equal("Google", after.CurrentUser.Provider);
             Assert.Equal(new DateTime(2024, 5, 1), after.RatingDate);
+            Assert.Equal(new DateTime(2024, 2, 1), after.StandaloneGSDBModifiedAt);
+            Assert.Equal(new DateTime(2024, 1, 1), after.GetQuizDatabaseModifiedAt("show1"));
             after.CurrentUser = null;
             Assert.Null(new Settings().CurrentUser);
         }

@@ -249,11 +249,11 @@ namespace SELDENOR.Mobile.Vote.Helpers
         {
             get
             {
-                return DateTime.TryParse(Preferences.Get("StandaloneGSDBModifiedAt", null), out DateTime result) ? result : (DateTime?)null;
+                return DateTime.TryParse(Preferences.Get("StandaloneGSDBModifiedAtDate", null), out DateTime result) ? result : (DateTime?)null;
             }
             set
             {
-                Preferences.Set("StandaloneGSDBModifiedAt", value.HasValue ? value.Value.ToString() : null);
+                Preferences.Set("StandaloneGSDBModifiedAtDate", value.HasValue ? value.Value.ToString() : null);
             }
         }
 
