@@ -65,6 +65,24 @@ namespace SELDENOR.Mobile.Tests
         }
 
         [Fact]
+        public void ConvertersTakeNoFrameNoOpacityAndADotFactorOnAHungarianPhone()
+        {
+            FormsTestPlatform.Init();
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("hu-HU");
+            try
+            {
+                Assert.Null(new SecondTypeToDataTemplateConverter().Convert(null, typeof(DataTemplate), null, null));
+                Assert.Equal(0, ((Color)new StringToColorConverter().Convert("#FF3366", typeof(Color), "0", null)).A);
+                Assert.Equal(150d, new GalleryItemWidthConverter().Convert(300d, typeof(double), "0.5", null));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void NavigationOpensTheConfiguredPageWithItsParameterAndGoesBack()
         {
             StartApp();

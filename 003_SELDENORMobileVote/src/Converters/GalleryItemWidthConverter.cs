@@ -16,9 +16,9 @@ namespace SELDENOR.Mobile.Vote.Converters
             if (Device.RuntimePlatform == "iOS")
                 return (double)value;
 
-            // The parameter is a factor parsed with the current culture. For example, 300 with
+            // The parameter is a factor parsed with the invariant culture. For example, 300 with
             // "0.5" gives 150.
-            if (parameter != null && double.TryParse(parameter.ToString(), out double result))
+            if (parameter != null && double.TryParse(parameter.ToString(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double result))
             {
                 return (double)value * result;
             }

@@ -15,7 +15,7 @@ namespace SELDENOR.Mobile.Vote.Converters
             DataTemplate result = null;
 
             // Values that are not a FrameType give null, so no template is applied.
-            if (value.GetType() != typeof(FrameType)) return null;
+            if (value?.GetType() != typeof(FrameType)) return null;
 
             switch ((FrameType)value)
             {

@@ -23,7 +23,7 @@ namespace SELDENOR.Mobile.Vote.Converters
                 {
                     // For example, 0.5 becomes 128, written as "80", which turns "#FF3366" into
                     // "#80FF3366".
-                    var hexValueAlpha = string.Format("{0:X}", System.Convert.ToInt32(decimalValue * 255));
+                    var hexValueAlpha = string.Format("{0:X2}", System.Convert.ToInt32(decimalValue * 255));
                     hexValue = $"#{hexValueAlpha}{hexValue.Substring(hexValue.Length - 6)}";
                 }
 
