@@ -18,7 +18,7 @@ namespace SELDENOR.Mobile.Vote.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            return value;
+            return !(bool)value;
         }
     }
 }
