@@ -105,8 +105,8 @@ namespace SELDENOR.Mobile.Vote.Controls
 					VerticalOptions = LayoutOptions.Center,
 					HorizontalOptions = LayoutOptions.FillAndExpand
 				};
-				// ProgressBar draws 0 to 1 as empty to full, so Result.Percent fills the bar only
-				// in that range. The label below shows the same value followed by "%".
+				// ProgressBar draws 0 to 1 as empty to full, so Result.Percent (0 to 100) is
+				// scaled to that range. The label below shows the percent followed by "%".
 				progressBar.SetBinding (ProgressBar.ProgressProperty, new Binding ("Result.Percent", converter: (IValueConverter)FindResource ("PercentToProgressConverter")));
 				progressBar.SetBinding (ProgressBar.ProgressColorProperty,
 					new Binding ("Result.AdditionalData", converter: stringToColorConverter));
