@@ -65,6 +65,24 @@ namespace SELDENOR.Mobile.Tests
         }
 
         [Fact]
+        public void ConvertersTakeNoFrameNoOpacityAndADotFactorOnAHungarianPhone()
+        {
+            FormsTestPlatform.Init();
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("hu-HU");
+            try
+            {
+                Assert.Null(new SecondTypeToDataTemplateConverter().Convert(null, typeof(DataTemplate), null, null));
+                Assert.Equal(0, ((Color)new StringToColorConverter().Convert("#FF3366", typeof(Color), "0", null)).A);
+                Assert.Equal(150d, new GalleryItemWidthConverter().Convert(300d, typeof(double), "0.5", null));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void NavigationOpensTheConfiguredPageWithItsParameterAndGoesBack()
         {
             StartApp();
@@ -125,14 +143,18 @@ namespace SELDENOR.Mobile.Tests
             var before = new Settings
             {
                 CurrentUser = new UserData { UserId = "u1", Provider = "Google", Is18 = true },
-                RatingDate = new DateTime(2024, 5, 1)
+                RatingDate = new DateTime(2024, 5, 1),
+                StandaloneGSDBModifiedAt = new DateTime(2024, 2, 1)
             };
+            before.SetQuizDatabaseModifiedAt("show1", new DateTime(2024, 1, 1));
 
             var after = new Settings();
 
             Assert.Equal("u1", after.CurrentUser.UserId);
             Assert.Equal("Google", after.CurrentUser.Provider);
             Assert.Equal(new DateTime(2024, 5, 1), after.RatingDate);
+            Assert.Equal(new DateTime(2024, 2, 1), after.StandaloneGSDBModifiedAt);
+            Assert.Equal(new DateTime(2024, 1, 1), after.GetQuizDatabaseModifiedAt("show1"));
             after.CurrentUser = null;
             Assert.Null(new Settings().CurrentUser);
         }
