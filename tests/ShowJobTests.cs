@@ -1,6 +1,10 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace SELDENOR.Mobile.Tests
@@ -12,6 +16,7 @@ namespace SELDENOR.Mobile.Tests
     public class ShowJobTests
     {
         private const string StartConfig = "data/tv2live/startconfig-production.json";
+        private const string Gallery = "data/tv2live/gallery.json";
 
         private readonly BackendFixture _backend;
 
@@ -88,6 +93,39 @@ namespace SELDENOR.Mobile.Tests
             app.Tap("Esti Show");
             app.WaitFor("Élő rádió");
             Assert.StartsWith("=== FirstScreenPage", app.Screen);
+        }
+
+        [Fact]
+        public void AnAdvertisementItemShowsItsCreativeWithTheGallery()
+        {
+            // A creative that answers late and whose file name has no size part.
+            var creative = "<creative><creativeURL>https://cdn.example/media/banner.png</creativeURL><Impression>https://gahu.hit.gemius.pl/redot.gif?id=late</Impression><ClickThrough>https://www.example/hirdetes</ClickThrough></creative>";
+            var server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            _ = Task.Run(async () =>
+            {
+                while (true)
+                {
+                    using var client = await server.AcceptTcpClientAsync();
+                    await client.GetStream().ReadAsync(new byte[4096]);
+                    await Task.Delay(3000);
+                    await client.GetStream().WriteAsync(Encoding.ASCII.GetBytes($"HTTP/1.1 200 OK\r\nContent-Length: {creative.Length}\r\nConnection: close\r\n\r\n{creative}"));
+                }
+            });
+            var original = File.ReadAllText(DataFile("tv2live/gallery.json"));
+            try
+            {
+                _backend.Operator(Gallery, original.Replace("https://cdn.example/gemius/creative-mobile.xml", $"http://127.0.0.1:{((IPEndPoint)server.LocalEndpoint).Port}/creative.xml"));
+                using var app = new AppSession(_backend);
+                Assert.Contains("(image https://cdn.example/media/banner.png) | Hirdetés", app.WaitFor("Hirdetés"));
+                app.Tap("Hirdetés");
+                WaitForOutput(app, "[open] https://www.example/hirdetes");
+            }
+            finally
+            {
+                _backend.Operator(Gallery, original);
+                server.Stop();
+            }
         }
 
         [Fact]

@@ -813,7 +813,7 @@ namespace SELDENOR.Mobile.Core.Services
                         catch (Exception)
                         {
                         }
-                    });
+                    }).Unwrap();
                     tasks.Add(t);
                 }
             }

@@ -15,17 +15,16 @@ namespace SELDENOR.Mobile.Core.Models.Config
         public string CreativeUrl
         {
             // Removes the last underscore segment from the file name and keeps the rest of the
-            // URL. Example: ".../ad_300x250.png" becomes ".../ad.png".
+            // URL. Example: ".../ad_300x250.png" becomes ".../ad.png"; a name with no underscore
+            // is kept.
             get
             {
                 string resultPath = null;
                 if (_creativeUrl != null)
                 {
                     var fileName = Path.GetFileNameWithoutExtension(_creativeUrl);
-                    // A name with no underscore gives -1 here, and Substring then throws, so the
-                    // getter throws for such URLs.
                     var underscorePos = fileName.LastIndexOf('_');
-                    var sizeAdded = fileName.Substring(0, underscorePos);
+                    var sizeAdded = underscorePos < 0 ? fileName : fileName.Substring(0, underscorePos);
 
                     // Replace changes every occurrence of the file name in the URL, including any
                     // match in the directory part.
