@@ -20,6 +20,20 @@ namespace SELDENOR.Mobile.Tests
         }
 
         [Fact]
+        public async Task RetriesAllowASingleAttemptAndBackOffExponentially()
+        {
+            Assert.Equal(7, await AsyncTaskUtil.RetryActionAsync(() => Task.FromResult(7), 0));
+
+            // The delay before the eighth attempt of an event hub send, with its settings.
+            double delay = 0;
+            for (int failures = 0; failures < 7; failures++)
+            {
+                delay = AsyncTaskUtil.GetRandomizedExponentialTimeoutMsec(delay, 500, 1.2, 0.35);
+            }
+            Assert.InRange(delay, 1000, 60000);
+        }
+
+        [Fact]
         public async Task FileCacheKeepsFilesUntilTheyExpire()
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory().FullName);

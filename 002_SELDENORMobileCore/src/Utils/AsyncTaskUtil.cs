@@ -21,10 +21,10 @@ namespace SELDENOR.Mobile.Core.Utils
         /// </summary>
         public static double GetRandomizedExponentialTimeoutMsec(double actualTimeout, double fromDelayBaseMsec, double exponentialBase, double randomFactor)
         {
-            // With the defaults, the first call gives 500^1.2 ≈ 1733 ms. That is scaled by a
-            // random factor in [0.65, 1.35), so about 1126 to 2340 ms. Each result feeds the next
-            // call, so the delay keeps growing.
-            actualTimeout = (Math.Pow(actualTimeout + fromDelayBaseMsec, exponentialBase) * (1 - randomFactor + randomFactor * 2 * random.NextDouble()));
+            // With the defaults, the first call gives 500 * 1.2 = 600 ms. That is scaled by a
+            // random factor in [0.65, 1.35), so about 390 to 810 ms. Each result feeds the next
+            // call, so the delay grows about 1.2-fold each time.
+            actualTimeout = ((actualTimeout + fromDelayBaseMsec) * exponentialBase * (1 - randomFactor + randomFactor * 2 * random.NextDouble()));
             return actualTimeout;
         }
         #endregion
@@ -42,7 +42,7 @@ namespace SELDENOR.Mobile.Core.Utils
                 throw new ArgumentNullException("action");
 
             // Integer division. With the defaults: (10000 - 500) / 100 = 95 ms.
-            var decreaseStep = (toRetryTimeoutMsec - fromRetryTimeoutMsec) / numRetries;
+            var decreaseStep = (toRetryTimeoutMsec - fromRetryTimeoutMsec) / Math.Max(numRetries, 1);
 
             while (true)
             {
