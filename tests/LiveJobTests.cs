@@ -108,6 +108,9 @@ namespace SELDENOR.Mobile.Tests
             app.Tap("Pontszám elküldése");
             _backend.WaitForRequest("/vote/", "\\\"v\\\":1105", "\\\"a\\\":[3]");
             app.WaitFor(s => s.Contains("Pontszám | ") && s.Contains("(picker) : 3 ["), "the score button voted beside the results");
+            _backend.Operator("show1/frame", "{\"i\":40,\"t\":6,\"h\":\"show1\",\"d\":{\"t\":0,\"v\":1106,\"s\":4,\"q\":{\"m\":\"Nulla és tíz között\"},"
+                + "\"l\":1,\"a\":[{\"i\":1,\"m\":\"Pontszám\",\"c\":0}],\"c\":4,\"n\":0,\"x\":10}}");
+            app.WaitFor("(picker) : 0 [0 | 1 | 2 | 3 | 4 | 5 | 6 | 7 | 8 | 9 | 10]");
 
             _backend.Operator("show1/frame/vote-open-yesno", "");
             app.Tap("Igen");

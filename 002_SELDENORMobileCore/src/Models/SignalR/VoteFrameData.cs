@@ -141,9 +141,9 @@ namespace SELDENOR.Mobile.Core.Models.SignalR
         public bool IsVoteSuccess { get; set; }
         [JsonIgnore]
         public List<int> ScoreButtons { get {
-                // Enumerable.Range takes a start and a count, not an end. MinScore 1 and MaxScore
-                // 5 give 1 to 5, but MinScore 0 gives 0 to 4. A negative MaxScore throws.
-                return Enumerable.Range(MinScore, MaxScore).ToList();
+                // Enumerable.Range takes a start and a count, not an end, so the count is the
+                // number of scores from MinScore to MaxScore. A MaxScore below MinScore - 1 throws.
+                return Enumerable.Range(MinScore, MaxScore - MinScore + 1).ToList();
             } }
     }
 }
