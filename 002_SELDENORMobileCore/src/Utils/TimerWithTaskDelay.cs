@@ -58,8 +58,8 @@ namespace SELDENOR.Mobile.Core.Utils
             _isEnabled = true;
             // A fresh token source is made on every start because a cancelled one cannot be
             // reused.
-            _cancellationTokenSource = new CancellationTokenSource();
-            Task.Run(() => Run());
+            var cancellationToken = (_cancellationTokenSource = new CancellationTokenSource()).Token;
+            Task.Run(() => Run(cancellationToken));
         }
 
         public void Stop()
@@ -71,16 +71,17 @@ namespace SELDENOR.Mobile.Core.Utils
             _cancellationTokenSource.Cancel();
         }
 
-        private async void Run()
+        private async void Run(CancellationToken cancellationToken)
         {
-            while (_isEnabled)
+            // Each run keeps the token of its own start, so a run stopped by a restart ends.
+            while (!cancellationToken.IsCancellationRequested)
             {
                 try
                 {
-                    await Task.Delay(_interval, _cancellationTokenSource.Token);
+                    await Task.Delay(_interval, cancellationToken);
 
                     // Checked again after the delay so that a Stop during the wait raises no Tick.
-                    if (_isEnabled)
+                    if (!cancellationToken.IsCancellationRequested)
                         Tick?.Invoke(this, EventArgs.Empty);
                 }
                 catch
