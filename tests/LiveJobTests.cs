@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -164,6 +165,24 @@ namespace SELDENOR.Mobile.Tests
             app.Send("back");
             app.Tap("Szavazás");
             app.WaitFor(s => s.StartsWith("=== PollPage") && s.Contains("Pontszám | ") && s.Contains("(slider) 8 [1..10]"), "the score voted on the poll opened again");
+        }
+
+        [Fact]
+        public void ALiveScreenWhoseSignalRAddressHasNoPathFetchesTheCurrentFrameFromThatHost()
+        {
+            const string config = "data/show2/startconfig-production.json";
+            var original = File.ReadAllText(Path.Combine(Path.GetDirectoryName(AppSession.Built("stubs/Backend", "Backend.dll"))!, "../../..", config));
+            _backend.Operator(config, original.Replace("https://signalr.example/signalr/show2", "https://signalr.example"));
+            try
+            {
+                using var app = new AppSession(_backend);
+                OpenShowFunction(app, "Élő", "Kvízest");
+                _backend.WaitForRequest("\"host\":\"signalr.example\",\"path\":\"/api/signal/");
+            }
+            finally
+            {
+                _backend.Operator(config, original);
+            }
         }
 
         private void Wait(Func<bool> condition, string what)

@@ -12,7 +12,7 @@ namespace SELDENOR.Mobile.Core.Models.Config
             {
                 // SignalRHost must be an absolute URI, otherwise the Uri constructor throws.
                 var uri = new Uri(SignalRHost);
-                return SignalRHost.Insert(SignalRHost.IndexOf(uri.AbsolutePath), "/api/signal");
+                return new Uri(uri, "/api/signal" + uri.PathAndQuery).AbsoluteUri;
             }
         }
 
