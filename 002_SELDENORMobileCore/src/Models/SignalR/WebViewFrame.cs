@@ -21,11 +21,11 @@ namespace SELDENOR.Mobile.Core.Models.SignalR
         [JsonProperty("n")]
         public bool NavigationEnabled { get; set; }
         /// <summary>
-        /// Read-only, so it is serialized from WebViewType but never set from JSON. Incoming frames
-        /// keep the default Standard type.
+        /// The raw code of WebViewType, read from and written to JSON; frames without it keep the
+        /// default Standard type.
         /// </summary>
         [JsonProperty("t")]
-        public int Type { get { return (int)WebViewType; } }
+        public int Type { get { return (int)WebViewType; } set { WebViewType = (WebViewType)value; } }
         [JsonIgnore]
         public WebViewType WebViewType { get; set; }
 
