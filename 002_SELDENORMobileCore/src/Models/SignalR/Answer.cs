@@ -77,9 +77,7 @@ namespace SELDENOR.Mobile.Core.Models.SignalR
 
         public override int GetHashCode()
         {
-            // Mixes in Message even though Equals ignores it, so equal answers with different text
-            // can hash differently and break dictionary or set lookups.
-            return this.AnswerID.GetHashCode() ^ (this.Message != null ? this.Message.GetHashCode() : 0);
+            return this.AnswerID.GetHashCode();
         }
 
         // This is needed in order to prevent text overflow when using two lines of text in a single button
