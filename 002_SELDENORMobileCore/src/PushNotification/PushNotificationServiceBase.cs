@@ -62,10 +62,7 @@ namespace SELDENOR.Mobile.Core.PushNotification
                 // This allows the notify API to include the user ID in its payload
                 if (!String.IsNullOrEmpty(_userSID))
                 {
-                    // The check looks for the bare user ID, but the tag added is
-                    // "userid:"-prefixed; with user "42", "userid:42" is added again unless "42"
-                    // itself is already a tag.
-                    if (!newTags.Contains(_userSID))
+                    if (!newTags.Contains("userid:" + _userSID))
                     {
                         // Append "userid:" prefix
                         newTags.Add("userid:" + _userSID);
