@@ -90,13 +90,14 @@ namespace SELDENOR.Mobile.Core.Utils
 				return;
 			}
 
+			// Reset before the loop can see the stop, so its exit signal is not cleared.
+			_stoppedEvent.Reset();
 			_isEnabled = false;
 
 			// Stop returns at once. The wait for the loop to exit happens on a separate task.
 			var stopping = _stoppingEvent;
 			Task.Run(() =>
 			{
-				_stoppedEvent.Reset();
 				stopping.Set();
 				_stoppedEvent.WaitOne();
 			});
