@@ -16,7 +16,7 @@ namespace SELDENOR.Mobile.Core.Helpers
     public class FileCache : IFileCache
     {
         /// <summary>
-        /// Static, so all instances share one lock for writes and deletes.
+        /// Static, so all instances share one lock for reads, writes and deletes.
         /// </summary>
         private static readonly SemaphoreSlim semaphoreSlim = new SemaphoreSlim(1, 1);
         private Dictionary<string, DateTime> _fileIndex = null;
@@ -66,18 +66,27 @@ namespace SELDENOR.Mobile.Core.Helpers
         }
         public async Task<string> GetFileNameAsync(string url)
         {
-            if (IsUrlCached(url))
+            await semaphoreSlim.WaitAsync();
+            try
             {
-                string hash = GetUrlHash(url);
-                DateTime expiry = _fileIndex[hash];
-                string fileName = GetFileName(url, expiry);
-                IFolder folder = await GetStorageFolderAsync();
-                return $"{folder.Path}/{fileName}";
+                if (IsUrlCached(url))
+                {
+                    string hash = GetUrlHash(url);
+                    DateTime expiry = _fileIndex[hash];
+                    string fileName = GetFileName(url, expiry);
+                    IFolder folder = await GetStorageFolderAsync();
+                    return $"{folder.Path}/{fileName}";
+                }
+                return null;
             }
-            return null;
+            finally
+            {
+                semaphoreSlim.Release();
+            }
         }
         public async Task<byte[]> GetFileAsync(string url)
         {
+            await semaphoreSlim.WaitAsync();
             try
             {
                 if (IsUrlCached(url))
@@ -106,6 +115,10 @@ namespace SELDENOR.Mobile.Core.Helpers
             }
             catch {
                 return null;
+            }
+            finally
+            {
+                semaphoreSlim.Release();
             }
         }
         public async Task SaveFileAsync(string url, byte[] data, double expirySeconds)
