@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 using SELDENOR.Mobile.Core.Helpers;
 using SELDENOR.Mobile.Core.Utils;
@@ -17,6 +18,34 @@ namespace SELDENOR.Mobile.Tests
             Assert.Equal(11269u, value);
             Assert.Equal(5u, ScrollAnswerUtils.GetAnswerId1FromValue(value));
             Assert.Equal(300u, ScrollAnswerUtils.GetAnswerId2FromValue(value));
+        }
+
+        [Fact]
+        public async Task RetriesAllowASingleAttemptAndBackOffExponentially()
+        {
+            Assert.Equal(7, await AsyncTaskUtil.RetryActionAsync(() => Task.FromResult(7), 0));
+
+            // The delay before the eighth attempt of an event hub send, with its settings.
+            double delay = 0;
+            for (int failures = 0; failures < 7; failures++)
+            {
+                delay = AsyncTaskUtil.GetRandomizedExponentialTimeoutMsec(delay, 500, 1.2, 0.35);
+            }
+            Assert.InRange(delay, 1000, 60000);
+        }
+
+        [Fact]
+        public void ATaskDelayTimerWhoseIntervalChangesWhileRunningKeepsItsPace()
+        {
+            using var timer = new TimerWithTaskDelay { Interval = TimeSpan.FromMilliseconds(300) };
+            int ticks = 0;
+            timer.Tick += (s, e) => Interlocked.Increment(ref ticks);
+            timer.Start();
+            for (int i = 0; i < 5; i++) { timer.Interval = TimeSpan.FromMilliseconds(300); }
+            Thread.Sleep(1000);
+            timer.Stop();
+
+            Assert.InRange(ticks, 1, 4);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -108,6 +109,9 @@ namespace SELDENOR.Mobile.Tests
             app.Tap("Pontszám elküldése");
             _backend.WaitForRequest("/vote/", "\\\"v\\\":1105", "\\\"a\\\":[3]");
             app.WaitFor(s => s.Contains("Pontszám | ") && s.Contains("(picker) : 3 ["), "the score button voted beside the results");
+            _backend.Operator("show1/frame", "{\"i\":40,\"t\":6,\"h\":\"show1\",\"d\":{\"t\":0,\"v\":1106,\"s\":4,\"q\":{\"m\":\"Nulla és tíz között\"},"
+                + "\"l\":1,\"a\":[{\"i\":1,\"m\":\"Pontszám\",\"c\":0}],\"c\":4,\"n\":0,\"x\":10}}");
+            app.WaitFor("(picker) : 0 [0 | 1 | 2 | 3 | 4 | 5 | 6 | 7 | 8 | 9 | 10]");
 
             _backend.Operator("show1/frame/vote-open-yesno", "");
             app.Tap("Igen");
@@ -161,6 +165,24 @@ namespace SELDENOR.Mobile.Tests
             app.Send("back");
             app.Tap("Szavazás");
             app.WaitFor(s => s.StartsWith("=== PollPage") && s.Contains("Pontszám | ") && s.Contains("(slider) 8 [1..10]"), "the score voted on the poll opened again");
+        }
+
+        [Fact]
+        public void ALiveScreenWhoseSignalRAddressHasNoPathFetchesTheCurrentFrameFromThatHost()
+        {
+            const string config = "data/show2/startconfig-production.json";
+            var original = File.ReadAllText(Path.Combine(Path.GetDirectoryName(AppSession.Built("stubs/Backend", "Backend.dll"))!, "../../..", config));
+            _backend.Operator(config, original.Replace("https://signalr.example/signalr/show2", "https://signalr.example"));
+            try
+            {
+                using var app = new AppSession(_backend);
+                OpenShowFunction(app, "Élő", "Kvízest");
+                _backend.WaitForRequest("\"host\":\"signalr.example\",\"path\":\"/api/signal/");
+            }
+            finally
+            {
+                _backend.Operator(config, original);
+            }
         }
 
         private void Wait(Func<bool> condition, string what)
