@@ -104,10 +104,12 @@ namespace SELDENOR.Mobile.Core.ViewModels
                         SASTokenType.Comment, ApplicationFunction.ApplicationFunctionId);
                     _commentToken = tokenResult;
                 }
-                await _dataService.SendMessageToEventHubAsync(_commentToken.SASToken, message);
-
                 // The input is cleared only after a successful send, so on failure the user can
                 // retry the same text.
+                if (!await _dataService.SendMessageToEventHubAsync(_commentToken.SASToken, message))
+                {
+                    return;
+                }
                 Message = string.Empty;
                 string resultMessage;
                 // If the dictionary has no such key, TryGetValue leaves resultMessage null and no
