@@ -775,11 +775,12 @@ namespace SELDENOR.Mobile.Core.ViewModels
                     {
                         // With no local votes, nothing is marked selected and hasZeroProcent stays
                         // false. This means results for someone who has not voted never trigger a
-                        // retry.
+                        // retry. An answer the server counts is there even when its percent
+                        // rounds to 0; only without a count does 0 percent stand for not counted.
                         foreach (Result result in resultList)
                         {
                             result.IsSelected = votes.Contains(result.AnswerID);
-                            if (result.IsSelected && result.Percent == 0)
+                            if (result.IsSelected && (result.Count ?? result.Percent) == 0)
                             {
                                 hasZeroProcent = true;
                             }
