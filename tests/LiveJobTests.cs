@@ -1,7 +1,10 @@
 using System;
 using System.Linq;
+using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace SELDENOR.Mobile.Tests
@@ -161,6 +164,32 @@ namespace SELDENOR.Mobile.Tests
             app.Send("back");
             app.Tap("Szavazás");
             app.WaitFor(s => s.StartsWith("=== PollPage") && s.Contains("Pontszám | ") && s.Contains("(slider) 8 [1..10]"), "the score voted on the poll opened again");
+        }
+
+        [Fact]
+        public async Task ScrollPollSendsOnlyAChosenAnswerAndShowsItsResultEvenAtZeroPercent()
+        {
+            _backend.Operator("data/show2/poll.json", "{\"z\":1,\"t\":0,\"v\":2106,\"s\":4,\"q\":{\"m\":\"Hányadik lesz Csilla?\"},\"l\":1,"
+                + "\"a\":[{\"i\":1,\"m\":\"1. helyezett\",\"c\":0},{\"i\":2,\"m\":\"2. helyezett\",\"c\":0}],\"c\":5}");
+            // 201 other viewers pick the first place, so one vote for the second place is 0 %.
+            using var http = new HttpClient(new HttpClientHandler { UseProxy = false });
+            var sas = (string)JObject.Parse(await http.GetStringAsync($"http://127.0.0.1:{_backend.Port}/api/sas?mode=vote&id=2106"))["SASToken"];
+            for (int i = 0; i < 201; i++)
+            {
+                var vote = new HttpRequestMessage(HttpMethod.Post, $"http://127.0.0.1:{_backend.Port}/vote/2106/messages") { Content = new StringContent("{\"v\":2106,\"a\":[1]}") };
+                vote.Headers.TryAddWithoutValidation("Authorization", sas);
+                (await http.SendAsync(vote)).EnsureSuccessStatusCode();
+            }
+            using var app = new AppSession(_backend);
+            SignInWithFacebook(app);
+            OpenShowFunction(app, "Szavazás", "Kvízest");
+
+            Assert.Contains("Szavazok (disabled)", app.WaitFor("(picker) : - [1. helyezett | 2. helyezett]"));
+            app.Set("(picker)", "1");
+            app.WaitFor(s => s.Contains("(picker) : 2. helyezett") && s.Contains("| Szavazok") && !s.Contains("Szavazok (disabled)"), "send enabled");
+            app.Tap("Szavazok");
+            _backend.WaitForRequest("/vote/", "\\\"v\\\":2106", "\\\"a\\\":[2]");
+            app.WaitFor("2. helyezett | 0%");
         }
 
         private void Wait(Func<bool> condition, string what)

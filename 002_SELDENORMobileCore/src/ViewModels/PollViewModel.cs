@@ -402,6 +402,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
             set
             {
                 Set(ref _selectedScrollAnswer1, value);
+                this.Dispatcher.BeginInvoke(() => { SendVoteCommand.RaiseCanExecuteChanged(); });
             }
         }
 
@@ -417,6 +418,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
             set
             {
                 Set(ref _selectedScrollAnswer2, value);
+                this.Dispatcher.BeginInvoke(() => { SendVoteCommand.RaiseCanExecuteChanged(); });
             }
         }
 
@@ -588,8 +590,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
                     uint[] answers = null;
 
                     // Assumes VoteData is non-null and that the inputs for the current type are
-                    // set. A scroll type with no selected scroll answer throws here, inside an
-                    // async void command.
+                    // set; the can-execute check below asks for the scroll answers.
                     switch (VoteData.AnswerType)
                     {
                         case AnswerType.SimpleSelect:
@@ -622,8 +623,8 @@ namespace SELDENOR.Mobile.Core.ViewModels
                             HasSelectedAnswer ||
                             VoteData?.AnswerType == AnswerType.Score ||
                             VoteData?.AnswerType == AnswerType.ScoreButtons ||
-                            VoteData?.AnswerType == AnswerType.SimpleScroll ||
-                            VoteData?.AnswerType == AnswerType.DoubleScroll))
+                            VoteData?.AnswerType == AnswerType.SimpleScroll && SelectedScrollAnswer1 != null ||
+                            VoteData?.AnswerType == AnswerType.DoubleScroll && SelectedScrollAnswer1 != null && SelectedScrollAnswer2 != null))
                         {
                             return false;
                         }
