@@ -118,6 +118,47 @@ namespace SELDENOR.Mobile.Tests
             app.WaitFor("Élő rádió | (image https://cdn.example/media/play_m.png)");
         }
 
+        [Fact]
+        public void AShowStillOpensAndPlaysItsAudioWhileItsDesignLoadsOrWithoutOne()
+        {
+            const string ShowConfig = "data/show2/startconfig-production.json";
+            var original = File.ReadAllText(DataFile("show2/startconfig-production.json"));
+            try
+            {
+                // The design host answers a web page, so the design is still being fetched again.
+                _backend.Operator(ShowConfig, original.Replace("https://config-primary.example/show2/design.json", "https://cdn.example/web/info.html"));
+                using (var app = new AppSession(_backend))
+                {
+                    app.WaitFor("GalleryPage");
+                    app.Tap("Kvízest");
+                    app.WaitFor("Élő rádió");
+                    app.Tap("Élő rádió");
+                    app.Tap("Műsorinfó");
+                    app.WaitFor("=== WebViewPage");
+                    Assert.DoesNotContain("[crash]", app.Output);
+                }
+
+                // No design of this version and none kept: the show goes on without one.
+                _backend.Operator(ShowConfig, original.Replace("\"Version\": 1,", "\"Version\": 2,"));
+                _backend.Operator("data/show2/poll.json", File.ReadAllText(DataFile("show2/poll.json")));
+                using (var app = new AppSession(_backend))
+                {
+                    app.WaitFor("GalleryPage");
+                    app.Tap("Kvízest");
+                    app.WaitFor("Élő rádió");
+                    app.Tap("Élő rádió");
+                    WaitForOutput(app, "[audio] play https://cdn.example/media/stream.mp3");
+                    app.Tap("Szavazás");
+                    app.WaitFor("Tetszett a mai adás?");
+                    Assert.DoesNotContain("[crash]", app.Output);
+                }
+            }
+            finally
+            {
+                _backend.Operator(ShowConfig, original);
+            }
+        }
+
         private static string Raised(string config, string field)
         {
             var raised = config.Replace($"\"{field}\": \"1.0\"", $"\"{field}\": \"2.0\"");

@@ -326,15 +326,15 @@ namespace SELDENOR.Mobile.Core.ViewModels
                         // whenever a new instance arrives.
                         foreach (var item in _voteData.Answers)
                         {
-                            item.ListDesign = ProgramViewModel.ProgramDesignConfig.ListDesign;
-                            item.VoteDesign = ProgramViewModel.ProgramDesignConfig.VoteDesign;
+                            item.ListDesign = ProgramViewModel.ProgramDesignConfig?.ListDesign;
+                            item.VoteDesign = ProgramViewModel.ProgramDesignConfig?.VoteDesign;
                         }
                     }
                     if (_voteData.Results != null)
                     {
                         foreach (var result in _voteData.Results)
                         {
-                            result.ListDesign = ProgramViewModel.ProgramDesignConfig.ListDesign;
+                            result.ListDesign = ProgramViewModel.ProgramDesignConfig?.ListDesign;
                         }
                     }
 

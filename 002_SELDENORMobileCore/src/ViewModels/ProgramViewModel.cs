@@ -220,15 +220,15 @@ namespace SELDENOR.Mobile.Core.ViewModels
         }
 
         /// <summary>
-        /// Needs ProgramGalleryConfig loaded and AudioFunction created by LoadConfigAsync, since
-        /// each audio function's AudioFunction is dereferenced.
+        /// Needs ProgramGalleryConfig loaded; an audio function whose AudioFunction LoadConfigAsync
+        /// has not created yet is skipped.
         /// </summary>
         public void InitalizeAudioFunctions()
         {
             ////Audio funciók inicializálása
             foreach (var audio in ProgramGalleryConfig.Functions.Where(f => f.Function == AppFunctionId.AUDIO))
             {
-                audio.AudioFunction.Initalize(_audioService, _systemInfo);
+                audio.AudioFunction?.Initalize(_audioService, _systemInfo);
             }
         }
 
@@ -244,11 +244,11 @@ namespace SELDENOR.Mobile.Core.ViewModels
             await GetAppGalleryConfig(appID);
             await GetDesignConfig(appID);
 
-            // Needs both gallery and design configs to be non-null. A new AudioFunction replaces
-            // any earlier one on each call.
+            // Needs the gallery config to be non-null; without a design the audio functions get no
+            // audio design. A new AudioFunction replaces any earlier one on each call.
             foreach (var audioFunction in ProgramGalleryConfig.Functions.Where(f => f.Function == AppFunctionId.AUDIO))
             {
-                audioFunction.AudioDesign = ProgramDesignConfig.AudioDesign;
+                audioFunction.AudioDesign = ProgramDesignConfig?.AudioDesign;
                 audioFunction.AudioFunction = new AudioFunction(audioFunction);
             }
 
