@@ -143,18 +143,23 @@ namespace SELDENOR.Mobile.Tests
             }
         }
 
-        [Fact]
-        public void CategoriesAreOfTheLevelOfTheGameThatGoesOn()
+        private static StandaloneQuizGameViewModel NewGame(IDataService data)
         {
             FormsTestPlatform.Init();
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory().FullName);
             _ = new App();
-            var data = DispatchProxy.Create<IDataService, QuizData>();
             var program = new ProgramViewModel(data, null, null, new MobileApplication { AppID = "show1" }, null, null, null, null)
             {
                 ProgramStartConfig = new SELDENOR.Mobile.Core.Models.Config.AppSettings { StandaloneGSDBUrl = "https://cdn.example/quiz/quizdb.bin", StandaloneGSDBModifiedAt = new DateTime(2024, 1, 1) }
             };
-            var game = new StandaloneQuizGameViewModel(program, new ApplicationFunction(), data, new Settings());
+            return new StandaloneQuizGameViewModel(program, new ApplicationFunction(), data, new Settings());
+        }
+
+        [Fact]
+        public void CategoriesAreOfTheLevelOfTheGameThatGoesOn()
+        {
+            var data = DispatchProxy.Create<IDataService, QuizData>();
+            var game = NewGame(data);
             var levels = new List<uint>();
 
             foreach (var active in new[]
@@ -171,6 +176,28 @@ namespace SELDENOR.Mobile.Tests
 
             Assert.Equal(new uint[] { 2, 1, 1 }, levels);
             Assert.Equal(levels, ((QuizData)(object)data).Levels);
+        }
+
+        [Fact]
+        public void DoorTapsPlaceNoMoreThanTheCreditAndLeaveTheRestToPlace()
+        {
+            var game = NewGame(DispatchProxy.Create<IDataService, QuizData>());
+            var doors = new List<StandaloneGameAnswer> { new StandaloneGameAnswer { AnswerId = 1 }, new StandaloneGameAnswer { AnswerId = 2 }, new StandaloneGameAnswer { AnswerId = 3 } };
+            game.SelectedQuiz = new StandaloneGameQuiz { AnswerLimit = 3, Answers = doors };
+            game.ActiveGame = new StandaloneGame { AvailableCredit = 20000000 };
+            game.AvailableCredit = 20000000;
+            game.Status = StandaloneGameQuizStatus.Opened;
+            var rests = new List<uint>();
+
+            for (int i = 0; i < 4; i++)
+            {
+                game.DoorTappedCommand.Execute(doors[0]);
+                rests.Add(game.AvailableCredit);
+            }
+            game.DoorTappedCommand.Execute(doors[1]);
+
+            Assert.Equal(new uint[] { 14000000, 8000000, 2000000, 0 }, rests);
+            Assert.Equal(new uint[] { 20000000, 0, 0 }, doors.Select(d => d.Credit));
         }
     }
 }

@@ -388,6 +388,8 @@ namespace SELDENOR.Mobile.Core.ViewModels
                             if (cardit == decimal.Zero || cardit > AvailableCredit)
                                 cardit = AvailableCredit;
                             answerData.Credit = cardit <= AvailableCredit && AvailableCredit > 0 ? answerData.Credit + (uint)cardit : 0U;
+                            // What is not on a door yet is what the next tap can place.
+                            AvailableCredit = (uint)(ActiveGame.AvailableCredit - SelectedQuiz.Answers.Sum(x => x.Credit));
 
                         }
                     }, answerData => Status == StandaloneGameQuizStatus.Opened));
