@@ -143,6 +143,19 @@ namespace SELDENOR.Mobile.Tests
             _backend.Operator("show1/frame/quiz-result", "");
             app.WaitFor(s => Regex.IsMatch(s, @"^700 Ft\s*$", RegexOptions.Multiline) && !s.Contains("300 Ft"), "credit without the wrong door's stake");
 
+            // The studio closes the next quiz before the player stops it: the stake is the credit.
+            var quiz = "{\"i\":40,\"r\":100,\"t\":9,\"s\":true,\"h\":\"show1\",\"d\":{\"g\":1,\"i\":12,\"n\":2,\"s\":1,\"q\":{\"m\":\"Melyik ajtó?\"},"
+                + "\"a\":[{\"i\":1,\"m\":\"1. ajtó\",\"c\":0},{\"i\":2,\"m\":\"2. ajtó\",\"c\":0},{\"i\":3,\"m\":\"3. ajtó\",\"c\":0}],\"l\":2,\"w\":[],\"m\":100}}";
+            _backend.Operator("show1/frame", quiz);
+            app.WaitFor(s => s.Contains("(slider)") && Regex.IsMatch(s, @"^00:[12]\d$", RegexOptions.Multiline), "the next quiz open");
+            app.Send($"tap {ControlAfter(app, "1. ajtó", 2)}");
+            app.WaitFor(s => Regex.IsMatch(s, @"1\. ajtó \| \(image [^)]*\) \| 300 Ft") && Regex.IsMatch(s, @"^400 Ft\s*$", RegexOptions.Multiline), "300 on door 1");
+            _backend.Operator("show1/frame", quiz.Replace("\"s\":1,", "\"s\":2,"));
+            _backend.WaitForRequest("/quiz/12/messages", "\\\"m\\\":false");
+            Thread.Sleep(500);
+            _backend.Operator("show1/frame", quiz.Replace("\"s\":1,", "\"s\":2,"));
+            app.WaitFor(s => Regex.IsMatch(s, @"^300 Ft\s*$", RegexOptions.Multiline), "the stake as the credit");
+
             app.Send("back");
             _backend.WaitForRequest("/signalr/show1/abort");
         }

@@ -1011,9 +1011,9 @@ namespace SELDENOR.Mobile.Core.ViewModels
                 {
                     if (QuizData.AvailableCredit != null)
                     {
-                        // The credit not placed on a door (the quiz's available credit) is
-                        // taken off the game's credit, which keeps the stakes.
-                        Settings.SetAvailableCreditByGame(QuizData.GameId, AvailableQuizCredit.Value - QuizData.AvailableCredit.Value);
+                        // The credit not placed on a door is taken off the game's credit, which
+                        // keeps the stakes sent above.
+                        Settings.SetAvailableCreditByGame(QuizData.GameId, (uint) QuizAnswers.Sum(x => x.Credit));
                     }
                 }
             }
