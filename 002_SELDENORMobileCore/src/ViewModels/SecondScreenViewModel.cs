@@ -571,7 +571,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
                             }
                         }
                     },
-                    answerData => QuizData.QuizStatus == QuizStatus.QuizOpen));
+                    answerData => QuizData?.QuizStatus == QuizStatus.QuizOpen));
             }
         }
         #endregion
