@@ -1055,7 +1055,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
                 IEnumerable<QuizResult> quizStatistics =
                     await DataService.GetQuizStatisticsAsync(QuizData.GameId, QuizData.QuizId);
                 // Answers with 0% are left out of the list.
-                QuizStatistics = quizStatistics.Where(x => x.PercentValue != 0).ToList();
+                QuizStatistics = quizStatistics?.Where(x => x.PercentValue != 0).ToList() ?? QuizStatistics;
                 _quizStatisticsTimer.IsEnabled = IsQuizStatisticsEnabled;
             }
             catch (Exception ex)
