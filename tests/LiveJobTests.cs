@@ -1,8 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace SELDENOR.Mobile.Tests
@@ -144,6 +147,19 @@ namespace SELDENOR.Mobile.Tests
             _backend.Operator("show1/frame/quiz-result", "");
             app.WaitFor(s => Regex.IsMatch(s, @"^700 Ft\s*$", RegexOptions.Multiline) && !s.Contains("300 Ft"), "credit without the wrong door's stake");
 
+            // The studio closes the next quiz before the player stops it: the stake is the credit.
+            var quiz = "{\"i\":40,\"r\":100,\"t\":9,\"s\":true,\"h\":\"show1\",\"d\":{\"g\":1,\"i\":12,\"n\":2,\"s\":1,\"q\":{\"m\":\"Melyik ajtó?\"},"
+                + "\"a\":[{\"i\":1,\"m\":\"1. ajtó\",\"c\":0},{\"i\":2,\"m\":\"2. ajtó\",\"c\":0},{\"i\":3,\"m\":\"3. ajtó\",\"c\":0}],\"l\":2,\"w\":[],\"m\":100}}";
+            _backend.Operator("show1/frame", quiz);
+            app.WaitFor(s => s.Contains("(slider)") && Regex.IsMatch(s, @"^00:[12]\d$", RegexOptions.Multiline), "the next quiz open");
+            app.Send($"tap {ControlAfter(app, "1. ajtó", 2)}");
+            app.WaitFor(s => Regex.IsMatch(s, @"1\. ajtó \| \(image [^)]*\) \| 300 Ft") && Regex.IsMatch(s, @"^400 Ft\s*$", RegexOptions.Multiline), "300 on door 1");
+            _backend.Operator("show1/frame", quiz.Replace("\"s\":1,", "\"s\":2,"));
+            _backend.WaitForRequest("/quiz/12/messages", "\\\"m\\\":false");
+            Thread.Sleep(500);
+            _backend.Operator("show1/frame", quiz.Replace("\"s\":1,", "\"s\":2,"));
+            app.WaitFor(s => Regex.IsMatch(s, @"^300 Ft\s*$", RegexOptions.Multiline), "the stake as the credit");
+
             app.Send("back");
             _backend.WaitForRequest("/signalr/show1/abort");
         }
@@ -183,6 +199,32 @@ namespace SELDENOR.Mobile.Tests
             {
                 _backend.Operator(config, original);
             }
+        }
+
+        [Fact]
+        public async Task ScrollPollSendsOnlyAChosenAnswerAndShowsItsResultEvenAtZeroPercent()
+        {
+            _backend.Operator("data/show2/poll.json", "{\"z\":1,\"t\":0,\"v\":2106,\"s\":4,\"q\":{\"m\":\"Hányadik lesz Csilla?\"},\"l\":1,"
+                + "\"a\":[{\"i\":1,\"m\":\"1. helyezett\",\"c\":0},{\"i\":2,\"m\":\"2. helyezett\",\"c\":0}],\"c\":5}");
+            // 201 other viewers pick the first place, so one vote for the second place is 0 %.
+            using var http = new HttpClient(new HttpClientHandler { UseProxy = false });
+            var sas = (string)JObject.Parse(await http.GetStringAsync($"http://127.0.0.1:{_backend.Port}/api/sas?mode=vote&id=2106"))["SASToken"];
+            for (int i = 0; i < 201; i++)
+            {
+                var vote = new HttpRequestMessage(HttpMethod.Post, $"http://127.0.0.1:{_backend.Port}/vote/2106/messages") { Content = new StringContent("{\"v\":2106,\"a\":[1]}") };
+                vote.Headers.TryAddWithoutValidation("Authorization", sas);
+                (await http.SendAsync(vote)).EnsureSuccessStatusCode();
+            }
+            using var app = new AppSession(_backend);
+            SignInWithFacebook(app);
+            OpenShowFunction(app, "Szavazás", "Kvízest");
+
+            Assert.Contains("Szavazok (disabled)", app.WaitFor("(picker) : - [1. helyezett | 2. helyezett]"));
+            app.Set("(picker)", "1");
+            app.WaitFor(s => s.Contains("(picker) : 2. helyezett") && s.Contains("| Szavazok") && !s.Contains("Szavazok (disabled)"), "send enabled");
+            app.Tap("Szavazok");
+            _backend.WaitForRequest("/vote/", "\\\"v\\\":2106", "\\\"a\\\":[2]");
+            app.WaitFor("2. helyezett | 0%");
         }
 
         private void Wait(Func<bool> condition, string what)

@@ -326,15 +326,15 @@ namespace SELDENOR.Mobile.Core.ViewModels
                         // whenever a new instance arrives.
                         foreach (var item in _voteData.Answers)
                         {
-                            item.ListDesign = ProgramViewModel.ProgramDesignConfig.ListDesign;
-                            item.VoteDesign = ProgramViewModel.ProgramDesignConfig.VoteDesign;
+                            item.ListDesign = ProgramViewModel.ProgramDesignConfig?.ListDesign;
+                            item.VoteDesign = ProgramViewModel.ProgramDesignConfig?.VoteDesign;
                         }
                     }
                     if (_voteData.Results != null)
                     {
                         foreach (var result in _voteData.Results)
                         {
-                            result.ListDesign = ProgramViewModel.ProgramDesignConfig.ListDesign;
+                            result.ListDesign = ProgramViewModel.ProgramDesignConfig?.ListDesign;
                         }
                     }
 
@@ -402,6 +402,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
             set
             {
                 Set(ref _selectedScrollAnswer1, value);
+                this.Dispatcher.BeginInvoke(() => { SendVoteCommand.RaiseCanExecuteChanged(); });
             }
         }
 
@@ -417,6 +418,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
             set
             {
                 Set(ref _selectedScrollAnswer2, value);
+                this.Dispatcher.BeginInvoke(() => { SendVoteCommand.RaiseCanExecuteChanged(); });
             }
         }
 
@@ -588,8 +590,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
                     uint[] answers = null;
 
                     // Assumes VoteData is non-null and that the inputs for the current type are
-                    // set. A scroll type with no selected scroll answer throws here, inside an
-                    // async void command.
+                    // set; the can-execute check below asks for the scroll answers.
                     switch (VoteData.AnswerType)
                     {
                         case AnswerType.SimpleSelect:
@@ -622,8 +623,8 @@ namespace SELDENOR.Mobile.Core.ViewModels
                             HasSelectedAnswer ||
                             VoteData?.AnswerType == AnswerType.Score ||
                             VoteData?.AnswerType == AnswerType.ScoreButtons ||
-                            VoteData?.AnswerType == AnswerType.SimpleScroll ||
-                            VoteData?.AnswerType == AnswerType.DoubleScroll))
+                            VoteData?.AnswerType == AnswerType.SimpleScroll && SelectedScrollAnswer1 != null ||
+                            VoteData?.AnswerType == AnswerType.DoubleScroll && SelectedScrollAnswer1 != null && SelectedScrollAnswer2 != null))
                         {
                             return false;
                         }
@@ -775,11 +776,12 @@ namespace SELDENOR.Mobile.Core.ViewModels
                     {
                         // With no local votes, nothing is marked selected and hasZeroProcent stays
                         // false. This means results for someone who has not voted never trigger a
-                        // retry.
+                        // retry. An answer the server counts is there even when its percent
+                        // rounds to 0; only without a count does 0 percent stand for not counted.
                         foreach (Result result in resultList)
                         {
                             result.IsSelected = votes.Contains(result.AnswerID);
-                            if (result.IsSelected && result.Percent == 0)
+                            if (result.IsSelected && (result.Count ?? result.Percent) == 0)
                             {
                                 hasZeroProcent = true;
                             }

@@ -571,7 +571,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
                             }
                         }
                     },
-                    answerData => QuizData.QuizStatus == QuizStatus.QuizOpen));
+                    answerData => QuizData?.QuizStatus == QuizStatus.QuizOpen));
             }
         }
         #endregion
@@ -1011,9 +1011,9 @@ namespace SELDENOR.Mobile.Core.ViewModels
                 {
                     if (QuizData.AvailableCredit != null)
                     {
-                        // The credit not placed on a door (the quiz's available credit) is
-                        // taken off the game's credit, which keeps the stakes.
-                        Settings.SetAvailableCreditByGame(QuizData.GameId, AvailableQuizCredit.Value - QuizData.AvailableCredit.Value);
+                        // The credit not placed on a door is taken off the game's credit, which
+                        // keeps the stakes sent above.
+                        Settings.SetAvailableCreditByGame(QuizData.GameId, (uint) QuizAnswers.Sum(x => x.Credit));
                     }
                 }
             }
@@ -1055,7 +1055,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
                 IEnumerable<QuizResult> quizStatistics =
                     await DataService.GetQuizStatisticsAsync(QuizData.GameId, QuizData.QuizId);
                 // Answers with 0% are left out of the list.
-                QuizStatistics = quizStatistics.Where(x => x.PercentValue != 0).ToList();
+                QuizStatistics = quizStatistics?.Where(x => x.PercentValue != 0).ToList() ?? QuizStatistics;
                 _quizStatisticsTimer.IsEnabled = IsQuizStatisticsEnabled;
             }
             catch (Exception ex)
