@@ -223,6 +223,8 @@ public static class Routes
                 case "ping":
                     return Results.Text("{\"Response\":\"pong\"}", "application/json; charset=utf-8");
                 case "abort":
+                    // As the server does, an abort ends the connection's event stream, which the client's Stop waits for.
+                    if (Streams.TryRemove(c.Request.Query["connectionToken"].ToString(), out var stream)) stream.Cancel();
                     return Results.Text("", "application/json");
                 default:
                     return Results.Text("only serverSentEvents is served", statusCode: 400);
@@ -288,6 +290,8 @@ public static class Routes
         }
     }
 
+    static readonly System.Collections.Concurrent.ConcurrentDictionary<string, CancellationTokenSource> Streams = new();
+
     static async Task EventStream(HttpContext c, State s, string app, bool init, CancellationToken stopping)
     {
         c.Features.Get<IHttpResponseBodyFeature>()?.DisableBuffering();
@@ -296,6 +300,7 @@ public static class Routes
         var channel = Channel.CreateUnbounded<string>();
         s.Subscribe(app, channel.Writer);
         using var end = CancellationTokenSource.CreateLinkedTokenSource(c.RequestAborted, stopping);
+        Streams[c.Request.Query["connectionToken"].ToString()] = end;
         try
         {
             async Task Send(string text) { await c.Response.WriteAsync(text, end.Token); await c.Response.Body.FlushAsync(end.Token); }
@@ -312,7 +317,7 @@ public static class Routes
             }
         }
         catch (Exception e) when (e is OperationCanceledException or IOException) { }
-        finally { s.Unsubscribe(app, channel.Writer); }
+        finally { s.Unsubscribe(app, channel.Writer); Streams.TryRemove(new(c.Request.Query["connectionToken"].ToString(), end)); }
     }
 
     // ---- Mobile Apps tokens: unsigned JWTs whose user id is derived from the token the provider gave ----
