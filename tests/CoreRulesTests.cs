@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Threading;
 using System.Threading.Tasks;
 using SELDENOR.Mobile.Core.Helpers;
 using SELDENOR.Mobile.Core.Utils;
@@ -32,20 +31,6 @@ namespace SELDENOR.Mobile.Tests
                 delay = AsyncTaskUtil.GetRandomizedExponentialTimeoutMsec(delay, 500, 1.2, 0.35);
             }
             Assert.InRange(delay, 1000, 60000);
-        }
-
-        [Fact]
-        public void ATaskDelayTimerWhoseIntervalChangesWhileRunningKeepsItsPace()
-        {
-            using var timer = new TimerWithTaskDelay { Interval = TimeSpan.FromMilliseconds(300) };
-            int ticks = 0;
-            timer.Tick += (s, e) => Interlocked.Increment(ref ticks);
-            timer.Start();
-            for (int i = 0; i < 5; i++) { timer.Interval = TimeSpan.FromMilliseconds(300); }
-            Thread.Sleep(1000);
-            timer.Stop();
-
-            Assert.InRange(ticks, 1, 4);
         }
 
         [Fact]

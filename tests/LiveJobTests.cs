@@ -278,13 +278,17 @@ namespace SELDENOR.Mobile.Tests
     /// </summary>
     public class LiveRulesTests
     {
-        [Fact]
-        public void ATimerWhoseIntervalChangesWhileRunningKeepsItsPace()
+        [Theory]
+        [InlineData(typeof(SELDENOR.Mobile.Core.Utils.Timer))]
+        [InlineData(typeof(SELDENOR.Mobile.Core.Utils.TimerWithTaskDelay))]
+        public void ATimerWhoseIntervalChangesWhileRunningKeepsItsPace(Type type)
         {
-            // The clicker and quiz-statistics polls pick a new interval after every request.
-            using var timer = new SELDENOR.Mobile.Core.Utils.Timer { Interval = TimeSpan.FromMilliseconds(300) };
+            // The clicker and quiz-statistics polls pick a new interval after every request; the
+            // door game's status timer is a task-delay timer.
+            using dynamic timer = Activator.CreateInstance(type);
+            timer.Interval = TimeSpan.FromMilliseconds(300);
             int ticks = 0;
-            timer.Tick += (s, e) => Interlocked.Increment(ref ticks);
+            timer.Tick += (EventHandler)((s, e) => Interlocked.Increment(ref ticks));
             timer.Start();
             for (int i = 0; i < 5; i++) { timer.Interval = TimeSpan.FromMilliseconds(300); }
             Thread.Sleep(1000);
