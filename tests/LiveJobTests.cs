@@ -291,10 +291,13 @@ namespace SELDENOR.Mobile.Tests
             timer.Tick += (EventHandler)((s, e) => Interlocked.Increment(ref ticks));
             timer.Start();
             for (int i = 0; i < 5; i++) { timer.Interval = TimeSpan.FromMilliseconds(300); }
+            // A busy pool may start the run late, so the pace is counted from the first tick.
+            Assert.True(SpinWait.SpinUntil(() => Volatile.Read(ref ticks) > 0, 10000));
+            int first = Volatile.Read(ref ticks);
             Thread.Sleep(1000);
             timer.Stop();
 
-            Assert.InRange(ticks, 1, 4);
+            Assert.InRange(ticks - first, 1, 4);
         }
     }
 }

@@ -94,11 +94,11 @@ namespace SELDENOR.Mobile.Core.Utils
 			_stoppedEvent.Reset();
 			_isEnabled = false;
 
+			// The loop is signalled at once, so it ends even when the pool starts the task late.
 			// Stop returns at once. The wait for the loop to exit happens on a separate task.
-			var stopping = _stoppingEvent;
+			_stoppingEvent.Set();
 			Task.Run(() =>
 			{
-				stopping.Set();
 				_stoppedEvent.WaitOne();
 			});
 		}
