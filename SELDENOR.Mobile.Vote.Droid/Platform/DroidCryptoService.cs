@@ -13,7 +13,7 @@ namespace SELDENOR.Mobile.Vote.Droid.Platform
     {
         public  string Decrypt(byte[] bytes, string cryptoKey)
         {
-            string encryptedStr = string.Empty;
+            string decryptedStr = string.Empty;
             using (RijndaelManaged rijndaelCipher = new RijndaelManaged
             {
                 Mode = CipherMode.CBC,
@@ -31,13 +31,13 @@ namespace SELDENOR.Mobile.Vote.Droid.Platform
                     {
                         using (StreamReader sr = new StreamReader(cryptStream))
                         {
-                            encryptedStr = sr.ReadToEnd();
+                            decryptedStr = sr.ReadToEnd();
                         }
                     }
                 }
             }
 
-            return encryptedStr;
+            return decryptedStr;
 
 
         }
