@@ -24,14 +24,14 @@ namespace SELDENOR.Mobile.Vote.Droid.Platform.Hub
 
             // The expiry is always sixty minutes from now; minUntilExpire is not read.
             var expiresOnDate = JavaSystem.CurrentTimeMillis();
-            var FutureDate = 60;
-            expiresOnDate += FutureDate * 60 * 1000;
-            // Despite the name this holds seconds since the epoch, e.g. 1,000,000,000,000 ms plus
+            var expiryMinutes = 60;
+            expiresOnDate += expiryMinutes * 60 * 1000;
+            // This holds seconds since the epoch, e.g. 1,000,000,000,000 ms plus
             // 3,600,000 ms gives 1,000,003,600.
-            long expiresInMins = expiresOnDate / 1000;
+            long expiresInSeconds = expiresOnDate / 1000;
             // The string to sign must match, byte for byte, what the service rebuilds from sr and
             // se, so the same encoded target and seconds value go into the token.
-            var toSign = targetUri + "\n" + expiresInMins;
+            var toSign = targetUri + "\n" + expiresInSeconds;
 
             byte[] keyBytes = GetBytes(connectionData.SasKeyValue);
             SecretKeySpec signingKey = new SecretKeySpec(keyBytes, "HmacSHA256");
@@ -42,7 +42,7 @@ namespace SELDENOR.Mobile.Vote.Droid.Platform.Hub
             // '=' would break the query-style token.
             var signature = URLEncoder.Encode(Base64.EncodeToString(rawHmac, Base64Flags.NoWrap), "UTF-8");
 
-            var sasToken = "SharedAccessSignature sr=" + targetUri + "&sig=" + signature + "&se=" + expiresInMins + "&skn=" + connectionData.SasKeyName;
+            var sasToken = "SharedAccessSignature sr=" + targetUri + "&sig=" + signature + "&se=" + expiresInSeconds + "&skn=" + connectionData.SasKeyName;
 
             return sasToken;
         }
