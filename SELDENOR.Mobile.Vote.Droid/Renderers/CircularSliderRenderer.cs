@@ -152,14 +152,14 @@ namespace SELDENOR.Mobile.Vote.Droid.Renderers
         {
             // For x = 0 the float division gives infinity, so Atan returns ±π/2. The full result
             // lies between -π/2 and 3π/2.
-            var tan = Math.Atan(y / x);
+            var angle = Math.Atan(y / x);
 
             if (x < 0)
             {
-                tan += Math.PI;
+                angle += Math.PI;
             }
 
-            return tan;
+            return angle;
         }
 
         private float dpToPx(float dp, Context context)
@@ -176,7 +176,6 @@ namespace SELDENOR.Mobile.Vote.Droid.Renderers
         protected override void OnDraw(Canvas canvas)
         {
             base.OnDraw(canvas);
-            var slider = Element;
 
             Rect rect = new Rect();
             this.GetDrawingRect(rect);
