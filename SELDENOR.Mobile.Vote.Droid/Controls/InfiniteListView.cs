@@ -101,8 +101,8 @@ namespace SELDENOR.Mobile.Vote.Droid.Controls
         /// </summary>
         public void Center()
         {
-            int listHeight = this.Height / 2;
-            View aView = this.GetChildAt(0);
+            int halfHeight = this.Height / 2;
+            View firstView = this.GetChildAt(0);
             // Starts at the largest int so the first row compared always wins.
             int delta = Int32.MaxValue;
             int index = 0;
@@ -111,7 +111,7 @@ namespace SELDENOR.Mobile.Vote.Droid.Controls
             for (int i = first; i <= last; i++)
             {
                 View view = GetViewByPosition(i);
-                int thisDelta = System.Math.Abs(listHeight - view.Top - aView.Height / 2);
+                int thisDelta = System.Math.Abs(halfHeight - view.Top - firstView.Height / 2);
 
                 if (thisDelta < delta)
                 {
@@ -119,7 +119,7 @@ namespace SELDENOR.Mobile.Vote.Droid.Controls
                     index = i;
                 }
             }
-            CustomScrollBy(aView.Height / 2 - (listHeight - GetViewByPosition(index).Top));
+            CustomScrollBy(firstView.Height / 2 - (halfHeight - GetViewByPosition(index).Top));
             // Reduces the looped position to a real item, e.g. position 7 with 5 real items
             // selects item 2.
             this.SelectedIndex = index % this.RealCount;
@@ -147,12 +147,12 @@ namespace SELDENOR.Mobile.Vote.Droid.Controls
 
         public void ScrollToSelectedIndex(int index)
         {
-            int listHeight = this.Height / 2;
-            View aView = GetViewByPosition(this.FirstVisiblePosition);
+            int halfHeight = this.Height / 2;
+            View firstView = GetViewByPosition(this.FirstVisiblePosition);
             int delta = this.FirstVisiblePosition - index;
             // Adding one full copy of the data aims at the middle copy, so the list can still move
             // either way from the target.
-            CustomScrollBy(aView.Height / 2 - (listHeight - aView.Top + delta * aView.Height) + RealCount * aView.Height);
+            CustomScrollBy(firstView.Height / 2 - (halfHeight - firstView.Top + delta * firstView.Height) + RealCount * firstView.Height);
         }
 
 
@@ -400,7 +400,7 @@ namespace SELDENOR.Mobile.Vote.Droid.Controls
             View firstView = absListView.GetChildAt(0);
             var top = firstView == null ? 0 : firstView.Top;
 
-            int lastFirstVisibleItem = firstVisibleItem + visibleItemCount;
+            int visibleEnd = firstVisibleItem + visibleItemCount;
             if (firstVisibleItem == oldFirstVisibleItem)
             {
                 if (top > oldTop)
@@ -431,13 +431,13 @@ namespace SELDENOR.Mobile.Vote.Droid.Controls
 
             // When the end of the list is visible, the old first row is measured against the
             // visible end instead.
-            if (lastFirstVisibleItem == (totalItemCount))
+            if (visibleEnd == totalItemCount)
             {
-                if (oldFirstVisibleItem > lastFirstVisibleItem)
+                if (oldFirstVisibleItem > visibleEnd)
                 {
                     direction = ScrollDirection.Up;
                 }
-                else if (oldFirstVisibleItem < lastFirstVisibleItem)
+                else if (oldFirstVisibleItem < visibleEnd)
                 {
                     direction = ScrollDirection.Down;
                 }
