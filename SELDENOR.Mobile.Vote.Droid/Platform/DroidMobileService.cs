@@ -38,9 +38,8 @@ namespace SELDENOR.Mobile.Vote.Droid.Platform
                     try
                     {
                         var accessToken = await FacebookService.LoginAsync();
-                        var token = accessToken;
                         var payload = new JObject();
-                        payload.Add("access_token", token);
+                        payload.Add("access_token", accessToken);
                         // Make a call to the provider's OAuth login interface
                         user = await MobileService.LoginAsync(provider, payload);
                     }
@@ -60,9 +59,8 @@ namespace SELDENOR.Mobile.Vote.Droid.Platform
                     try
                     {
                         var idToken = await GoogleService.LoginAsync();
-                        var token = idToken;
                         var payload = new JObject();
-                        payload.Add("id_token", token);
+                        payload.Add("id_token", idToken);
                         // Make a call to the provider's OAuth login interface
                         user = await MobileService.LoginAsync(provider, payload);
                     }
