@@ -75,9 +75,9 @@ namespace SELDENOR.Mobile.Vote.Droid
             // only once per registration.
             Messenger.Default.Register<SettingsLoadedMessage>(
                 this, 
-                o =>
+                message =>
                 {
-                    MobileAnalytics.Current.Initialize(this, o.DispatchPeriod);
+                    MobileAnalytics.Current.Initialize(this, message.DispatchPeriod);
                     MobileAnalytics.Current.SetAppName(App.Locator.SystemInfo.GetApplicationName());
                     MobileAnalytics.Current.SetAppVersion(App.Locator.SystemInfo.GetApplicationVersion());
 
@@ -100,9 +100,9 @@ namespace SELDENOR.Mobile.Vote.Droid
 
             // Enabled idle detection lets the screen sleep; disabling it keeps the screen on while
             // this window is visible.
-            Messenger.Default.Register<IdleDetectionModeChangedMessage>(this, x =>
+            Messenger.Default.Register<IdleDetectionModeChangedMessage>(this, message =>
             {
-                if (x.IsEnabled)
+                if (message.IsEnabled)
                 {                
                     Window.ClearFlags(WindowManagerFlags.KeepScreenOn);
                 }

@@ -44,7 +44,7 @@ namespace SELDENOR.Mobile.Vote.Droid
             this.videoView = this.FindViewById<VideoView>(Resource.Id.videoView);
 
             // Closes the activity when playback ends.
-            this.videoView.Completion += (object e, System.EventArgs h) =>
+            this.videoView.Completion += (object sender, System.EventArgs args) =>
             {
                 this.Finish();
             };

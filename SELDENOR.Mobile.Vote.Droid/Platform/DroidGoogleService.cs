@@ -66,9 +66,9 @@ namespace SELDENOR.Mobile.Vote.Droid.Platform
                         _signInCompletionSource.SetCanceled();
                     }
                 }
-                catch (Exception e1)
+                catch (Exception ex)
                 {
-                    _signInCompletionSource.SetException(e1);
+                    _signInCompletionSource.SetException(ex);
                 }
             }
         }
