@@ -17,7 +17,7 @@ namespace SELDENOR.Mobile.Vote.Droid.Platform
                 string imagePath = System.IO.Path.Combine(path, "images", "temp_logo.jpg");
                 File.WriteAllBytes(imagePath, bytes.Concat(new byte[] { 0xD9 }).ToArray());
 
-                var result = BitmapFactory.DecodeFile(imagePath);
+                BitmapFactory.DecodeFile(imagePath);
 
                 return BitmapFactory.DecodeByteArray(bytes, 0, bytes.Length);
             }

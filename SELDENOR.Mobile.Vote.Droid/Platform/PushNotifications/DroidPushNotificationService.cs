@@ -30,7 +30,7 @@ namespace SELDENOR.Mobile.Vote.Droid.Platform.PushNotifications
             {
                 Tv2FirebaseInstanceIdService.PushNotificationService = this;
                 string pnsHandle = FirebaseInstanceId.Instance.Token;
-                ISharedPreferences sharedPreferences = Android.App.Application.Context.GetSharedPreferences("SELDENOR.Vote", FileCreationMode.Private);
+                Android.App.Application.Context.GetSharedPreferences("SELDENOR.Vote", FileCreationMode.Private);
                 
                 CreateOrUpdateInstallationAsync(pnsHandle, tags?.ToArray() ?? new string[0]);
                 Log.Info("MainActivity", $"Registering...");
