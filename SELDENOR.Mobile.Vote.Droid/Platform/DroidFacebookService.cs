@@ -34,9 +34,9 @@ namespace SELDENOR.Mobile.Vote.Droid.Platform
             _callbackManager = CallbackManagerFactory.Create();
             _loginCallback = new FacebookCallback<LoginResult>();
 
-            _loginCallback.Cancel = _loginCallback.Cancel + (() => _loginCompletionSource.SetCanceled());
-            _loginCallback.Error = _loginCallback.Error + (exception => _loginCompletionSource.SetException(exception));
-            _loginCallback.Success = _loginCallback.Success + (result => _loginCompletionSource.SetResult(result));
+            _loginCallback.Cancel += () => _loginCompletionSource.SetCanceled();
+            _loginCallback.Error += exception => _loginCompletionSource.SetException(exception);
+            _loginCallback.Success += result => _loginCompletionSource.SetResult(result);
 
             _loginButton.RegisterCallback(_callbackManager, _loginCallback);
             MainActivity.Instance.ActivityResult += OnActivityResult;
