@@ -7,7 +7,7 @@ namespace SELDENOR.Mobile.Vote.Controls
 {
     public partial class VoteControl : ContentView
     {
-        private sealed partial class bo
+        private sealed partial class AnswerCellTemplate
         {
             internal object[] parentValues;
 

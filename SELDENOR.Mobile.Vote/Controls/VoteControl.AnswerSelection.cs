@@ -87,14 +87,14 @@ namespace SELDENOR.Mobile.Vote.Controls
         }
 
         /// <summary>
-        /// Every answer row is built by bo; the cells are kept so their IsSelected follows
+        /// Every answer row is built by AnswerCellTemplate; the cells are kept so their IsSelected follows
         /// SelectedAnswers.
         /// </summary>
         private DataTemplate LoadDataTemplate()
         {
             return new DataTemplate(() =>
             {
-                var cell = (SelectableListViewCell)new bo { parentValues = new object[] { this } }.LoadDataTemplate();
+                var cell = (SelectableListViewCell)new AnswerCellTemplate { parentValues = new object[] { this } }.LoadDataTemplate();
                 _cells.Add(cell);
                 cell.BindingContextChanged += (sender, e) => UpdateSelection();
                 return cell;

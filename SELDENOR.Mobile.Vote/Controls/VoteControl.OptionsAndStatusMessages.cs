@@ -242,7 +242,7 @@ namespace SELDENOR.Mobile.Vote.Controls
 			ListView.ItemTapped += OnItemTapped;
 			ListView.ItemSelected += OnItemSelected;
 			HeaderView.ContentTemplate = CreateQuestionHeaderTemplate();
-			ResultsView.ItemTemplate = new DataTemplate(() => new AnswerTemplate(this).LoadDataTemplate());
+			ResultsView.ItemTemplate = new DataTemplate(() => new ResultCellTemplate(this).LoadDataTemplate());
 			StatusMessagesView.ContentTemplate = CreateStatusMessagesTemplate();
 		}
 

@@ -12,11 +12,11 @@ namespace SELDENOR.Mobile.Vote.Controls
 		/// Answer (message, picture and design settings) and Result (IsSelected, Percent,
 		/// AdditionalData).
 		/// </summary>
-		private sealed class AnswerTemplate
+		private sealed class ResultCellTemplate
 		{
 			private readonly VoteControl owner;
 
-			public AnswerTemplate (VoteControl owner)
+			public ResultCellTemplate (VoteControl owner)
 			{
 				this.owner = owner;
 			}

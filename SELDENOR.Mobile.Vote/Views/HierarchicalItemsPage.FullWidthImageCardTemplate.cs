@@ -8,7 +8,7 @@ namespace SELDENOR.Mobile.Vote.Views
 {
     public partial class HierarchicalItemsPage : Controls.HeaderedContentPage
     {
-        private sealed partial class af
+        private sealed partial class FullWidthImageCardCellTemplate
         {
             internal object[] parentValues;
 

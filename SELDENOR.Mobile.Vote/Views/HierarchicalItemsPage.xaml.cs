@@ -26,7 +26,7 @@ namespace SELDENOR.Mobile.Vote.Views
             selector.DefaultOnlyTitleTemplate = new DataTemplate(LoadItemTemplate);
             selector.DefaultTemplate = new DataTemplate(LoadDataTemplate);
             selector.FullWidthImageTemplate = new DataTemplate(LoadItemDataTemplate);
-            selector.FullWidthImageCardTemplate = new DataTemplate(() => new af { parentValues = new object[] { this } }.LoadDataTemplate());
+            selector.FullWidthImageCardTemplate = new DataTemplate(() => new FullWidthImageCardCellTemplate { parentValues = new object[] { this } }.LoadDataTemplate());
         }
 
         protected override void OnAppearing()
