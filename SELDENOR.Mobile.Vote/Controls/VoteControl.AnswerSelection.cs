@@ -90,7 +90,7 @@ namespace SELDENOR.Mobile.Vote.Controls
         /// Every answer row is built by AnswerCellTemplate; the cells are kept so their IsSelected follows
         /// SelectedAnswers.
         /// </summary>
-        private DataTemplate LoadDataTemplate()
+        private DataTemplate CreateAnswerItemTemplate()
         {
             return new DataTemplate(() =>
             {

@@ -238,7 +238,7 @@ namespace SELDENOR.Mobile.Vote.Controls
 			//HACK: Default param value in property gets overriden, set from view
 			IsWaitingForResult = false;
 
-			ListView.ItemTemplate = LoadDataTemplate();
+			ListView.ItemTemplate = CreateAnswerItemTemplate();
 			ListView.ItemTapped += OnItemTapped;
 			ListView.ItemSelected += OnItemSelected;
 			HeaderView.ContentTemplate = CreateQuestionHeaderTemplate();

@@ -11,7 +11,7 @@ namespace SELDENOR.Mobile.Vote.Views
         /// Builds the ViewCell for one list row, whose binding context is a ProgramNode supplying
         /// title, description, thumbnail and element type.
         /// </summary>
-        private object LoadDataTemplate()
+        private object CreateDefaultItemCell()
         {
             Grid placeholderGrid = new Grid()
             {

@@ -17,7 +17,7 @@ namespace SELDENOR.Mobile.Vote.Views
         /// Builds one list row in code: image area, bold title, then description, all wrapped in a
         /// coloured border.
         /// </summary>
-        private ViewCell LoadItemDataTemplate()
+        private ViewCell CreateFullWidthImageItemCell()
         {
             var thumbnail = new CachedImage()
             {

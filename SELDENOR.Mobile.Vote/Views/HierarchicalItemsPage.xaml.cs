@@ -23,9 +23,9 @@ namespace SELDENOR.Mobile.Vote.Views
             BindingContext = _viewModel;
 
             var selector = (HierarchicalElementDataTemplateSelector)HierarchicalItemsListView.ItemTemplate;
-            selector.DefaultOnlyTitleTemplate = new DataTemplate(LoadItemTemplate);
-            selector.DefaultTemplate = new DataTemplate(LoadDataTemplate);
-            selector.FullWidthImageTemplate = new DataTemplate(LoadItemDataTemplate);
+            selector.DefaultOnlyTitleTemplate = new DataTemplate(CreateOnlyTitleItemCell);
+            selector.DefaultTemplate = new DataTemplate(CreateDefaultItemCell);
+            selector.FullWidthImageTemplate = new DataTemplate(CreateFullWidthImageItemCell);
             selector.FullWidthImageCardTemplate = new DataTemplate(() => new FullWidthImageCardCellTemplate { parentValues = new object[] { this } }.LoadDataTemplate());
         }
 
@@ -39,7 +39,7 @@ namespace SELDENOR.Mobile.Vote.Views
         /// Builds one row of the list: a thin border grid wrapping a two-column content grid,
         /// thumbnail and play icon on the left, title on the right.
         /// </summary>
-        private object LoadItemTemplate()
+        private object CreateOnlyTitleItemCell()
         {
             var cell = new ViewCell();
 
