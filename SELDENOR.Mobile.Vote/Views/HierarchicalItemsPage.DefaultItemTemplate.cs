@@ -13,14 +13,14 @@ namespace SELDENOR.Mobile.Vote.Views
         /// </summary>
         private object CreateDefaultItemCell()
         {
-            Grid placeholderGrid = new Grid()
+            Grid borderGrid = new Grid()
             {
                 Padding = new Thickness(0, 0, 0, 1),
             };
 
             // The outer grid's 1-unit bottom padding lets this border colour show as a separator
             // line beneath the inner grid, which paints over the rest.
-            placeholderGrid.SetBinding(BackgroundColorProperty, new Binding { Converter = (IValueConverter)FindStaticResource("StringToColorConverter"), Path = "BindingContext.ProgramViewModel.ProgramDesignConfig.FunctionDesign.BorderColor", Source = this });
+            borderGrid.SetBinding(BackgroundColorProperty, new Binding { Converter = (IValueConverter)FindStaticResource("StringToColorConverter"), Path = "BindingContext.ProgramViewModel.ProgramDesignConfig.FunctionDesign.BorderColor", Source = this });
 
             Grid faceGrid = new Grid();
 
@@ -28,38 +28,38 @@ namespace SELDENOR.Mobile.Vote.Views
 
             // Columns split 2:4, so the image takes one third of the row width and the text takes
             // two thirds.
-            ColumnDefinition columnDefinition1 = new ColumnDefinition()
+            ColumnDefinition imageColumnDefinition = new ColumnDefinition()
             {
                 Width = new GridLength(2, GridUnitType.Star),
             };
 
-            ColumnDefinition columnDefinition2 = new ColumnDefinition()
+            ColumnDefinition textColumnDefinition = new ColumnDefinition()
             {
                 Width = new GridLength(4, GridUnitType.Star),
             };
 
-            RowDefinition rowDefinition1 = new RowDefinition()
+            RowDefinition titleRowDefinition = new RowDefinition()
             {
                 Height = new GridLength(1, GridUnitType.Star),
             };
 
-            RowDefinition rowDefinition2 = new RowDefinition()
+            RowDefinition descriptionRowDefinition = new RowDefinition()
             {
                 Height = new GridLength(1, GridUnitType.Star),
             };
 
             // The Auto third row holds no child in this template, so it adds height only if
             // content is placed in it.
-            RowDefinition rowDefinition3 = new RowDefinition()
+            RowDefinition bottomRowDefinition = new RowDefinition()
             {
                 Height = GridLength.Auto,
             };
 
-            faceGrid.ColumnDefinitions.Add(columnDefinition1);
-            faceGrid.ColumnDefinitions.Add(columnDefinition2);
-            faceGrid.RowDefinitions.Add(rowDefinition1);
-            faceGrid.RowDefinitions.Add(rowDefinition2);
-            faceGrid.RowDefinitions.Add(rowDefinition3);
+            faceGrid.ColumnDefinitions.Add(imageColumnDefinition);
+            faceGrid.ColumnDefinitions.Add(textColumnDefinition);
+            faceGrid.RowDefinitions.Add(titleRowDefinition);
+            faceGrid.RowDefinitions.Add(descriptionRowDefinition);
+            faceGrid.RowDefinitions.Add(bottomRowDefinition);
 
             Grid imageGrid = new Grid()
             {
@@ -145,7 +145,7 @@ namespace SELDENOR.Mobile.Vote.Views
             Grid.SetRow(textDescriptionContainerGrid, 1);
             Grid.SetColumn(textDescriptionContainerGrid, 1);
 
-            RowDefinition textDescriptioncontainerGridRowDefinition = new RowDefinition()
+            RowDefinition textDescriptionContainerGridRowDefinition = new RowDefinition()
             {
                 Height = new OnPlatform<GridLength>()
                 {
@@ -155,7 +155,7 @@ namespace SELDENOR.Mobile.Vote.Views
                 }
             };
 
-            textDescriptionContainerGrid.RowDefinitions.Add(textDescriptioncontainerGridRowDefinition);
+            textDescriptionContainerGrid.RowDefinitions.Add(textDescriptionContainerGridRowDefinition);
 
             Label textDescription = new Label
             {
@@ -171,11 +171,11 @@ namespace SELDENOR.Mobile.Vote.Views
             textDescriptionContainerGrid.Children.Add(textDescription);
             faceGrid.Children.Add(textDescriptionContainerGrid);
 
-            placeholderGrid.Children.Add(faceGrid);
+            borderGrid.Children.Add(faceGrid);
 
             // A null converter from a missing resource key reaches the bindings as no converter,
             // and the string colour values are then not converted.
-            return new ViewCell { View = placeholderGrid };
+            return new ViewCell { View = borderGrid };
         }
     }
 }
