@@ -87,7 +87,7 @@ namespace SELDENOR.Mobile.Vote
                 var button = new ImageButton();
                 // Loads the picture from an embedded resource by its full manifest name. Renaming
                 // the folder or the namespace breaks the lookup without any compile error.
-                button.Source = (ImageSource)((IMarkupExtension)new ImageResourceExtension { Source = imageResource }).ProvideValue(null);
+                button.Source = (ImageSource)new ImageResourceExtension { Source = imageResource }.ProvideValue(null);
                 button.SetBinding(ImageButton.CommandProperty, new Binding("SendRatingCommand"));
                 // The literal "NO" or "YES" becomes the command argument, so SendRatingCommand
                 // receives exactly these strings.

@@ -24,7 +24,7 @@ namespace SELDENOR.Mobile.Vote
 
                 var icon = new Image
                 {
-                    Source = (ImageSource)((IMarkupExtension)iconSource).ProvideValue(null),
+                    Source = (ImageSource)iconSource.ProvideValue(null),
                     HeightRequest = 75d,
                     WidthRequest = 75d
                 };

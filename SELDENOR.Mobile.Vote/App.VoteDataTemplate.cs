@@ -14,7 +14,7 @@ namespace SELDENOR.Mobile.Vote {
 			/// </summary>
 			internal object LoadDataTemplate() {
 				ImageSource LoadImage(string source) =>
-					(ImageSource)((IMarkupExtension)new ImageResourceExtension { Source = source }).ProvideValue(null);
+					(ImageSource)new ImageResourceExtension { Source = source }.ProvideValue(null);
 
 				var checkInButton = new SELDENOR.Mobile.Vote.Controls.ImageButton();
 				var sendVoteButton = new SELDENOR.Mobile.Vote.Controls.ImageButton();

@@ -84,7 +84,7 @@ namespace SELDENOR.Mobile.Vote.Controls
                 openDoor.Setters.Add(new Setter
                 {
                     Property = Image.SourceProperty,
-                    Value = ((IMarkupExtension)new ImageResourceExtension { Source = "SELDENOR.Mobile.Vote.Images.Gameshow.OpenDoor.png" }).ProvideValue(null)
+                    Value = new ImageResourceExtension { Source = "SELDENOR.Mobile.Vote.Images.Gameshow.OpenDoor.png" }.ProvideValue(null)
                 });
                 door.Triggers.Add(openDoor);
                 var doorTapped = new TapGestureRecognizer();

@@ -140,10 +140,10 @@ namespace SELDENOR.Mobile.Vote.Controls
             openDoorTrigger.Setters.Add(new Setter
             {
                 Property = Image.SourceProperty,
-                Value = ((IMarkupExtension)new ImageResourceExtension
+                Value = new ImageResourceExtension
                 {
                     Source = "SELDENOR.Mobile.Vote.Images.Gameshow.OpenDoor.png"
-                }).ProvideValue(null)
+                }.ProvideValue(null)
             });
             doorImage.Triggers.Add(openDoorTrigger);
 

@@ -47,10 +47,10 @@ namespace SELDENOR.Mobile.Vote.Views
 
                 var playIcon = new Image
                 {
-                    Source = (ImageSource)((IMarkupExtension)new ImageResourceExtension
+                    Source = (ImageSource)new ImageResourceExtension
                     {
                         Source = "SELDENOR.Mobile.Vote.Images.Icons.Play.png"
-                    }).ProvideValue(null),
+                    }.ProvideValue(null),
                     VerticalOptions = LayoutOptions.Center,
                     HorizontalOptions = LayoutOptions.Center,
                     HeightRequest = 50

@@ -30,7 +30,7 @@ namespace SELDENOR.Mobile.Vote.Views
 
             var playIcon = new Image()
             {
-                Source = ((IMarkupExtension)new ImageResourceExtension() { Source = "SELDENOR.Mobile.Vote.Images.Icons.Play.png" }).ProvideValue(null) as ImageSource,
+                Source = new ImageResourceExtension() { Source = "SELDENOR.Mobile.Vote.Images.Icons.Play.png" }.ProvideValue(null) as ImageSource,
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.Center,
                 HeightRequest = 50

@@ -256,7 +256,7 @@ namespace SELDENOR.Mobile.Vote.Views
                 var extension = new ImageResourceExtension { Source = source };
                 // The markup extension is called with a null service provider, so this works only
                 // while ImageResourceExtension.ProvideValue does not use that provider.
-                return ((IMarkupExtension)extension).ProvideValue(null);
+                return extension.ProvideValue(null);
             }
 
             /// <summary>
