@@ -228,11 +228,10 @@ namespace SELDENOR.Mobile.Vote.Controls
 			UpdateOptionTextUI("6", VoteOption6 != null ? VoteOption6 : "");
 
 			//Set UI parts visibility default value according to the property value
-			UI_Stack_ResultError.IsVisible = IsResultDownloadError == null ? false : (bool)IsResultDownloadError;
+			UI_Stack_ResultError.IsVisible = IsResultDownloadError;
 
-			// IsCheckInSuccess is a bool, so the null test is always false and the value is used
-			// as is. A bindable bool defaults to false when no default is given.
-			UI_Label_CheckInSuccess.IsVisible = IsCheckInSuccess == null ? false : (bool)IsCheckInSuccess;
+			// A bindable bool defaults to false when no default is given.
+			UI_Label_CheckInSuccess.IsVisible = IsCheckInSuccess;
 
 
 			//HACK: Default param value in property gets overriden, set from view
