@@ -81,9 +81,9 @@ namespace SELDENOR.Mobile.Vote
             resources.Add("ActivityIndicatorTemplate", CreateDimmedLoadingTemplate());
             resources.Add("ActivityIndicatorTransparentTemplate", CreateTransparentLoadingTemplate());
             resources.Add("SecondScreenFullscreenImage", CreateSecondContentTemplate());
-            resources.Add("SecondScreenStandard", (DataTemplate)resources["SecondContentTemplate"]);
-            resources.Add("SecondScreenMessage", (DataTemplate)resources["BackgroundImageView"]);
-            resources.Add("SecondScreenWeb", (DataTemplate)resources["WebViewSecondContent"]);
+            resources.Add("SecondScreenStandard", resources["SecondContentTemplate"]);
+            resources.Add("SecondScreenMessage", resources["BackgroundImageView"]);
+            resources.Add("SecondScreenWeb", resources["WebViewSecondContent"]);
             resources.Add("SecondScreenVote", new DataTemplate(() => new VoteDataTemplate().LoadDataTemplate()));
             resources.Add("SecondScreenVideo", CreateSecondContentVideoTemplate());
             resources.Add("SecondScreenRating", new DataTemplate(() => new AppRatingTemplate().LoadDataTemplate()));

@@ -9,7 +9,7 @@ namespace SELDENOR.Mobile.Vote.Converters
         {
             // True gives full opacity and false gives 0.3. Both branches are double, and a
             // non-bool value makes the cast throw.
-            return (bool)value ? 1 : (double)0.3;
+            return (bool)value ? 1 : 0.3;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

@@ -13,7 +13,7 @@ namespace SELDENOR.Mobile.Vote.Converters
             }
 
             // On iOS the width passes through unchanged and the parameter is ignored.
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
                 return (double)value;
 
             // The parameter is a factor parsed with the invariant culture. For example, 300 with
