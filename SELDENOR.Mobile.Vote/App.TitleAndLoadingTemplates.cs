@@ -2,7 +2,7 @@ using Xamarin.Forms;
 
 namespace SELDENOR.Mobile.Vote
 {
-	public partial class App : global::Xamarin.Forms.Application
+	public partial class App : Application
 	{
 		/// <summary>
 		/// Each template binds its title label to the whole bound item, so the item must be a
@@ -17,17 +17,17 @@ namespace SELDENOR.Mobile.Vote
 					Padding = new Thickness(0.0, 12.0, 0.0, 12.0)
 				};
 
-				global::Xamarin.Forms.Label label = new global::Xamarin.Forms.Label
+				Label label = new Label
 				{
 					HorizontalTextAlignment = TextAlignment.Center,
 					FontAttributes = FontAttributes.Bold,
 					FontSize = 32.0,
 					TextColor = (Color)Resources["TitleTextColor"]
 				};
-				label.SetBinding(global::Xamarin.Forms.Label.TextProperty, new Binding("."));
+				label.SetBinding(Label.TextProperty, new Binding("."));
 				stackLayout.Children.Add(label);
 
-				global::Xamarin.Forms.Label label2 = new global::Xamarin.Forms.Label
+				Label underlineLabel = new Label
 				{
 					Text = "____",
 					FontAttributes = FontAttributes.Bold,
@@ -36,8 +36,8 @@ namespace SELDENOR.Mobile.Vote
 				};
 				// Grid.SetRow has no effect inside a StackLayout, so this underline is simply
 				// stacked below the title label by the order of the Add calls.
-				Grid.SetRow(label2, 2);
-				stackLayout.Children.Add(label2);
+				Grid.SetRow(underlineLabel, 2);
+				stackLayout.Children.Add(underlineLabel);
 
 				return stackLayout;
 			});
@@ -52,14 +52,14 @@ namespace SELDENOR.Mobile.Vote
 					Padding = new Thickness(0.0, 12.0, 0.0, 12.0)
 				};
 
-				global::Xamarin.Forms.Label label = new global::Xamarin.Forms.Label
+				Label label = new Label
 				{
 					HorizontalTextAlignment = TextAlignment.Center,
 					FontAttributes = FontAttributes.Bold,
 					FontSize = 32.0,
 					TextColor = (Color)Resources["TitleTextColor"]
 				};
-				label.SetBinding(global::Xamarin.Forms.Label.TextProperty, new Binding("."));
+				label.SetBinding(Label.TextProperty, new Binding("."));
 				stackLayout.Children.Add(label);
 
 				return stackLayout;
@@ -78,9 +78,9 @@ namespace SELDENOR.Mobile.Vote
 			return new DataTemplate(() => CreateLoadingOverlay(Color.Transparent));
 		}
 
-		private static global::Xamarin.Forms.Grid CreateLoadingOverlay(Color backgroundColor)
+		private static Grid CreateLoadingOverlay(Color backgroundColor)
 		{
-			global::Xamarin.Forms.Grid grid = new global::Xamarin.Forms.Grid
+			Grid grid = new Grid
 			{
 				BackgroundColor = backgroundColor,
 				HorizontalOptions = LayoutOptions.FillAndExpand,

@@ -5,7 +5,7 @@ namespace SELDENOR.Mobile.Vote {
 	using SELDENOR.Mobile.Vote.Extensions;
 	using SELDENOR.Mobile.Vote.Behaviors;
 
-	public partial class App : global::Xamarin.Forms.Application {
+	public partial class App : Application {
 
 		private sealed partial class VoteDataTemplate {
 			/// <summary>

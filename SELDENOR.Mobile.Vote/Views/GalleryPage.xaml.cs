@@ -54,9 +54,9 @@ namespace SELDENOR.Mobile.Vote.Views
                 {
                     // Copied and cleared before the alert so each push message is shown only once,
                     // even if the page reappears.
-                    var myText = app.PushNotificationText;
+                    var pushText = app.PushNotificationText;
                     app.PushNotificationText = null;
-                    _viewModel.DialogService.DisplayAlert("SELDENOR Live", myText, "OK");
+                    _viewModel.DialogService.DisplayAlert("SELDENOR Live", pushText, "OK");
                 }
                 _viewModel.OnStart();
             }
