@@ -43,7 +43,7 @@ namespace SELDENOR.Mobile.Vote.Controls
                 Value = new Color(0, 0, 0, 0.2666666805744171)
             });
             background.Triggers.Add(wrongBackgroundTrigger);
-            // Added first so it sits under contentGrid, which is added last at line 199 and
+            // Added first so it sits under contentGrid, which is added last and
             // therefore draws on top.
             cellGrid.Children.Add(background);
 
