@@ -151,7 +151,7 @@ namespace SELDENOR.Mobile.Vote
 				hintLabel.SetBinding(Label.TextColorProperty, new Binding("ProgramViewModel.ProgramDesignConfig.AppDesign.TextColor", converter: (IValueConverter)Application.Current.Resources["StringToColorConverter"]));
 				#endregion
 
-				var progressGrid = new StackLayout
+				var scorePanel = new StackLayout
 				{
 					Padding = new Thickness(12, 12),
 					Children =
@@ -163,7 +163,7 @@ namespace SELDENOR.Mobile.Vote
 				};
 				// The panel background uses the vote design's yes/no text colour rather than the
 				// app design, so it matches the voting screens.
-				progressGrid.SetBinding(
+				scorePanel.SetBinding(
 					StackLayout.BackgroundColorProperty,
 					new Binding(
 						path: "ProgramViewModel.ProgramDesignConfig.VoteDesign.YesNoTextBackgroundColor",
@@ -171,7 +171,7 @@ namespace SELDENOR.Mobile.Vote
 					);
 
 				// With no row given, it goes into row 0, the Auto row.
-				baseGrid.Children.Add(progressGrid);
+				baseGrid.Children.Add(scorePanel);
 
 				#endregion
 
