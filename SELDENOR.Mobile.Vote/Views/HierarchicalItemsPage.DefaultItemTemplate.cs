@@ -1,4 +1,4 @@
-using ProgramNode = SELDENOR.Mobile.Core.Models.Hierarchical.HierarchicalElement;
+using SELDENOR.Mobile.Core.Models.Hierarchical;
 using SELDENOR.Mobile.Vote.Controls;
 using SELDENOR.Mobile.Vote.Extensions;
 using Xamarin.Forms;
@@ -8,7 +8,7 @@ namespace SELDENOR.Mobile.Vote.Views
     public partial class HierarchicalItemsPage : HeaderedContentPage
     {
         /// <summary>
-        /// Builds the ViewCell for one list row, whose binding context is a ProgramNode supplying
+        /// Builds the ViewCell for one list row, whose binding context is a HierarchicalElement supplying
         /// title, description, thumbnail and element type.
         /// </summary>
         private object CreateDefaultItemCell()
@@ -78,7 +78,7 @@ namespace SELDENOR.Mobile.Vote.Views
             };
 
             // The thumbnail URL passes through a converter keyed by device idiom before loading.
-            thumbnailView.SetBinding(CachedImage.ImageUrlProperty, new Binding { Converter = (IValueConverter)FindStaticResource("UrlToDeviceIdiomSpecificUrlConverter"), Path = nameof(ProgramNode.ThumbnailUrl) });
+            thumbnailView.SetBinding(CachedImage.ImageUrlProperty, new Binding { Converter = (IValueConverter)FindStaticResource("UrlToDeviceIdiomSpecificUrlConverter"), Path = nameof(HierarchicalElement.ThumbnailUrl) });
             imageGrid.Children.Add(thumbnailView);
 
             Image playIconView = new Image()
@@ -91,7 +91,7 @@ namespace SELDENOR.Mobile.Vote.Views
 
             // The play icon is shown only when the converter matches the item's element type
             // against "video".
-            playIconView.SetBinding(IsVisibleProperty, new Binding { Converter = (IValueConverter)FindStaticResource("ElementTypeToVisibilityConverter"), ConverterParameter = "video", Path = nameof(ProgramNode.ElementType) });
+            playIconView.SetBinding(IsVisibleProperty, new Binding { Converter = (IValueConverter)FindStaticResource("ElementTypeToVisibilityConverter"), ConverterParameter = "video", Path = nameof(HierarchicalElement.ElementType) });
             imageGrid.Children.Add(playIconView);
 
             faceGrid.Children.Add(imageGrid);
@@ -123,7 +123,7 @@ namespace SELDENOR.Mobile.Vote.Views
                 FontAttributes = FontAttributes.Bold,
             };
 
-            title.SetBinding(Label.TextProperty, new Binding(nameof(ProgramNode.Title)));
+            title.SetBinding(Label.TextProperty, new Binding(nameof(HierarchicalElement.Title)));
             // Colour bindings use Source = this, so they resolve against the page's view model
             // rather than the row's item, and every row shares one design setting.
             title.SetBinding(Label.TextColorProperty, new Binding { Converter = (IValueConverter)FindStaticResource("StringToColorConverter"), Path = "BindingContext.ProgramViewModel.ProgramDesignConfig.FunctionDesign.TextColor", Source = this });
@@ -162,7 +162,7 @@ namespace SELDENOR.Mobile.Vote.Views
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
             };
 
-            textDescription.SetBinding(Label.TextProperty, new Binding(nameof(ProgramNode.Description)));
+            textDescription.SetBinding(Label.TextProperty, new Binding(nameof(HierarchicalElement.Description)));
             textDescription.SetBinding(Label.TextColorProperty, new Binding { Converter = (IValueConverter)FindStaticResource("StringToColorConverter"), Path = "BindingContext.ProgramViewModel.ProgramDesignConfig.FunctionDesign.TextColor", Source = this });
             textDescription.Style = FindStaticResource("MainListItemTextStyle") as Style;
             textDescription.LineBreakMode = LineBreakMode.WordWrap;
