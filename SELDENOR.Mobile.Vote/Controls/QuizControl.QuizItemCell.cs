@@ -43,7 +43,7 @@ namespace SELDENOR.Mobile.Vote.Controls
                 Value = new Color(0, 0, 0, 0.2666666805744171)
             });
             background.Triggers.Add(wrongBackgroundTrigger);
-            // Added first so it sits under contentGrid, which is added last at line 199 and
+            // Added first so it sits under contentGrid, which is added last and
             // therefore draws on top.
             cellGrid.Children.Add(background);
 
@@ -140,10 +140,10 @@ namespace SELDENOR.Mobile.Vote.Controls
             openDoorTrigger.Setters.Add(new Setter
             {
                 Property = Image.SourceProperty,
-                Value = ((IMarkupExtension)new ImageResourceExtension
+                Value = new ImageResourceExtension
                 {
                     Source = "SELDENOR.Mobile.Vote.Images.Gameshow.OpenDoor.png"
-                }).ProvideValue(null)
+                }.ProvideValue(null)
             });
             doorImage.Triggers.Add(openDoorTrigger);
 

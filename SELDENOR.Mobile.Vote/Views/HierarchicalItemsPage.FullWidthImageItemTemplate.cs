@@ -17,7 +17,7 @@ namespace SELDENOR.Mobile.Vote.Views
         /// Builds one list row in code: image area, bold title, then description, all wrapped in a
         /// coloured border.
         /// </summary>
-        private ViewCell LoadItemDataTemplate()
+        private ViewCell CreateFullWidthImageItemCell()
         {
             var thumbnail = new CachedImage()
             {
@@ -30,7 +30,7 @@ namespace SELDENOR.Mobile.Vote.Views
 
             var playIcon = new Image()
             {
-                Source = ((IMarkupExtension)new ImageResourceExtension() { Source = "SELDENOR.Mobile.Vote.Images.Icons.Play.png" }).ProvideValue(null) as ImageSource,
+                Source = new ImageResourceExtension() { Source = "SELDENOR.Mobile.Vote.Images.Icons.Play.png" }.ProvideValue(null) as ImageSource,
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.Center,
                 HeightRequest = 50
