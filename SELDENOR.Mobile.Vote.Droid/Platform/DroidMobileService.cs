@@ -15,7 +15,7 @@ using SELDENOR.Mobile.Core.Helpers;
 [assembly: Dependency(typeof(DroidMobileService))]
 namespace SELDENOR.Mobile.Vote.Droid.Platform
 {
-    public class DroidMobileService : MobileServiceBae, IMobileService
+    public class DroidMobileService : MobileServiceBase, IMobileService
     {
         public DroidMobileService()
         {

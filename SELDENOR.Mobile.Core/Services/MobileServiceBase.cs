@@ -12,7 +12,7 @@ using SELDENOR.Mobile.Core.Helpers;
 
 namespace SELDENOR.Mobile.Core.Services
 {
-    public abstract class MobileServiceBae : IMobileService
+    public abstract class MobileServiceBase : IMobileService
     {
         #region members
 
