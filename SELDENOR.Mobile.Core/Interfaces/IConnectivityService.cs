@@ -4,7 +4,7 @@ namespace SELDENOR.Mobile.Core.Interfaces
 {
     public interface IConnectivityService
     {
-        event EventHandler ConnecivityChanged;
+        event EventHandler ConnectivityChanged;
         bool IsConnected { get; set; }
     }
 }

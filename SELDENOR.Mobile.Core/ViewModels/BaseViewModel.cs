@@ -25,7 +25,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
             _dialogService = ServiceLocator.Current.GetInstance<IDialogService>();
 
             _connectivityService = ServiceLocator.Current.GetInstance<IConnectivityService>();
-            _connectivityService.ConnecivityChanged += _connectivityService_ConnecivityChanged;
+            _connectivityService.ConnectivityChanged += _connectivityService_ConnectivityChanged;
             NoInternet = ConnectivityService.IsConnected;
         }
 
@@ -33,7 +33,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
         /// The sender is cast to IConnectivityService, so the event must be raised with the service
         /// itself as sender.
         /// </summary>
-        void _connectivityService_ConnecivityChanged(object sender, System.EventArgs e)
+        void _connectivityService_ConnectivityChanged(object sender, System.EventArgs e)
         {
             var behaviourService = sender as IConnectivityService;
             NoInternet = behaviourService.IsConnected;

@@ -24,7 +24,7 @@ namespace SELDENOR.Mobile.Vote.Controls
             BackgroundColor = Color.FromHex("#E3001B");
             _connectivity = ServiceLocator.IsLocationProviderSet ? ServiceLocator.Current.GetInstance<IConnectivityService>() : null;
             if (_connectivity != null)
-                _connectivity.ConnecivityChanged += (sender, e) => Device.BeginInvokeOnMainThread(Update);
+                _connectivity.ConnectivityChanged += (sender, e) => Device.BeginInvokeOnMainThread(Update);
             Update();
         }
 

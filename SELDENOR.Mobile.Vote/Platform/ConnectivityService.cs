@@ -12,7 +12,7 @@ namespace SELDENOR.Mobile.Vote.Platform
         /// <summary>
         /// Connectivity changed event.
         /// </summary>
-        public event EventHandler ConnecivityChanged;
+        public event EventHandler ConnectivityChanged;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="T:SELDENOR.Mobile.Vote.Platform.ConnectivityService"/> class.
@@ -31,7 +31,7 @@ namespace SELDENOR.Mobile.Vote.Platform
             // Only full internet access counts as connected. Local, constrained or no access all
             // give false.
             IsConnected = e.NetworkAccess == NetworkAccess.Internet;
-            ConnecivityChanged?.Invoke(this, new System.EventArgs());
+            ConnectivityChanged?.Invoke(this, new System.EventArgs());
         }
 
         /// <summary>
