@@ -37,8 +37,8 @@ namespace SELDENOR.Mobile.Core.Interfaces
         void AddOrUpdateGameTime(uint gameId, TimeSpan time);
         Tuple<uint, uint> GetAvailableCredit();
         void SetAvailableCreditByGame(uint? gameId, uint credit);
-        TimeSpan? GetClosedQuizEllapsedTimeById(uint quizId);
-        void SetClosedQuizEllapsedTimeById(uint quizId, TimeSpan time);
+        TimeSpan? GetClosedQuizElapsedTimeById(uint quizId);
+        void SetClosedQuizElapsedTimeById(uint quizId, TimeSpan time);
         void SetMaxSuccessQuizByGame(uint? gameId, uint successQuizNumber);
         Tuple<uint, uint> GetMaxSuccessQuiz();
         StandaloneGame GetActiveStandaloneGameByAppId(string appId);

@@ -277,12 +277,12 @@ namespace SELDENOR.Mobile.Core.ViewModels
                 {
                     // Once a quiz is closed, the elapsed time saved for it takes the place of the
                     // live token countdown.
-                    if (Settings.GetClosedQuizEllapsedTimeById(QuizData.QuizId)!=null)
+                    if (Settings.GetClosedQuizElapsedTimeById(QuizData.QuizId)!=null)
                     {
-                        var ellapesdTime = Settings.GetClosedQuizEllapsedTimeById(QuizData.QuizId);
-                        if (ellapesdTime!=null)
+                        var elapsedTime = Settings.GetClosedQuizElapsedTimeById(QuizData.QuizId);
+                        if (elapsedTime!=null)
                         {
-                            return (TimeSpan)ellapesdTime;
+                            return (TimeSpan)elapsedTime;
                         }
                     }
                 }
@@ -988,9 +988,9 @@ namespace SELDENOR.Mobile.Core.ViewModels
                 // same value is added to the game total. The elapsed time is saved before the
                 // answers are built, so the Time field below already reads the saved value through
                 // ActiveQuizValidity.
-                var ellapsedTime = Settings.GetQuizValidityById(QuizData.QuizId) - ActiveQuizValidity;
-                Settings.SetClosedQuizEllapsedTimeById(QuizData.QuizId, ellapsedTime);
-                Settings.AddOrUpdateGameTime(QuizData.GameId, ellapsedTime);
+                var elapsedTime = Settings.GetQuizValidityById(QuizData.QuizId) - ActiveQuizValidity;
+                Settings.SetClosedQuizElapsedTimeById(QuizData.QuizId, elapsedTime);
+                Settings.AddOrUpdateGameTime(QuizData.GameId, elapsedTime);
                 var answersToSend = JsonConvert.SerializeObject(new QuizUserAnswer
                 {
                     QuizUserData = QuizAnswers.Select(x => new QuizUserAnswerItem(x.AnswerID, x.Credit)).ToList(),

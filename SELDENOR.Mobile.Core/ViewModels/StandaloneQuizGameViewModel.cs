@@ -48,7 +48,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
             // Ticks once a second so the screen can refresh the time spent on the current
             // question.
             _statusTimer.Tick += (sender, e) => {
-                RaisePropertyChanged(() => ActiveQuizEllapsedTime);
+                RaisePropertyChanged(() => ActiveQuizElapsedTime);
             };
             _dialog = ServiceLocator.Current.GetInstance<IDialogService>();
             _level = 1;
@@ -142,7 +142,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
             }
         }
 
-        public TimeSpan ActiveQuizEllapsedTime
+        public TimeSpan ActiveQuizElapsedTime
         {
             get {
                 if (ActiveGame == null)
@@ -289,7 +289,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
                                     _statusTimer.Stop();
                                     // Each question's time is added to the game's total, which is
                                     // reported in whole seconds in Summary.
-                                    ActiveGame.EllapsedTime += ActiveQuizEllapsedTime;
+                                    ActiveGame.EllapsedTime += ActiveQuizElapsedTime;
                                     // Doors are revealed in random order, one per second. Credit
                                     // on wrong doors is cleared, and only what sits on the right
                                     // answer carries on.

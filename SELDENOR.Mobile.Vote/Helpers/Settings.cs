@@ -456,7 +456,7 @@ namespace SELDENOR.Mobile.Vote.Helpers
             Preferences.Set("QuizGameAvailableCredit", value);
         }
 
-        public TimeSpan? GetClosedQuizEllapsedTimeById(uint quizId)
+        public TimeSpan? GetClosedQuizElapsedTimeById(uint quizId)
         {
             var quizTimes = GetSettingsValue<Dictionary<uint, TimeSpan?>>("QuizTime");
             // Gives null when no time is recorded for the quiz.
@@ -464,7 +464,7 @@ namespace SELDENOR.Mobile.Vote.Helpers
             return result;
         }
 
-        public void SetClosedQuizEllapsedTimeById(uint quizId, TimeSpan time)
+        public void SetClosedQuizElapsedTimeById(uint quizId, TimeSpan time)
         {
             var times = new Dictionary<uint, TimeSpan?>(GetSettingsValue<Dictionary<uint, TimeSpan?>>("QuizTime"))
             {
