@@ -6,6 +6,7 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using SELDENOR.Mobile.Core.Interfaces;
+using SELDENOR.Mobile.Core.Utils;
 
 namespace SELDENOR.Mobile.Core.Helpers
 {
@@ -228,13 +229,13 @@ namespace SELDENOR.Mobile.Core.Helpers
             IFolder rootFolder = FileSystem.Current.LocalStorage;
             // ReplaceExisting applies only when no such folder exists.
             if (
-                await rootFolder.CheckExistsAsync("FileCache") !=
+                await rootFolder.CheckExistsAsync(Constants.FileCacheStorageFolder) !=
                 ExistenceCheckResult.FolderExists)
             {
-                return await rootFolder.CreateFolderAsync("FileCache",
+                return await rootFolder.CreateFolderAsync(Constants.FileCacheStorageFolder,
                     CreationCollisionOption.ReplaceExisting);
             }
-            return await rootFolder.GetFolderAsync("FileCache");
+            return await rootFolder.GetFolderAsync(Constants.FileCacheStorageFolder);
         }
     }
 

@@ -8,6 +8,7 @@ using SELDENOR.Mobile.Core.Models.Config;
 using SELDENOR.Mobile.Core.Models.Gallery;
 using SELDENOR.Mobile.Core.Models.Hierarchical;
 using SELDENOR.Mobile.Core.Models.SignalR;
+using SELDENOR.Mobile.Core.Utils;
 
 namespace SELDENOR.Mobile.Core.Interfaces
 {
@@ -20,7 +21,7 @@ namespace SELDENOR.Mobile.Core.Interfaces
         void SubscribeForSecondaryContent(string appId);
         void UnsubscribeFromSecondaryContent();
         void GetSignalRSecondaryContent(string appId);
-        Task<AppSettings> GetStartConfigAsync(string appID = "tv2live", bool forceGet = false);
+        Task<AppSettings> GetStartConfigAsync(string appID = Constants.MainAppID, bool forceGet = false);
         Task<GalleryConfig> GetGalleryConfig(string url, DeviceIdiom deviceIdiom);
         Task<HierarchicalConfig> GetHierarchicalConfigAsync(string url);
         Task<VoteFrameData> GetAppPollConfigAsync(string url);

@@ -54,10 +54,10 @@ namespace SELDENOR.Mobile.Core.Services
                 InitMobileService(MobileStatusService, e.User);
             };
 
-            MobileTokenService = new MobileServiceClient("https://token-service.example", mobileService.AuthHandler);
+            MobileTokenService = new MobileServiceClient(Constants.MobileTokenAppUri, mobileService.AuthHandler);
             InitMobileService(MobileTokenService, MobileService.CurrentUser);
 
-            MobileStatusService = new MobileServiceClient("https://status-service.example", mobileService.AuthHandler);
+            MobileStatusService = new MobileServiceClient(Constants.MobileStatusAppUri, mobileService.AuthHandler);
             InitMobileService(MobileStatusService, mobileService.CurrentUser);
 
             SignalRClient = signalRClient;
@@ -255,7 +255,7 @@ namespace SELDENOR.Mobile.Core.Services
             }
         }
 
-        public async Task<AppSettings> GetStartConfigAsync(string appID = "tv2live", bool forceGet = true)
+        public async Task<AppSettings> GetStartConfigAsync(string appID = Constants.MainAppID, bool forceGet = true)
         {
             AppSettings startConfig = null;
             var random = new Random();
@@ -620,7 +620,7 @@ namespace SELDENOR.Mobile.Core.Services
                             byte[] webResponseResult = await webResponse.Content.ReadAsByteArrayAsync();
 
                             using (var fileStream =
-                                await (await (await FileSystem.Current.LocalStorage.CreateFolderAsync("Quiz",
+                                await (await (await FileSystem.Current.LocalStorage.CreateFolderAsync(Constants.StandaloneQuizGameDatabaseFolderName,
                                     CreationCollisionOption.OpenIfExists)).CreateFileAsync(GetStandaloneDatabaseFileName(appId),
                                     CreationCollisionOption.ReplaceExisting)).OpenAsync(PCLStorage.FileAccess.ReadAndWrite))
                             {
@@ -647,7 +647,7 @@ namespace SELDENOR.Mobile.Core.Services
             try
             {
                 var quizDBFileName = GetStandaloneDatabaseFileName(appId);
-                var quizFolder = await FileSystem.Current.LocalStorage.GetFolderAsync("Quiz");
+                var quizFolder = await FileSystem.Current.LocalStorage.GetFolderAsync(Constants.StandaloneQuizGameDatabaseFolderName);
                 var quizFile = await quizFolder.GetFileAsync(quizDBFileName);
                 if (quizFile != null)
                 {
@@ -725,7 +725,7 @@ namespace SELDENOR.Mobile.Core.Services
 
         private async Task<Tuple<byte[], int>> GetBytesWithRetry(string url)
         {
-            Tuple<byte[], int> tupleResponse = new Tuple<byte[], int>(null, 1296000);
+            Tuple<byte[], int> tupleResponse = new Tuple<byte[], int>(null, Constants.DefaultFileCacheExpirySeconds);
             try
             {
                 tupleResponse = await AsyncTaskUtil.RetryActionRandomizedExponentialAsync(async () =>
@@ -736,7 +736,7 @@ namespace SELDENOR.Mobile.Core.Services
                     if (response.IsSuccessStatusCode)
                     {
                         byte[] retVal = await response.Content.ReadAsByteArrayAsync();
-                        int numberOfSeconds = 1296000;
+                        int numberOfSeconds = Constants.DefaultFileCacheExpirySeconds;
                         try
                         {
                             var cacheInSeconds = response.Headers.CacheControl?.MaxAge;
@@ -848,7 +848,7 @@ namespace SELDENOR.Mobile.Core.Services
 
         private string GetStandaloneDatabaseFileName(string appId)
         {
-            return string.Format("{0}-{1}.bin", "GSDB", appId);
+            return string.Format("{0}-{1}.bin", Constants.StandaloneQuizGameDatabaseFileName, appId);
         }
     }
 }

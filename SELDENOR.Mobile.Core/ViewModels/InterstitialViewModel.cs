@@ -4,6 +4,7 @@ using SELDENOR.Mobile.Core.Helpers;
 using SELDENOR.Mobile.Core.Interfaces;
 using SELDENOR.Mobile.Core.Models.Config;
 using GalaSoft.MvvmLight.Messaging;
+using SELDENOR.Mobile.Core.Utils;
 
 namespace SELDENOR.Mobile.Core.ViewModels
 {
@@ -144,7 +145,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
             if (!_settingsLoaded)
             {
                 IsLoading = true;
-                AppSettings = await _dataService.GetStartConfigAsync("tv2live", true);
+                AppSettings = await _dataService.GetStartConfigAsync(Constants.MainAppID, true);
                 _settingsLoaded = true;
 
                 IsLoading = false;

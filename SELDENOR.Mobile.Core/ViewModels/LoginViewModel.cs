@@ -10,6 +10,7 @@ using SELDENOR.Mobile.Core.Models.Config;
 using SELDENOR.Mobile.Core.Models.Messages;
 using SELDENOR.Mobile.Core.Models.NavigationParameters;
 using GalaSoft.MvvmLight.Messaging;
+using SELDENOR.Mobile.Core.Utils;
 
 namespace SELDENOR.Mobile.Core.ViewModels
 {
@@ -144,7 +145,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
                     var authTokenExpiry = CurrentUser.AuthTokenExpiry;
                     // Re-login is needed when the token expires within the next 24 hours, e.g.
                     // expiry 10 hours from now returns true; a user with no expiry never needs it.
-                    return authTokenExpiry != null && authTokenExpiry.GetValueOrDefault() < System.DateTime.UtcNow.AddHours(24);
+                    return authTokenExpiry != null && authTokenExpiry.GetValueOrDefault() < System.DateTime.UtcNow.AddHours(Constants.AuthTokenExpiryLimit);
                 }
                 return true; 
             }
@@ -296,7 +297,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
                 await ShowNoInternetMessage();
             }
             // The start config is requested even when offline.
-            AppSettings = await _dataService.GetStartConfigAsync("tv2live", false);
+            AppSettings = await _dataService.GetStartConfigAsync(Constants.MainAppID, false);
 
             MobileAnalytics.TrackScreen("LoginPage");
         }

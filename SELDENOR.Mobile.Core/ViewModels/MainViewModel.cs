@@ -10,6 +10,7 @@ using SELDENOR.Mobile.Core.Models;
 using SELDENOR.Mobile.Core.Models.Config;
 using SELDENOR.Mobile.Core.Models.Gallery;
 using SELDENOR.Mobile.Core.Models.Messages;
+using SELDENOR.Mobile.Core.Utils;
 
 namespace SELDENOR.Mobile.Core.ViewModels
 {
@@ -92,7 +93,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
             {
                 // True when no user is stored or the token expires within the next 24 hours, so
                 // users are asked to log in again a day before the token actually lapses.
-                return (CurrentUser == null) || (CurrentUser.AuthTokenExpiry < DateTime.UtcNow.AddHours(24));
+                return (CurrentUser == null) || (CurrentUser.AuthTokenExpiry < DateTime.UtcNow.AddHours(Constants.AuthTokenExpiryLimit));
             }
         }
 
@@ -252,7 +253,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
             // On start the screen returns before this call when there is no connection, so
             // AppSettings stays null and the commands that read AppSettings.AppId or AppDictionary
             // must not run before a connected start.
-            var appSettings = await _dataService.GetStartConfigAsync("tv2live", false);
+            var appSettings = await _dataService.GetStartConfigAsync(Constants.MainAppID, false);
             AppSettings = appSettings;
 
             // The loading flag only covers fetching the gallery and application list, not the

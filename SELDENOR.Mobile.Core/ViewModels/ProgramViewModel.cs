@@ -7,6 +7,7 @@ using SELDENOR.Mobile.Core.Models.Gallery;
 using GalaSoft.MvvmLight.Command;
 using SELDENOR.Mobile.Core.Helpers;
 using SELDENOR.Mobile.Core.Extensions;
+using SELDENOR.Mobile.Core.Utils;
 
 namespace SELDENOR.Mobile.Core.ViewModels
 {
@@ -278,7 +279,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
             {
                 //A gémináj setup miatt nem optimális a céges (app nélküli) + publikus oldal konfigjának lekérése.
                 //Azonban spórolunk egy plusz hálózati hívással ezzel.
-                AppSettings = await _dataService.GetStartConfigAsync("tv2live");
+                AppSettings = await _dataService.GetStartConfigAsync(Constants.MainAppID);
 
                 // The show config loads only on the first start with a connection. Later starts
                 // reuse it.

@@ -7,6 +7,7 @@ using SELDENOR.Mobile.Core.Models;
 using SELDENOR.Mobile.Core.Interfaces;
 using SELDENOR.Mobile.Core.Models.Config;
 using SELDENOR.Mobile.Core.Helpers;
+using SELDENOR.Mobile.Core.Utils;
 
 namespace SELDENOR.Mobile.Core.ViewModels
 {
@@ -186,7 +187,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
         {
             if (AppSettings == null)
             {
-                AppSettings = await _dataService.GetStartConfigAsync("tv2live");
+                AppSettings = await _dataService.GetStartConfigAsync(Constants.MainAppID);
             }
 
             if (Gallery == null)
@@ -209,7 +210,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
         {
             base.OnStart();
 
-            AppSettings = await _dataService.GetStartConfigAsync("tv2live");
+            AppSettings = await _dataService.GetStartConfigAsync(Constants.MainAppID);
             await GetGalleryConfig();
             MobileAnalytics.TrackScreen("PushSettingsPage");
         }

@@ -10,6 +10,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
     using Models;
     using Models.Config;
     using Models.NavigationParameters;
+    using Utils;
 
     public class SettingsViewModel : BaseViewModel
     {
@@ -136,7 +137,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
             MobileAnalytics.TrackScreen("SettingsPage");
             // Assigning through the property raises change notification, so bindings on
             // AppSettings refresh once the configuration arrives.
-            AppSettings = await _dataService.GetStartConfigAsync("tv2live");
+            AppSettings = await _dataService.GetStartConfigAsync(Constants.MainAppID);
         }
     }
 }
