@@ -138,7 +138,7 @@ namespace SELDENOR.Mobile.Tests
             protected override object Invoke(MethodInfo method, object[] args)
             {
                 if (method.Name == nameof(IDataService.GetRandomStandaloneQuizzes)) { Levels.Add((uint)args[1]); return Task.FromResult(Enumerable.Empty<StandaloneGameQuiz>()); }
-                if (method.Name == nameof(IDataService.UpdateStandalonQuizGameDatabase)) { return Task.FromResult(true); }
+                if (method.Name == nameof(IDataService.UpdateStandaloneQuizGameDatabase)) { return Task.FromResult(true); }
                 throw new NotSupportedException(method.Name);
             }
         }

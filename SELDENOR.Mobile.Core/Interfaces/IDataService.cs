@@ -38,9 +38,9 @@ namespace SELDENOR.Mobile.Core.Interfaces
         Task<IEnumerable<QuizResult>> GetQuizStatisticsAsync(uint gameId, uint quizId);
         IEnumerable<Answer> GetQuizAnswersById(uint id);
         void AddOrUpdateQuizAnswersById(uint id, IEnumerable<Answer> answers, IList<uint> wrongAnswerIds = null);
-        Task<bool> UpdateStandalonQuizGameDatabase(string url, string appId);
+        Task<bool> UpdateStandaloneQuizGameDatabase(string url, string appId);
         Task<IEnumerable<StandaloneGameQuiz>> GetRandomStandaloneQuizzes(string appId, uint level, uint requestedCount = 2);
-        Task<bool> SendStandaloneGSResultAsync(string appId, Guid gameId, uint credit, uint numberOfRIghtAnswers, uint timeSeconds);
+        Task<bool> SendStandaloneGSResultAsync(string appId, Guid gameId, uint credit, uint numberOfRightAnswers, uint timeSeconds);
         Task<string> GetVideoURLAsync(string url);
     }
 }

@@ -604,7 +604,7 @@ namespace SELDENOR.Mobile.Core.Services
             _settings.SetQuizAnswersById(id, storedAnswers);
         }
 
-        public async Task<bool> UpdateStandalonQuizGameDatabase(string url, string appId)
+        public async Task<bool> UpdateStandaloneQuizGameDatabase(string url, string appId)
         {
             bool result = false;
             try
@@ -674,7 +674,7 @@ namespace SELDENOR.Mobile.Core.Services
             return null;
         }
 
-        public async Task<bool> SendStandaloneGSResultAsync(string appId, Guid gameId, uint credit, uint numberOfRIghtAnswers, uint timeSeconds)
+        public async Task<bool> SendStandaloneGSResultAsync(string appId, Guid gameId, uint credit, uint numberOfRightAnswers, uint timeSeconds)
         {
             bool result = false;
             try
@@ -687,7 +687,7 @@ namespace SELDENOR.Mobile.Core.Services
                         GameGUID = gameId,
                         OB = AppStartRepository.IsQAMode ? 0 : 1,
                         Credit = credit,
-                        NumberOfRightAnswers = numberOfRIghtAnswers,
+                        NumberOfRightAnswers = numberOfRightAnswers,
                         TimeSeconds = timeSeconds,
                     });
                     var response = await MobileStatusService.InvokeApiAsync("StandaloneGSResult", json);

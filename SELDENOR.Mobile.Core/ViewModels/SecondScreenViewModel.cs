@@ -31,7 +31,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
         private const int _QUIZSTATISTICSTIMERRNDMIN = 3000;
         private const int _QUIZSTATISTICSTIMERRNDMAX = 5000;
 
-        private readonly IFileCache _fileCahce;
+        private readonly IFileCache _fileCache;
         private readonly IShareService _shareService;
         private readonly SELDENOR.Mobile.Core.Interfaces.IVibrateService _vibrateService;
         private readonly MainViewModel _mainViewModel;
@@ -68,7 +68,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
             DataService.SubscribeForSecondaryContent(ProgramViewModel.ProgramStartConfig.AppId);
             DataService.ContentReceived += _dataService_ContentReceived;
 
-            _fileCahce = ServiceLocator.Current.GetInstance<IFileCache>();
+            _fileCache = ServiceLocator.Current.GetInstance<IFileCache>();
             _shareService = ShareServiceFactory.Create(CurrentUser?.Provider);
             _mainViewModel = ServiceLocator.Current.GetInstance<MainViewModel>();
 
@@ -631,7 +631,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
             // Vote frames share the question picture; every other frame shares the content image.
             string url = UrlUtils.CreateDeviceIdiomSpecificUrl(SecondContent.Type == FrameType.Vote ? VoteData?.Question.PictureURL : SecondContent.ImageUrl);
 
-            byte[] image = await _fileCahce.GetFileAsync(url);
+            byte[] image = await _fileCache.GetFileAsync(url);
             _shareService.SharePhoto(image, SecondContent?.HashTag);
             MobileAnalytics.TrackEvent("UX", "ShareClicked", "AppEvent");
         }

@@ -216,7 +216,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
                                     if (this.HasDatabaseUpdate)
                                     {
                                         IsLoading = true;
-                                        var success = await this._dataService.UpdateStandalonQuizGameDatabase(config.StandaloneGSDBUrl, this._programViewModel.App.AppID);
+                                        var success = await this._dataService.UpdateStandaloneQuizGameDatabase(config.StandaloneGSDBUrl, this._programViewModel.App.AppID);
 
                                         // Quizzes are loaded even when the download failed, so
                                         // that an older local database can still be used. A null
@@ -377,17 +377,17 @@ namespace SELDENOR.Mobile.Core.ViewModels
                             // Each tap adds one share of the game's credit for this quiz, the
                             // credit split evenly over the answer limit and rounded up. Example:
                             // 20,000,000 credits with a limit of 3 gives 6,666,667.
-                            decimal cardit = Math.Ceiling(ActiveGame.AvailableCredit / (decimal)SelectedQuiz.AnswerLimit);
+                            decimal credit = Math.Ceiling(ActiveGame.AvailableCredit / (decimal)SelectedQuiz.AnswerLimit);
                             // The share is rounded down to a whole million, so 6,666,667 becomes
                             // 6,000,000. Below one million this gives zero, and the whole
                             // remaining credit is placed instead.
-                            cardit = Math.Floor(cardit / 1000000) * 1000000;
+                            credit = Math.Floor(credit / 1000000) * 1000000;
                             // When the share is zero or more than what is left unplaced, the
                             // remainder is placed, so no tap ever puts more than the available
                             // credit on a door.
-                            if (cardit == decimal.Zero || cardit > AvailableCredit)
-                                cardit = AvailableCredit;
-                            answerData.Credit = cardit <= AvailableCredit && AvailableCredit > 0 ? answerData.Credit + (uint)cardit : 0U;
+                            if (credit == decimal.Zero || credit > AvailableCredit)
+                                credit = AvailableCredit;
+                            answerData.Credit = credit <= AvailableCredit && AvailableCredit > 0 ? answerData.Credit + (uint)credit : 0U;
                             // What is not on a door yet is what the next tap can place.
                             AvailableCredit = (uint)(ActiveGame.AvailableCredit - SelectedQuiz.Answers.Sum(x => x.Credit));
 
