@@ -6,7 +6,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
 {
     /// <summary>
     /// Wraps one audio function; the constructor only stores it and nothing can play until
-    /// Initalize supplies the services.
+    /// Initialize supplies the services.
     /// </summary>
     public class AudioFunction : ViewModelBase
     {
@@ -21,13 +21,13 @@ namespace SELDENOR.Mobile.Core.ViewModels
             _function = function;
         }
 
-        public void Initalize(IAudioService audioService, ISystemInfo systemInfo)
+        public void Initialize(IAudioService audioService, ISystemInfo systemInfo)
         {
             _audioService = audioService;
             _systemInfo = systemInfo;
 
             // Playback starts automatically as soon as the service reports ready, so callers never
-            // call Play for the first start. Calling Initalize twice attaches a second handler and
+            // call Play for the first start. Calling Initialize twice attaches a second handler and
             // Play then runs twice per ready event.
             _audioService.ReadyToPlay += (s, e) =>
             {

@@ -142,7 +142,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
             // ignores this tap; the user has to tap again to play.
             if (audioFunction == null || !audioFunction.IsReadyToPlay)
             {
-                InitalizeAudioFunctions();
+                InitializeAudioFunctions();
                 return;
             }
 
@@ -224,12 +224,12 @@ namespace SELDENOR.Mobile.Core.ViewModels
         /// Needs ProgramGalleryConfig loaded; an audio function whose AudioFunction LoadConfigAsync
         /// has not created yet is skipped.
         /// </summary>
-        public void InitalizeAudioFunctions()
+        public void InitializeAudioFunctions()
         {
             ////Audio funciók inicializálása
             foreach (var audio in ProgramGalleryConfig.Functions.Where(f => f.Function == AppFunctionId.AUDIO))
             {
-                audio.AudioFunction?.Initalize(_audioService, _systemInfo);
+                audio.AudioFunction?.Initialize(_audioService, _systemInfo);
             }
         }
 
