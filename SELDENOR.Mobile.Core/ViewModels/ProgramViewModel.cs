@@ -198,7 +198,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
             {
                 // Only the design entry with Version 1.0 is used. If there is none, the cached
                 // design, which may be null, is kept.
-                var designSettings = ProgramStartConfig.Designs.FirstOrDefault(o => o.Version == 1.0);
+                var designSettings = ProgramStartConfig.Designs.FirstOrDefault(o => o.Version == Constants.DesignVersion);
                 if (designSettings != null)
                 {
                     if (appDesign == null || designSettings.DesignModifiedAt > appDesign.DesignModifiedAt)
