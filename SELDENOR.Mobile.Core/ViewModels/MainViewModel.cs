@@ -253,8 +253,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
             // On start the screen returns before this call when there is no connection, so
             // AppSettings stays null and the commands that read AppSettings.AppId or AppDictionary
             // must not run before a connected start.
-            var appSettings = await _dataService.GetStartConfigAsync(Constants.MainAppID, false);
-            AppSettings = appSettings;
+            AppSettings = await _dataService.GetStartConfigAsync(Constants.MainAppID, false);
 
             // The loading flag only covers fetching the gallery and application list, not the
             // start config request above.

@@ -869,8 +869,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
                 // until expiry.
                 if (_checkinToken == null || _checkinToken.IsExpired)
                 {
-                    var result = await _dataService.GetSASTokenAsync(VoteData.VoteID.ToString(), SASTokenType.CheckIn);
-                    _checkinToken = result;
+                    _checkinToken = await _dataService.GetSASTokenAsync(VoteData.VoteID.ToString(), SASTokenType.CheckIn);
                 }
 
                 // The property names are serialized through the JsonProperty attributes on
@@ -924,8 +923,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
                 {
                     if (_voteToken == null || _voteToken.IsExpired)
                     {
-                        var result = await _dataService.GetSASTokenAsync(VoteData.VoteID.ToString(), SASTokenType.Vote);
-                        _voteToken = result;
+                        _voteToken = await _dataService.GetSASTokenAsync(VoteData.VoteID.ToString(), SASTokenType.Vote);
                     }
 
                     var votingItem = new VotingItem { UserID = _currentUser.UserId, VoteID = VoteData.VoteID, AnswerIDs = answerIds == null ? null : answerIds.ToList() };

@@ -226,7 +226,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
                                         if (success)
                                         {
                                             if (config.StandaloneGSDBModifiedAt.HasValue)
-                                                this._settings.SetQuizDatabaseModifiedAt(this._programViewModel.App.AppID, new DateTime?(config.StandaloneGSDBModifiedAt.Value));
+                                                this._settings.SetQuizDatabaseModifiedAt(this._programViewModel.App.AppID, config.StandaloneGSDBModifiedAt);
                                         }
                                         else if (results == null)
                                         {
@@ -404,7 +404,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
         {
             // Two random quizzes are asked for at the current level. A null result leaves the
             // current list as it is.
-            var quizes = await _dataService.GetRandomStandaloneQuizzes(_programViewModel.App.AppID, _level, 2) as IEnumerable<StandaloneGameQuiz>;
+            var quizes = await _dataService.GetRandomStandaloneQuizzes(_programViewModel.App.AppID, _level, 2);
             if (quizes != null)
             {
                 Quizes = new List<StandaloneGameQuiz>(quizes);
