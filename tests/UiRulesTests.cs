@@ -121,7 +121,7 @@ namespace SELDENOR.Mobile.Tests
         [InlineData(typeof(SecondScreenPage), typeof(SecondScreenViewModel))]
         [InlineData(typeof(StandaloneQuizGamePage), typeof(StandaloneQuizGameViewModel))]
         [InlineData(typeof(RatingPage), typeof(RatingViewModel))]
-        [InlineData(typeof(VideoDetailsPage), typeof(VideoDetailsPageParamater))]
+        [InlineData(typeof(VideoDetailsPage), typeof(VideoDetailsPageParameter))]
         [InlineData(typeof(WebViewPage), typeof(WebViewPageParameter))]
         public void EveryPageTakesWhatNavigationPasses(Type page, Type parameter)
         {

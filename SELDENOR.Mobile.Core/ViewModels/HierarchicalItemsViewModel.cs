@@ -140,7 +140,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
                                 break;
                             case ElementType.videodetails:
                                 Navigation.NavigateTo("VideoDetailsPage",
-                                    new VideoDetailsPageParamater
+                                    new VideoDetailsPageParameter
                                     {
                                         Item = selectedElement,
                                         ProgramViewModel = ProgramViewModel

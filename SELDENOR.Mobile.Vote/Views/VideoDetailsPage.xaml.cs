@@ -13,7 +13,7 @@ namespace SELDENOR.Mobile.Vote.Views
 	{
 		private readonly VideoDetailsViewModel _viewModel;
 
-		public VideoDetailsPage (VideoDetailsPageParamater parameter)
+		public VideoDetailsPage (VideoDetailsPageParameter parameter)
 		{
 			InitializeComponent ();
 			_viewModel = new VideoDetailsViewModel(App.Locator.DataService, SimpleIoc.Default.GetInstance<INativeNavigationService>(), parameter.Item, parameter.ProgramViewModel);

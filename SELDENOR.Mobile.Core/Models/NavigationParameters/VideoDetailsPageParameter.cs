@@ -6,7 +6,7 @@ namespace SELDENOR.Mobile.Core.Models.NavigationParameters
     /// <summary>
     /// Navigation payload for the video details page.
     /// </summary>
-    public class VideoDetailsPageParamater
+    public class VideoDetailsPageParameter
     {
         public HierarchicalElement Item { get; set; }
         public ProgramViewModel ProgramViewModel { get; set; }
