@@ -26,10 +26,10 @@ namespace SELDENOR.Mobile.Core.Hub
         private ConnectionData ParseConnectionStringData(string connectionString)
         {
             ConnectionData result = new ConnectionData();
-            char[] seprator = new char[] { ';' };
+            char[] separator = new char[] { ';' };
             // Splits on ';'; segments that match none of the keys, such as EntityPath, are
             // ignored.
-            foreach (string item in connectionString.Split(seprator))
+            foreach (string item in connectionString.Split(separator))
             {
                 if (item.StartsWith("Endpoint"))
                 {
@@ -91,8 +91,8 @@ namespace SELDENOR.Mobile.Core.Hub
 
         private string GetInstallationURL(ConnectionData data)
         {
-            string installtionURL = "installations/" + _settings.PushNotificationInstallationId + "?";
-            return data.Endpoint + @"push-hub/" + installtionURL + APIVersion ;
+            string installationURL = "installations/" + _settings.PushNotificationInstallationId + "?";
+            return data.Endpoint + @"push-hub/" + installationURL + APIVersion ;
         }
     }
 }

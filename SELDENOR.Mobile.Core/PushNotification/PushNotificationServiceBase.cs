@@ -76,7 +76,7 @@ namespace SELDENOR.Mobile.Core.PushNotification
                 installation.tags = newTags.ToArray();
 
                 // Compute the SaS Token
-                string SaSToken = this.ConnectionStringUtility.GetSasToken(this._connectionStringProvider, 60);
+                string sasToken = this.ConnectionStringUtility.GetSasToken(this._connectionStringProvider, 60);
 
                 // send a PUT request to notification hub installations endpoint containing the installation object
                 using (var httpClient = new System.Net.Http.HttpClient())
@@ -86,7 +86,7 @@ namespace SELDENOR.Mobile.Core.PushNotification
                     var serializedObject = JsonConvert.SerializeObject(installation);
                     // The token is requested with 60 as its lifetime argument and is computed
                     // fresh for each request.
-                    httpClient.DefaultRequestHeaders.Add("Authorization", SaSToken);
+                    httpClient.DefaultRequestHeaders.Add("Authorization", sasToken);
                     // The request URI is the hub connection string itself, read from the provider
                     // on each call.
                     var uri = new Uri(_connectionStringProvider.GetConnectionData().HubConnectionString);
@@ -111,12 +111,12 @@ namespace SELDENOR.Mobile.Core.PushNotification
             try
             {
                 // Compute the SaS Token
-                string SaSToken = this.ConnectionStringUtility.GetSasToken(this._connectionStringProvider, 60);
+                string sasToken = this.ConnectionStringUtility.GetSasToken(this._connectionStringProvider, 60);
 
                 // Sends no body; the target is the same URI used for the PUT.
                 using (var httpClient = new System.Net.Http.HttpClient())
                 {
-                    httpClient.DefaultRequestHeaders.Add("Authorization", SaSToken);
+                    httpClient.DefaultRequestHeaders.Add("Authorization", sasToken);
 
                     var uri = new Uri(_connectionStringProvider.GetConnectionData().HubConnectionString);
 

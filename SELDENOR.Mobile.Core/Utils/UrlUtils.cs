@@ -25,21 +25,21 @@ namespace SELDENOR.Mobile.Core.Utils
 
             string notChangedPartOfTheUrl = string.Format("{0}{1}", file, extension);
 
-            string idiomSufix = string.Empty;
+            string idiomSuffix = string.Empty;
             var idiom = systemInfo.GetDeviceIdiom();
             switch (idiom)
             {
                 case DeviceIdiom.Phone:
-                    idiomSufix += "m";
+                    idiomSuffix += "m";
                     break;
                 case DeviceIdiom.Tablet:
                 case DeviceIdiom.Desktop:
-                    idiomSufix += "t";
+                    idiomSuffix += "t";
                     break;
                 case DeviceIdiom.Unsopported:
                     throw new NotSupportedException("Not supported idiom");
             }
-            string devicePartOfTheUrl = string.Format("{0}_{1}{2}", file, idiomSufix, extension);
+            string devicePartOfTheUrl = string.Format("{0}_{1}{2}", file, idiomSuffix, extension);
 
             // Replace changes every occurrence of the file name, including one that appears
             // earlier in the path.
@@ -66,20 +66,20 @@ namespace SELDENOR.Mobile.Core.Utils
                 try
                 {
                     const string patternToFind = "ownAnswer=voteId";
-                    const string patternToReplaceNgative = "ownAnswer=-1";
+                    const string patternToReplaceNegative = "ownAnswer=-1";
 
                     foreach (var item in originalUrl.Split('?')[1].Split('&'))
                     {
                         if (item.StartsWith(patternToFind))
                         {
-                            string patternToReplace = patternToReplaceNgative;
+                            string patternToReplace = patternToReplaceNegative;
 
                             uint voteId = Convert.ToUInt32(item.Remove(0, patternToFind.Length));
-                            var ownAnswerIndex = getAnswerIdForVote(voteId);
+                            var ownAnswerIds = getAnswerIdForVote(voteId);
 
-                            if (ownAnswerIndex != null)
+                            if (ownAnswerIds != null)
                             {
-                                patternToReplace = string.Join("&", ownAnswerIndex.Select(a => "ownAnswer=" + a));
+                                patternToReplace = string.Join("&", ownAnswerIds.Select(a => "ownAnswer=" + a));
                             }
 
                             return originalUrl.Replace(item, patternToReplace);

@@ -35,8 +35,8 @@ namespace SELDENOR.Mobile.Core.ViewModels
         /// </summary>
         void _connectivityService_ConnectivityChanged(object sender, System.EventArgs e)
         {
-            var behaviourService = sender as IConnectivityService;
-            NoInternet = behaviourService.IsConnected;
+            var connectivityService = sender as IConnectivityService;
+            NoInternet = connectivityService.IsConnected;
         }
 
         #region Fields and properties

@@ -767,14 +767,14 @@ namespace SELDENOR.Mobile.Core.ViewModels
                 if (results != null)
                 {
                     IsResultDownloadError = false;
-                    bool hasZeroProcent = false;
+                    bool hasZeroPercent = false;
                     // The results are materialised once so that the IsSelected flags set below
                     // persist on the same objects that are later assigned back.
                     IList<Result> resultList = results as IList<Result> ?? results.ToList();
                     // Build a list of selected answer state.
                     if (votes != null)
                     {
-                        // With no local votes, nothing is marked selected and hasZeroProcent stays
+                        // With no local votes, nothing is marked selected and hasZeroPercent stays
                         // false. This means results for someone who has not voted never trigger a
                         // retry. An answer the server counts is there even when its percent
                         // rounds to 0; only without a count does 0 percent stand for not counted.
@@ -783,13 +783,13 @@ namespace SELDENOR.Mobile.Core.ViewModels
                             result.IsSelected = votes.Contains(result.AnswerID);
                             if (result.IsSelected && (result.Count ?? result.Percent) == 0)
                             {
-                                hasZeroProcent = true;
+                                hasZeroPercent = true;
                             }
                         }
                     }
 
                     // In some cases the server doesn't have the results in time, so we are forced to try again until there are results for the selected item.
-                    if (isShowResultAfterVote && hasZeroProcent)
+                    if (isShowResultAfterVote && hasZeroPercent)
                     {
                         // Give the server a bit of time to prepare the results.
                         await Task.Delay(5000);
@@ -825,19 +825,19 @@ namespace SELDENOR.Mobile.Core.ViewModels
                 // Score and scroll votes are stored as a single value. For score types it is the
                 // score itself; for DoubleScroll it is both ids packed by
                 // ScrollAnswerUtils.CreateValue. An empty array yields 0.
-                uint voteId = votes.FirstOrDefault();
+                uint voteValue = votes.FirstOrDefault();
                 if (voteData.AnswerType == AnswerType.Score || voteData.AnswerType == AnswerType.ScoreButtons)
                 {
-                    ScoreValue = voteId;
+                    ScoreValue = voteValue;
                 }
                 else if (voteData.AnswerType == AnswerType.SimpleScroll)
                 {
-                    SelectedScrollAnswer1 = voteData.Answers.FirstOrDefault(x => x.AnswerID == voteId);
+                    SelectedScrollAnswer1 = voteData.Answers.FirstOrDefault(x => x.AnswerID == voteValue);
                 }
                 else if (voteData.AnswerType == AnswerType.DoubleScroll)
                 {
-                    SelectedScrollAnswer1 = voteData.Answers.FirstOrDefault(x => x.AnswerID == ScrollAnswerUtils.GetAnswerId1FromValue(voteId));
-                    SelectedScrollAnswer2 = voteData.Answers.FirstOrDefault(x => x.AnswerID == ScrollAnswerUtils.GetAnswerId2FromValue(voteId));
+                    SelectedScrollAnswer1 = voteData.Answers.FirstOrDefault(x => x.AnswerID == ScrollAnswerUtils.GetAnswerId1FromValue(voteValue));
+                    SelectedScrollAnswer2 = voteData.Answers.FirstOrDefault(x => x.AnswerID == ScrollAnswerUtils.GetAnswerId2FromValue(voteValue));
                 }
                 else
                 {

@@ -26,7 +26,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
         private GalleryConfig _gallery;
         private UserData _currentUser;
         private ObservableCollection<MobileApplication> _applications;
-        private bool _IsGlobalPushOn = true;
+        private bool _isGlobalPushOn = true;
 
         public PushSettingsViewModel(IDataService dataService, IPushNotificationService notificationService, IApplicationSettings settings,
             ISystemInfo systemInfo)
@@ -66,8 +66,8 @@ namespace SELDENOR.Mobile.Core.ViewModels
 
         public bool IsGlobalPushOn
         {
-            get { return _IsGlobalPushOn; }
-            set { Set(ref _IsGlobalPushOn, value); }
+            get { return _isGlobalPushOn; }
+            set { Set(ref _isGlobalPushOn, value); }
         }
 
         public ObservableCollection<MobileApplication> Applications

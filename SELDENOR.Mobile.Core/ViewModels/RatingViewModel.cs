@@ -47,14 +47,14 @@ namespace SELDENOR.Mobile.Core.ViewModels
         public async Task SendRatingAsync()
         {
             IsLoading = true;
-            var ratingData = new AppRating()
+            var rating = new AppRating()
             {
                 Platform = _systemInfo.GetDevicePlatform().ToString(),
                 Version = _systemInfo.GetApplicationVersion(),
                 AuthProvider = _applicationSettings.CurrentUser?.Provider,
                 FormData = RatingData,
             };
-            await _dataService.SendRatingToEventHubAsync(ratingData);
+            await _dataService.SendRatingToEventHubAsync(rating);
             // Only the UTC date is stored, with the time removed. It is written only after the
             // send succeeds.
             _applicationSettings.RatingDate = DateTime.UtcNow.Date;

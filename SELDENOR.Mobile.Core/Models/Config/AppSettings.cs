@@ -191,8 +191,8 @@ namespace SELDENOR.Mobile.Core.Models.Config
         /// </summary>
         public static string GetTimeStampedUrl(string url)
         {
-            long unixTime = DateTime.Now.Ticks;
-            string timeStampedUrl = $"{url}?t={unixTime}";
+            long ticks = DateTime.Now.Ticks;
+            string timeStampedUrl = $"{url}?t={ticks}";
             return timeStampedUrl;
         }
     }

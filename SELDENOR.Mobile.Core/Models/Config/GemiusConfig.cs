@@ -24,11 +24,11 @@ namespace SELDENOR.Mobile.Core.Models.Config
                 {
                     var fileName = Path.GetFileNameWithoutExtension(_creativeUrl);
                     var underscorePos = fileName.LastIndexOf('_');
-                    var sizeAdded = underscorePos < 0 ? fileName : fileName.Substring(0, underscorePos);
+                    var nameWithoutSize = underscorePos < 0 ? fileName : fileName.Substring(0, underscorePos);
 
                     // Replace changes every occurrence of the file name in the URL, including any
                     // match in the directory part.
-                    resultPath = _creativeUrl.Replace(fileName, sizeAdded);
+                    resultPath = _creativeUrl.Replace(fileName, nameWithoutSize);
                 }
                 return resultPath;
             }
