@@ -48,9 +48,7 @@ namespace SELDENOR.Mobile.Core.Models
                 // Truncated to whole seconds like Expiration; the result goes negative once the
                 // token has expired.
                 DateTime nowExact = new DateTime(System.DateTime.Now.Year, System.DateTime.Now.Month, System.DateTime.Now.Day, System.DateTime.Now.Hour, System.DateTime.Now.Minute, System.DateTime.Now.Second);
-                TimeSpan span = this.Expiration - nowExact;
-
-                return span;
+                return this.Expiration - nowExact;
             }
         }
     }

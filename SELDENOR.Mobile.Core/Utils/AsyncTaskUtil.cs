@@ -57,10 +57,8 @@ namespace SELDENOR.Mobile.Core.Utils
                     // The last failure is rethrown with its original stack trace.
                     if (numRetries <= 0)
                     {
-                        var exception = ex as Exception;
-                        if (exception != null)
-                            ExceptionDispatchInfo.Capture(exception).Throw();
-                        throw (Exception)ex;
+                        ExceptionDispatchInfo.Capture(ex).Throw();
+                        throw;
                     }
                     // The delay grows as numRetries falls. With the defaults it is 500 ms after
                     // the first failure, then 595 ms, up to 9905 ms before the final attempt.
@@ -112,10 +110,8 @@ namespace SELDENOR.Mobile.Core.Utils
                     // final exception keeps its stack trace.
                     if (numRetries <= 0)
                     {
-                        var exceptionTmp = ex as Exception;
-                        if (exceptionTmp != null)
-                            ExceptionDispatchInfo.Capture(exceptionTmp).Throw();
-                        throw (Exception)ex;
+                        ExceptionDispatchInfo.Capture(ex).Throw();
+                        throw;
                     }
 
                     actualTimeout = GetRandomizedExponentialTimeoutMsec(actualTimeout, fromDelayBaseMsec, exponentialBase, randomFactor);

@@ -100,9 +100,8 @@ namespace SELDENOR.Mobile.Core.ViewModels
                 // several comments share one token.
                 if (_commentToken == null || _commentToken.IsExpired)
                 {
-                    var tokenResult = await _dataService.GetSASTokenAsync(_programViewModel.ProgramStartConfig.AppId,
+                    _commentToken = await _dataService.GetSASTokenAsync(_programViewModel.ProgramStartConfig.AppId,
                         SASTokenType.Comment, ApplicationFunction.ApplicationFunctionId);
-                    _commentToken = tokenResult;
                 }
                 // The input is cleared only after a successful send, so on failure the user can
                 // retry the same text.

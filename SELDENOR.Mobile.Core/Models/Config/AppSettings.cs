@@ -192,8 +192,7 @@ namespace SELDENOR.Mobile.Core.Models.Config
         public static string GetTimeStampedUrl(string url)
         {
             long ticks = DateTime.Now.Ticks;
-            string timeStampedUrl = $"{url}?t={ticks}";
-            return timeStampedUrl;
+            return $"{url}?t={ticks}";
         }
     }
 }
