@@ -7,6 +7,7 @@ using SELDENOR.Mobile.Core.Models.Gallery;
 using GalaSoft.MvvmLight.Command;
 using SELDENOR.Mobile.Core.Helpers;
 using SELDENOR.Mobile.Core.Extensions;
+using SELDENOR.Mobile.Core.Utils;
 
 namespace SELDENOR.Mobile.Core.ViewModels
 {
@@ -141,7 +142,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
             // ignores this tap; the user has to tap again to play.
             if (audioFunction == null || !audioFunction.IsReadyToPlay)
             {
-                InitalizeAudioFunctions();
+                InitializeAudioFunctions();
                 return;
             }
 
@@ -197,7 +198,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
             {
                 // Only the design entry with Version 1.0 is used. If there is none, the cached
                 // design, which may be null, is kept.
-                var designSettings = ProgramStartConfig.Designs.FirstOrDefault(o => o.Version == 1.0);
+                var designSettings = ProgramStartConfig.Designs.FirstOrDefault(o => o.Version == Constants.DesignVersion);
                 if (designSettings != null)
                 {
                     if (appDesign == null || designSettings.DesignModifiedAt > appDesign.DesignModifiedAt)
@@ -223,12 +224,12 @@ namespace SELDENOR.Mobile.Core.ViewModels
         /// Needs ProgramGalleryConfig loaded; an audio function whose AudioFunction LoadConfigAsync
         /// has not created yet is skipped.
         /// </summary>
-        public void InitalizeAudioFunctions()
+        public void InitializeAudioFunctions()
         {
             ////Audio funciók inicializálása
             foreach (var audio in ProgramGalleryConfig.Functions.Where(f => f.Function == AppFunctionId.AUDIO))
             {
-                audio.AudioFunction?.Initalize(_audioService, _systemInfo);
+                audio.AudioFunction?.Initialize(_audioService, _systemInfo);
             }
         }
 
@@ -278,7 +279,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
             {
                 //A gémináj setup miatt nem optimális a céges (app nélküli) + publikus oldal konfigjának lekérése.
                 //Azonban spórolunk egy plusz hálózati hívással ezzel.
-                AppSettings = await _dataService.GetStartConfigAsync("tv2live");
+                AppSettings = await _dataService.GetStartConfigAsync(Constants.MainAppID);
 
                 // The show config loads only on the first start with a connection. Later starts
                 // reuse it.

@@ -7,6 +7,7 @@ using SELDENOR.Mobile.Core.Models;
 using SELDENOR.Mobile.Core.Interfaces;
 using SELDENOR.Mobile.Core.Models.Config;
 using SELDENOR.Mobile.Core.Helpers;
+using SELDENOR.Mobile.Core.Utils;
 
 namespace SELDENOR.Mobile.Core.ViewModels
 {
@@ -25,7 +26,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
         private GalleryConfig _gallery;
         private UserData _currentUser;
         private ObservableCollection<MobileApplication> _applications;
-        private bool _IsGlobalPushOn = true;
+        private bool _isGlobalPushOn = true;
 
         public PushSettingsViewModel(IDataService dataService, IPushNotificationService notificationService, IApplicationSettings settings,
             ISystemInfo systemInfo)
@@ -65,8 +66,8 @@ namespace SELDENOR.Mobile.Core.ViewModels
 
         public bool IsGlobalPushOn
         {
-            get { return _IsGlobalPushOn; }
-            set { Set(ref _IsGlobalPushOn, value); }
+            get { return _isGlobalPushOn; }
+            set { Set(ref _isGlobalPushOn, value); }
         }
 
         public ObservableCollection<MobileApplication> Applications
@@ -186,7 +187,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
         {
             if (AppSettings == null)
             {
-                AppSettings = await _dataService.GetStartConfigAsync("tv2live");
+                AppSettings = await _dataService.GetStartConfigAsync(Constants.MainAppID);
             }
 
             if (Gallery == null)
@@ -209,7 +210,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
         {
             base.OnStart();
 
-            AppSettings = await _dataService.GetStartConfigAsync("tv2live");
+            AppSettings = await _dataService.GetStartConfigAsync(Constants.MainAppID);
             await GetGalleryConfig();
             MobileAnalytics.TrackScreen("PushSettingsPage");
         }

@@ -31,7 +31,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
         private const int _QUIZSTATISTICSTIMERRNDMIN = 3000;
         private const int _QUIZSTATISTICSTIMERRNDMAX = 5000;
 
-        private readonly IFileCache _fileCahce;
+        private readonly IFileCache _fileCache;
         private readonly IShareService _shareService;
         private readonly SELDENOR.Mobile.Core.Interfaces.IVibrateService _vibrateService;
         private readonly MainViewModel _mainViewModel;
@@ -68,7 +68,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
             DataService.SubscribeForSecondaryContent(ProgramViewModel.ProgramStartConfig.AppId);
             DataService.ContentReceived += _dataService_ContentReceived;
 
-            _fileCahce = ServiceLocator.Current.GetInstance<IFileCache>();
+            _fileCache = ServiceLocator.Current.GetInstance<IFileCache>();
             _shareService = ShareServiceFactory.Create(CurrentUser?.Provider);
             _mainViewModel = ServiceLocator.Current.GetInstance<MainViewModel>();
 
@@ -277,12 +277,12 @@ namespace SELDENOR.Mobile.Core.ViewModels
                 {
                     // Once a quiz is closed, the elapsed time saved for it takes the place of the
                     // live token countdown.
-                    if (Settings.GetClosedQuizEllapsedTimeById(QuizData.QuizId)!=null)
+                    if (Settings.GetClosedQuizElapsedTimeById(QuizData.QuizId)!=null)
                     {
-                        var ellapesdTime = Settings.GetClosedQuizEllapsedTimeById(QuizData.QuizId);
-                        if (ellapesdTime!=null)
+                        var elapsedTime = Settings.GetClosedQuizElapsedTimeById(QuizData.QuizId);
+                        if (elapsedTime!=null)
                         {
-                            return (TimeSpan)ellapesdTime;
+                            return (TimeSpan)elapsedTime;
                         }
                     }
                 }
@@ -631,7 +631,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
             // Vote frames share the question picture; every other frame shares the content image.
             string url = UrlUtils.CreateDeviceIdiomSpecificUrl(SecondContent.Type == FrameType.Vote ? VoteData?.Question.PictureURL : SecondContent.ImageUrl);
 
-            byte[] image = await _fileCahce.GetFileAsync(url);
+            byte[] image = await _fileCache.GetFileAsync(url);
             _shareService.SharePhoto(image, SecondContent?.HashTag);
             MobileAnalytics.TrackEvent("UX", "ShareClicked", "AppEvent");
         }
@@ -988,9 +988,9 @@ namespace SELDENOR.Mobile.Core.ViewModels
                 // same value is added to the game total. The elapsed time is saved before the
                 // answers are built, so the Time field below already reads the saved value through
                 // ActiveQuizValidity.
-                var ellapsedTime = Settings.GetQuizValidityById(QuizData.QuizId) - ActiveQuizValidity;
-                Settings.SetClosedQuizEllapsedTimeById(QuizData.QuizId, ellapsedTime);
-                Settings.AddOrUpdateGameTime(QuizData.GameId, ellapsedTime);
+                var elapsedTime = Settings.GetQuizValidityById(QuizData.QuizId) - ActiveQuizValidity;
+                Settings.SetClosedQuizElapsedTimeById(QuizData.QuizId, elapsedTime);
+                Settings.AddOrUpdateGameTime(QuizData.GameId, elapsedTime);
                 var answersToSend = JsonConvert.SerializeObject(new QuizUserAnswer
                 {
                     QuizUserData = QuizAnswers.Select(x => new QuizUserAnswerItem(x.AnswerID, x.Credit)).ToList(),

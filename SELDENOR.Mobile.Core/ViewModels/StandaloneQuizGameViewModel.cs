@@ -48,7 +48,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
             // Ticks once a second so the screen can refresh the time spent on the current
             // question.
             _statusTimer.Tick += (sender, e) => {
-                RaisePropertyChanged(() => ActiveQuizEllapsedTime);
+                RaisePropertyChanged(() => ActiveQuizElapsedTime);
             };
             _dialog = ServiceLocator.Current.GetInstance<IDialogService>();
             _level = 1;
@@ -142,7 +142,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
             }
         }
 
-        public TimeSpan ActiveQuizEllapsedTime
+        public TimeSpan ActiveQuizElapsedTime
         {
             get {
                 if (ActiveGame == null)
@@ -216,7 +216,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
                                     if (this.HasDatabaseUpdate)
                                     {
                                         IsLoading = true;
-                                        var success = await this._dataService.UpdateStandalonQuizGameDatabase(config.StandaloneGSDBUrl, this._programViewModel.App.AppID);
+                                        var success = await this._dataService.UpdateStandaloneQuizGameDatabase(config.StandaloneGSDBUrl, this._programViewModel.App.AppID);
 
                                         // Quizzes are loaded even when the download failed, so
                                         // that an older local database can still be used. A null
@@ -226,7 +226,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
                                         if (success)
                                         {
                                             if (config.StandaloneGSDBModifiedAt.HasValue)
-                                                this._settings.SetQuizDatabaseModifiedAt(this._programViewModel.App.AppID, new DateTime?(config.StandaloneGSDBModifiedAt.Value));
+                                                this._settings.SetQuizDatabaseModifiedAt(this._programViewModel.App.AppID, config.StandaloneGSDBModifiedAt);
                                         }
                                         else if (results == null)
                                         {
@@ -289,7 +289,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
                                     _statusTimer.Stop();
                                     // Each question's time is added to the game's total, which is
                                     // reported in whole seconds in Summary.
-                                    ActiveGame.EllapsedTime += ActiveQuizEllapsedTime;
+                                    ActiveGame.EllapsedTime += ActiveQuizElapsedTime;
                                     // Doors are revealed in random order, one per second. Credit
                                     // on wrong doors is cleared, and only what sits on the right
                                     // answer carries on.
@@ -377,17 +377,17 @@ namespace SELDENOR.Mobile.Core.ViewModels
                             // Each tap adds one share of the game's credit for this quiz, the
                             // credit split evenly over the answer limit and rounded up. Example:
                             // 20,000,000 credits with a limit of 3 gives 6,666,667.
-                            decimal cardit = Math.Ceiling(ActiveGame.AvailableCredit / (decimal)SelectedQuiz.AnswerLimit);
+                            decimal credit = Math.Ceiling(ActiveGame.AvailableCredit / (decimal)SelectedQuiz.AnswerLimit);
                             // The share is rounded down to a whole million, so 6,666,667 becomes
                             // 6,000,000. Below one million this gives zero, and the whole
                             // remaining credit is placed instead.
-                            cardit = Math.Floor(cardit / 1000000) * 1000000;
+                            credit = Math.Floor(credit / 1000000) * 1000000;
                             // When the share is zero or more than what is left unplaced, the
                             // remainder is placed, so no tap ever puts more than the available
                             // credit on a door.
-                            if (cardit == decimal.Zero || cardit > AvailableCredit)
-                                cardit = AvailableCredit;
-                            answerData.Credit = cardit <= AvailableCredit && AvailableCredit > 0 ? answerData.Credit + (uint)cardit : 0U;
+                            if (credit == decimal.Zero || credit > AvailableCredit)
+                                credit = AvailableCredit;
+                            answerData.Credit = credit <= AvailableCredit && AvailableCredit > 0 ? answerData.Credit + (uint)credit : 0U;
                             // What is not on a door yet is what the next tap can place.
                             AvailableCredit = (uint)(ActiveGame.AvailableCredit - SelectedQuiz.Answers.Sum(x => x.Credit));
 
@@ -404,7 +404,7 @@ namespace SELDENOR.Mobile.Core.ViewModels
         {
             // Two random quizzes are asked for at the current level. A null result leaves the
             // current list as it is.
-            var quizes = await _dataService.GetRandomStandaloneQuizzes(_programViewModel.App.AppID, _level, 2) as IEnumerable<StandaloneGameQuiz>;
+            var quizes = await _dataService.GetRandomStandaloneQuizzes(_programViewModel.App.AppID, _level, 2);
             if (quizes != null)
             {
                 Quizes = new List<StandaloneGameQuiz>(quizes);
