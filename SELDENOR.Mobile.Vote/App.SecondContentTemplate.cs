@@ -1,3 +1,4 @@
+using ImageCircle.Forms.Plugin.Abstractions;
 using SELDENOR.Mobile.Core;
 using SELDENOR.Mobile.Core.Models;
 using SELDENOR.Mobile.Vote.Controls;

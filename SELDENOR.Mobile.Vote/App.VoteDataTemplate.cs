@@ -4,6 +4,7 @@ namespace SELDENOR.Mobile.Vote {
 	using SELDENOR.Mobile.Vote.Controls;
 	using SELDENOR.Mobile.Vote.Extensions;
 	using SELDENOR.Mobile.Vote.Behaviors;
+	using ImageCircle.Forms.Plugin.Abstractions;
 
 	public partial class App : Application {
 

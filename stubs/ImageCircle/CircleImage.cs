@@ -1,10 +1,8 @@
+// Stand-in for the ImageCircle plugin's CircleImage (the package is not served): a round image with a fill and a border.
 using Xamarin.Forms;
 
-namespace SELDENOR.Mobile.Vote.Controls
+namespace ImageCircle.Forms.Plugin.Abstractions
 {
-    /// <summary>
-    /// A round image with a fill and a border (the ImageCircle plugin is not available here).
-    /// </summary>
     public class CircleImage : Image
     {
         public static readonly BindableProperty FillColorProperty = BindableProperty.Create(nameof(FillColor), typeof(Color), typeof(CircleImage), Color.Transparent);
